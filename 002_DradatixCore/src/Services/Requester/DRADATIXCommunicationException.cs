@@ -1,0 +1,37 @@
+namespace Dradatix.Core.Services.Requester
+{
+    using System;
+    using System.Runtime.Serialization;
+    
+    /// <summary>
+    /// Exception returned by the Base service classes.
+    /// </summary>
+    [Serializable]
+    public class DRADATIXCommunicationException : DRADATIXException, ISerializable
+    {
+        /// <summary>
+        /// Constructors are internal, so only this assembly raises this exception; callers catch it
+        /// rather than create it.
+        /// </summary>
+        internal DRADATIXCommunicationException() : base()
+        {
+        }
+
+        internal DRADATIXCommunicationException(string message) : base(message)
+        {
+        }
+
+        /// <summary>
+        /// The inner exception becomes the underlying exception that the base class forwards Data,
+        /// StackTrace and ToString to.
+        /// </summary>
+        internal DRADATIXCommunicationException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        //If the class is sealed then it should have a private constructor; othewise it should be protected
+        protected DRADATIXCommunicationException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        } 
+    }
+}

@@ -1,0 +1,36 @@
+namespace DorriRex
+{
+    /// <summary>
+    /// Import source numbers paired with their text codes. Records compare against these values, so
+    /// changing them breaks the matching.
+    /// </summary>
+    public class Constants
+    {
+        /// <summary>
+        /// Source value for a WebAPI import.
+        /// </summary>
+        public const int WebApiSource = 5;
+        /// <summary>
+        /// Text code paired with source 5.
+        /// </summary>
+        public const string WebApiSourceCode = "WebAPI";
+
+        /// <summary>Source value for imported files.</summary>
+        public const int ImportFileSource = 6;
+        /// <summary>
+        /// Text code paired with source 6.
+        /// </summary>
+        public const string ImportFileSourceCode = "ImportFile";
+
+        /// <summary>Source value for ZalsaZo imports.</summary>
+        public const int ZalsaZoImport = 11;
+
+        /// <summary>Source code for rows from ZalsaZo.</summary>
+        public const string ZalsaZoSourceCode = "SagePPL";
+
+        /// <summary>
+        /// Income type value for a working holiday maker.
+        /// </summary>
+        public const string Stp2IncomeType = "WHM";
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using FluentNHibernate;
+using FluentNHibernate.Automapping;
+using FluentNHibernate.Mapping;
+using WebApiViewModels.PayrollViewModels;
+
+namespace DorriRex.Mappings
+{
+  [ExcludeFromCodeCoverage]
+  public class AutoMappingConfiguration : DefaultAutomappingConfiguration
+  {
+    /// <summary>
+    /// Exclusions are checked before the namespace rules, so a listed type stays unmapped even
+    /// inside a mapped namespace. They match on the simple name, so a type with one of these names
+    /// in any namespace is excluded.
+    /// </summary>
+    public override bool ShouldMap(Type type) {
+      if (
+        type.Name == "AddsDedsDto"
+        || type.Name == "SuperSchemeDto"
+        || type.Name == "AddsDeds"
+        || type.Name == "SuperScheme"
+        || type.Name == "LeaveClassView"
+        || type.Name == "LeaveClassResponseView"
+        || type.Name == "AuditLogChangeView"
+        || type.Name == "AuditLogLastChangesView"
+        || type.Name == "AuditLogDetailChangesView"
+        || type.Name == "AuditLogSubObjectChangesView"
+      ) {
+        return false;
+      }
+      if (type == typeof(EmployeeUserDefinedFieldView)) {
+        return false;
+      }
+      if (type == typeof(EmployeeUserDefinedFieldsJsonConverter)) {
+        return false;
+      }
+      if (type.Namespace == "DorriRex.Entities") {
+        return true;
+      }
+      if (type.Namespace == "WebApiViewModels.PayrollViewModels") {
+        return true;
+      }
+
+      return false;
+    }
+
+    /// <summary>
+    /// These member names are skipped on every mapped type.
+    /// </summary>
+    public override bool ShouldMap(Member member) {
+      if (member.Name == "UserDefinedFieldsMetadata") {
+        return false;
+      }
+      if (member.Name == "IncludeStructuredUdf") {
+        return false;
+      }
+      if (member.Name == "UserDefinedFieldsJson") {
+        return false;
+      }
+
+      return base.ShouldMap(member);
+    }
+
+    /// <summary>
+    /// A member whose name begins with Id, in any case, is treated as the identifier, for example
+    /// IdEmployee or idFund.
+    /// </summary>
+    public override bool IsId(Member member) {
+      string name = member.Name;
+      if (name.Equals("InternalId", StringComparison.OrdinalIgnoreCase)) {
+        return true;
+      }
+      if (name.Equals("Id", StringComparison.OrdinalIgnoreCase)) {
+        return true;
+      }
+      if (name.StartsWith("Id", StringComparison.OrdinalIgnoreCase)) {
+        return true;
+      }
+
+      return false;
+    }
+  }
+}
