@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using WebAPIConnectLib;
 
 namespace ClientServicesConfigLib
 {
@@ -12,19 +13,48 @@ namespace ClientServicesConfigLib
         WebAPI,
         ATO,
         ZalsaZo,
-        SBR
+        SBR,
+        // Each name is compared as text with a database's IntegrationTypes, so each keeps a
+        // value of its own.
+        WebApi,
+        Sbr,
+        ZalsaZoSftp,
+        SignalRHub
     }
 
     public enum MessageEnum
     {
         MeError,
-        MeLog
+        MeLog,
+        // The names the callers use for the same two kinds of message.
+        Error = MeError,
+        error = MeError,
+        ErrorMessage = MeError,
+        Log = MeLog,
+        Information = MeLog,
+        information = MeLog,
+        Info = MeLog,
+        StatusMessage = MeLog,
+        Warning,
+        Debug
     };
 
     public enum DbTypeEnum
     {
         DbtypeValbedor,
-        DbtypeFenteVik
+        DbtypeFenteVik,
+        // The SQL Server payroll database, under each name its callers use.
+        Valbedor = DbtypeValbedor,
+        SqlDatabase = DbtypeValbedor,
+        Galnomex = DbtypeValbedor,
+        Reader = DbtypeValbedor,
+        // The Access payroll database, under each name its callers use.
+        FenteVik = DbtypeFenteVik,
+        Fentevik = DbtypeFenteVik,
+        WePortal = DbtypeFenteVik,
+        WagesEasy = DbtypeFenteVik,
+        // Compared as text with the /sbr --dbtype value, so it keeps a value of its own.
+        Payroll
     };
 
     public class MessageClass
