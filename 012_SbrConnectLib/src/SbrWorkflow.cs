@@ -19,7 +19,7 @@ using EvlaVo.Controllers;
 using WebApiViewModels.ATO.Tfnd;
 using WebApiViewModels.PayrollViewModels;
 using WebApiViewModels.SbrViewModels;
-using WebApiViewModels.Utils.SbrEnums;
+using static WebApiViewModels.Utils.SbrEnums;
 using static ClientServicesConfigLib.ClientServicesConfigClass;
 using Event = WebApiViewModels.SbrViewModels.Event;
 

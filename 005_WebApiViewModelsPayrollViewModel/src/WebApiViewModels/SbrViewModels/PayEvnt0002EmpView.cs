@@ -17,6 +17,7 @@ namespace WebApiViewModels.SbrViewModels
         public virtual Nullable<int> PayeeMonthofBirth { get; set; }
         public virtual Nullable<int> PayeeYearofBirth { get; set; }
         public virtual string PayeeAddressLine1 { get; set; }
+        public virtual string PayeeAddressLine2 { get; set; }
         public virtual string PayeeSuburbOrTown { get; set; }
         public virtual string PayeeStateOrTerritory { get; set; }
         public virtual string PayeePostcode { get; set; }

@@ -6,13 +6,10 @@ namespace WebApiViewModels.SbrViewModels
     {
         public virtual int idPayrollCompany { get; set; }
         public virtual string Context { get; set; }
-        public virtual string cIdentifierScheme { get; set; }
-        public virtual string cIdentifierValueType { get; set; }
-        public virtual string cIdentifierValue { get; set; }
-        public virtual string cExplicitMemberDimension { get; set; }
-        public virtual string cExplicitMemberValue { get; set; }
-        public virtual string cStartDate { get; set; }
-        public virtual string cEndDate { get; set; }
+        public virtual string IdentifierScheme { get; set; }
+        public virtual string IdentifierValue { get; set; }
+        public virtual string StartDate { get; set; }
+        public virtual string EndDate { get; set; }
         public virtual Nullable<int> OrganisationDetailsOrganisationBranchCode { get; set; }
         public virtual string OrganisationNameDetailsOrganisationalNameTypeCode { get; set; }
         public virtual string OrganisationNameDetailsOrganisationalNameText { get; set; }

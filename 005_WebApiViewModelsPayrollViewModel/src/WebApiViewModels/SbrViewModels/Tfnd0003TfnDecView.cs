@@ -8,22 +8,22 @@ namespace WebApiViewModels.SbrViewModels
         public virtual int PayrollCompanyID { get; set; }
         public virtual string IdentifiersTaxFileNumberIdentifier { get; set; }
         public virtual Nullable<int> IdentificationExemptionDetailsTFNExemptionTypeCode { get; set; }
-        public virtual DateTime PersonDemographicDetailsBirthDate { get; set; }
-        public virtual int IdentifiersEmploymentPayrollNumberIdentifier { get; set; }
+        public virtual DateTime? PersonDemographicDetailsBirthDate { get; set; }
+        public virtual int? IdentifiersEmploymentPayrollNumberIdentifier { get; set; }
         public virtual string PaymentArrangementTerminationCode { get; set; }
-        public virtual bool ResidencyTaxPurposesPersonStatusIndicator { get; set; }
+        public virtual bool? ResidencyTaxPurposesPersonStatusIndicator { get; set; }
         public virtual string PaymentArrangementPaymentBasisCode { get; set; }
-        public virtual bool TaxOffsetClaimTaxFreeThresholdIndicator { get; set; }
+        public virtual bool? TaxOffsetClaimTaxFreeThresholdIndicator { get; set; }
         public virtual Nullable<bool> TaxOffsetClaimDependantSpouseIndicator { get; set; }
-        public virtual bool TaxOffsetClaimSeniorAustraliansTaxOffsetIndicator { get; set; }
-        public virtual bool TaxOffsetClaimZoneIndicator { get; set; }
+        public virtual bool? TaxOffsetClaimSeniorAustraliansTaxOffsetIndicator { get; set; }
+        public virtual bool? TaxOffsetClaimZoneIndicator { get; set; }
         public virtual Nullable<bool> TaxOffsetClaimOverseasForcesIndicator { get; set; }
         public virtual Nullable<bool> TaxOffsetClaimParentSpouseOrInvalidRelativeIndicator { get; set; }
-        public virtual bool StudentLoanHigherEducationLoanProgrammeIndicator { get; set; }
+        public virtual bool? StudentLoanHigherEducationLoanProgrammeIndicator { get; set; }
         public virtual Nullable<bool> StudentLoanTradeSupportIndicator { get; set; }
         public virtual Nullable<bool> StudentLoanStudentStartupLoanIndicator { get; set; }
         public virtual Nullable<bool> StudentLoanStudentStartupLoanAbstudyIndicator { get; set; }
-        public virtual bool StudentLoanStudentFinancialSupplementSchemeIndicator { get; set; }
+        public virtual bool? StudentLoanStudentFinancialSupplementSchemeIndicator { get; set; }
         public virtual string CurrentPersonNameDetailsPersonNameTypeCode { get; set; }
         public virtual string CurrentPersonNameDetailsCurrencyCode { get; set; }
         public virtual string CurrentPersonNameDetailsFamilyNameText { get; set; }
@@ -34,7 +34,7 @@ namespace WebApiViewModels.SbrViewModels
         public virtual string PreviousPersonNameDetailsFamilyNameText { get; set; }
         public virtual string PreviousPersonNameDetailsGivenNameText { get; set; }
         public virtual string PreviousPersonNameDetailsOtherGivenNameText { get; set; }
-        public virtual bool AddressDetailsOverseasAddressIndicator { get; set; }
+        public virtual bool? AddressDetailsOverseasAddressIndicator { get; set; }
         public virtual string AddressDetailsUsageCode { get; set; }
         public virtual string AddressDetailsAttentionToText { get; set; }
         public virtual string AddressDetailsLine1Text { get; set; }
@@ -48,7 +48,7 @@ namespace WebApiViewModels.SbrViewModels
         public virtual string AddressDetailsCountryCode { get; set; }
         public virtual string DeclarationStatementTypeCode { get; set; }
         public virtual string DeclarationStatementAcceptedIndicator { get; set; }
-        public virtual DateTime DeclarationSignatureDate { get; set; }
+        public virtual DateTime? DeclarationSignatureDate { get; set; }
         public virtual string DeclarationSignatoryIdentifierText { get; set; }
     }
 }
