@@ -1,13 +1,6 @@
-using System;
-
 namespace WebApiViewModels.SbrViewModels
 {
-    public class PayEvnt0003EmpAllowanceItemView
+    public class PayEvnt0003EmpAllowanceItemView : PayEvntEmpAllowanceItemViewBase
     {
-        public virtual int idPayEvntEmpAllowanceItem { get; set; }
-        public virtual int PayEvntEmpID { get; set; }
-        public virtual string AllowanceType { get; set; }
-        public virtual string OtherAllowanceType { get; set; }
-        public virtual Nullable<double> PayeeAllowanceAmount { get; set; }
     }
 }

@@ -1,15 +1,6 @@
-using System;
-
 namespace WebApiViewModels.SbrViewModels
 {
-    public class PayEvnt0003EmpEtpView
+    public class PayEvnt0003EmpEtpView : PayEvntEmpEtpViewBase
     {
-        public virtual int idPayEvntEmpEtp { get; set; }
-        public virtual int PayEvntEmpID { get; set; }
-        public virtual string EtpCode { get; set; }
-        public virtual Nullable<DateTime> PayeeEtpPaymentDate { get; set; }
-        public virtual Nullable<double> PayeeTerminationPaymentTaxFreeComponent { get; set; }
-        public virtual Nullable<double> PayeeTerminationPaymentTaxableComponent { get; set; }
-        public virtual Nullable<double> PayeeTotalEtpPaygwAmount { get; set; }
     }
 }

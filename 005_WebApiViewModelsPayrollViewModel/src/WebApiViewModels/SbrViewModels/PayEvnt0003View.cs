@@ -2,41 +2,8 @@ using System;
 
 namespace WebApiViewModels.SbrViewModels
 {
-    public class PayEvnt0003View
+    public class PayEvnt0003View : PayEvntViewBase
     {
-        public virtual int idPayEvnt { get; set; }
-        public virtual string BmsId { get; set; }
-        public virtual string PayerAbn { get; set; }
-        public virtual string PayerWpn { get; set; }
-        public virtual string PayerBranchCode { get; set; }
-        public virtual string PayerOrganisationName { get; set; }
-        public virtual string PayerContactName { get; set; }
-        public virtual string PayerEmailAddress { get; set; }
-        public virtual string PayerBusinessHoursPhoneNumber { get; set; }
-        public virtual string PayerAddressLine1 { get; set; }
-        public virtual string PayerAddressLine2 { get; set; }
-        public virtual string PayerSuburbOrTown { get; set; }
-        public virtual string PayerStateOrTerritory { get; set; }
-        public virtual string PayerPostcode { get; set; }
-        public virtual string PayerCountryCode { get; set; }
-        public virtual Nullable<DateTime> PayUpdateDate { get; set; }
-        public virtual int PayeeRecordCount { get; set; }
-        public virtual Nullable<DateTime> RunDateTimeStamp { get; set; }
-        public virtual string SubmissionId { get; set; }
-        public virtual Nullable<bool> FullFileReplacementIndicator { get; set; }
-        public virtual Nullable<double> PayerTotalPaygwAmount { get; set; }
-        public virtual Nullable<double> PayerTotalGrossPayments { get; set; }
         public virtual Nullable<double> PayerTotalATOGrossPayments { get; set; }
-        public virtual string RpPayerDeclarerIdentifier { get; set; }
-        public virtual Nullable<DateTime> RpPayerDeclarationDate { get; set; }
-        public virtual Nullable<bool> RpPayerDeclarationAcceptanceIndicator { get; set; }
-        public virtual string IntRegisteredAgentAbn { get; set; }
-        public virtual string IntRegisteredAgentNumber { get; set; }
-        public virtual string IntRegisteredAgentContactName { get; set; }
-        public virtual string IntRegisteredAgentEmailAddress { get; set; }
-        public virtual string IntRegisteredAgentBusinessHoursPhoneNumber { get; set; }
-        public virtual string IntRegisteredAgentDeclarerIdentifier { get; set; }
-        public virtual Nullable<DateTime> IntRegisteredAgentDeclarationDate { get; set; }
-        public virtual Nullable<bool> IntRegisteredAgentDeclarationAcceptanceIndicator { get; set; }
     }
 }
