@@ -3,8 +3,8 @@ using System;
 namespace WebApiViewModels.SbrViewModels
 {
     /// <summary>
-    /// The employer row of a pay event, as the 0002 and 0003 views read it. Abstract, so the mappings
-    /// take its members into each view and map no table for it.
+    /// The employer row of a pay event, as the 0002 and 0003 views read it.
+    /// Abstract, so the mappings take its members into each view and map no table for it.
     /// </summary>
     public abstract class PayEvntViewBase
     {
@@ -44,8 +44,8 @@ namespace WebApiViewModels.SbrViewModels
     }
 
     /// <summary>
-    /// One employee row of a pay event, as the 0002 and 0003 views read it. Abstract, so the mappings
-    /// take its members into each view and map no table for it.
+    /// One employee row of a pay event, as the 0002 and 0003 views read it.
+    /// Abstract, so the mappings take its members into each view and map no table for it.
     /// </summary>
     public abstract class PayEvntEmpViewBase
     {
@@ -116,8 +116,8 @@ namespace WebApiViewModels.SbrViewModels
     }
 
     /// <summary>
-    /// One termination payment of an employee in a pay event. Abstract, so the mappings
-    /// take its members into each view and map no table for it.
+    /// One termination payment of an employee in a pay event.
+    /// Abstract, so the mappings take its members into each view and map no table for it.
     /// </summary>
     public abstract class PayEvntEmpEtpViewBase
     {
@@ -131,8 +131,8 @@ namespace WebApiViewModels.SbrViewModels
     }
 
     /// <summary>
-    /// One allowance of an employee in a pay event. Abstract, so the mappings
-    /// take its members into each view and map no table for it.
+    /// One allowance of an employee in a pay event.
+    /// Abstract, so the mappings take its members into each view and map no table for it.
     /// </summary>
     public abstract class PayEvntEmpAllowanceItemViewBase
     {
@@ -144,8 +144,8 @@ namespace WebApiViewModels.SbrViewModels
     }
 
     /// <summary>
-    /// One deduction of an employee in a pay event. Abstract, so the mappings
-    /// take its members into each view and map no table for it.
+    /// One deduction of an employee in a pay event.
+    /// Abstract, so the mappings take its members into each view and map no table for it.
     /// </summary>
     public abstract class PayEvntEmpDeductionItemViewBase
     {

@@ -21,8 +21,16 @@ namespace WebApiViewModels.SbrViewModels.Ato.PayEvnt
 
         public static XmlSerializerNamespaces GetNameSpaces()
         {
+            return TnsNameSpaces(PayEvntNamespace);
+        }
+
+        /// <summary>
+        /// The given namespace under the tns prefix, with the xsi prefix the schema location uses.
+        /// </summary>
+        internal static XmlSerializerNamespaces TnsNameSpaces(string tnsNamespace)
+        {
             var namespaces = new XmlSerializerNamespaces();
-            namespaces.Add("tns", PayEvntNamespace);
+            namespaces.Add("tns", tnsNamespace);
             namespaces.Add("xsi", "http://www.w3.org/2001/XMLSchema-instance");
             return namespaces;
         }

@@ -20,10 +20,7 @@ namespace WebApiViewModels.SbrViewModels.Ato.PayEvntEmp
 
         public static XmlSerializerNamespaces GetNameSpaces()
         {
-            var namespaces = new XmlSerializerNamespaces();
-            namespaces.Add("tns", PayEvntEmpNamespace);
-            namespaces.Add("xsi", "http://www.w3.org/2001/XMLSchema-instance");
-            return namespaces;
+            return PayEvnt.PAYEVNT0002NameSpaces.TnsNameSpaces(PayEvntEmpNamespace);
         }
     }
 
@@ -180,22 +177,25 @@ namespace WebApiViewModels.SbrViewModels.Ato.PayEvntEmp
         public bool ExemptForeignEmploymentIncomeASpecified { get; set; }
     }
 
-    public class VoluntaryAgreement
+    /// <summary>
+    /// A gross payment and the tax withheld from it, the pair several payment types carry.
+    /// </summary>
+    public abstract class GrossPaymentWithholding
     {
         public decimal GrossA { get; set; }
         public decimal TaxWithheldA { get; set; }
     }
 
-    public class LabourHireArrangementPayment
+    public class VoluntaryAgreement : GrossPaymentWithholding
     {
-        public decimal GrossA { get; set; }
-        public decimal TaxWithheldA { get; set; }
     }
 
-    public class SpecifiedByRegulationPayment
+    public class LabourHireArrangementPayment : GrossPaymentWithholding
     {
-        public decimal GrossA { get; set; }
-        public decimal TaxWithheldA { get; set; }
+    }
+
+    public class SpecifiedByRegulationPayment : GrossPaymentWithholding
+    {
     }
 
     public class JointPetroleumDevelopmentAreaPayment
@@ -205,10 +205,8 @@ namespace WebApiViewModels.SbrViewModels.Ato.PayEvntEmp
         public decimal TaxWithheldA { get; set; }
     }
 
-    public class WorkingHolidayMaker
+    public class WorkingHolidayMaker : GrossPaymentWithholding
     {
-        public decimal GrossA { get; set; }
-        public decimal TaxWithheldA { get; set; }
     }
 
     public class PaymentToForeignResident
