@@ -1,0 +1,6 @@
+namespace WebApiViewModels.SbrViewModels
+{
+    public class PayEvnt0002View : PayEvntViewBase
+    {
+    }
+}
