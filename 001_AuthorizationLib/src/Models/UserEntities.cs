@@ -4,13 +4,21 @@ namespace AuthorizationLib.Models
     using System.Data.Entity;
     using System.Data.Entity.Infrastructure;
     using System.Data.Entity.Core.Objects;
+    using System.Data.Entity.ModelConfiguration.Conventions;
     
     /// <summary>
-    /// Database-first context: the model comes from the mapping, not code, and entities are plain
-    /// classes without lazy-loading proxies.
+    /// Context over the authorisation database: the model is built in code from the entity
+    /// classes (the database-first model file is absent), and entities are plain classes without
+    /// lazy-loading proxies. The connection string is a plain SqlClient one.
     /// </summary>
     public class UserEntities : DbContext
     {
+        static UserEntities()
+        {
+            // The database exists already: never create or change it.
+            Database.SetInitializer<UserEntities>(null);
+        }
+
         /// <summary>
         /// Defaults to the named connection "UserEntities" in config; another connection string may
         /// be passed.
@@ -25,8 +33,38 @@ namespace AuthorizationLib.Models
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            // Building the model from code is refused; it must come from the existing mapping.
-            throw new UnintentionalCodeFirstException();
+            // Tables are named as the classes; what the names alone don't say is mapped here.
+            modelBuilder.Conventions.Remove<PluralizingTableNameConvention>();
+
+            modelBuilder.Entity<SessionLog>().HasKey(s => s.SessionId);
+            modelBuilder.Entity<vPermissionSummary>().HasKey(v => new { v.UserId, v.PermissionId });
+            modelBuilder.Entity<vCountsDaily>().HasKey(v => new { v.CustomerName, v.LoginName, v.Resource });
+            modelBuilder.Entity<vCountsHourly>().HasKey(v => new { v.CustomerName, v.LoginName, v.Resource });
+
+            modelBuilder.Entity<AlertCategory>().HasKey(c => c.AlertCategory1).Property(c => c.AlertCategory1).HasColumnName("AlertCategory");
+            modelBuilder.Entity<AlertScope>().HasKey(c => c.AlertScope1).Property(c => c.AlertScope1).HasColumnName("AlertScope");
+            modelBuilder.Entity<AlertSeverity>().HasKey(c => c.AlertSeverity1).Property(c => c.AlertSeverity1).HasColumnName("AlertSeverity");
+            modelBuilder.Entity<AlertDefinition>().HasOptional(d => d.AlertCategory1).WithMany(c => c.AlertDefinition).HasForeignKey(d => d.AlertCategory);
+            modelBuilder.Entity<AlertDefinition>().HasOptional(d => d.AlertScope1).WithMany(c => c.AlertDefinition).HasForeignKey(d => d.AlertScope);
+            modelBuilder.Entity<AlertDefinition>().HasOptional(d => d.AlertSeverity1).WithMany(c => c.AlertDefinition).HasForeignKey(d => d.AlertSeverity);
+
+            // Group and Resource trees: Group2 / Resource2 is the parent.
+            modelBuilder.Entity<Group>().HasOptional(g => g.Group2).WithMany(g => g.Group1).HasForeignKey(g => g.ParentGroupId);
+            modelBuilder.Entity<Resource>().HasOptional(r => r.Resource2).WithMany(r => r.Resource1).HasForeignKey(r => r.ParentResourceId);
+            modelBuilder.Entity<Notification>().HasRequired(n => n.User).WithMany(u => u.Notification).HasForeignKey(n => n.SenderUserId);
+
+            // Many-to-many links, each through a table of the two ids.
+            modelBuilder.Entity<User>().HasMany(u => u.PayrollDatabase).WithMany(p => p.User)
+                .Map(m => m.ToTable("UserPayrollDatabase").MapLeftKey("UserId").MapRightKey("PayrollDatabaseId"));
+            modelBuilder.Entity<Customer>().HasMany(c => c.PayrollDatabase).WithMany(p => p.Customer)
+                .Map(m => m.ToTable("CustomerPayrollDatabase").MapLeftKey("CustomerId").MapRightKey("PayrollDatabaseId"));
+            modelBuilder.Entity<Customer>().HasMany(c => c.User).WithMany(u => u.Customer)
+                .Map(m => m.ToTable("CustomerUser").MapLeftKey("CustomerId").MapRightKey("UserId"));
+            modelBuilder.Entity<User>().HasMany(u => u.Group).WithMany(g => g.User)
+                .Map(m => m.ToTable("UserGroup").MapLeftKey("UserId").MapRightKey("GroupId"));
+
+            // Webhook targets belong to a database by its token (ApiKey), which is not its key.
+            modelBuilder.Entity<PayrollDatabase>().Ignore(p => p.WebhookTargets);
         }
     
         public DbSet<Action> Action { get; set; }

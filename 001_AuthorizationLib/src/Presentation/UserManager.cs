@@ -15,6 +15,8 @@ namespace AuthorizationLib.Presentation
     using WebApiViewModels.ViewModels;
     using AuthorizationLib.ViewModel;
     using Version = AuthorizationLib.Models.Version;
+    using DatabaseType = AuthorizationLib.Models.DatabaseType;
+    using Resource = AuthorizationLib.Resource;
 
     [ExcludeFromCodeCoverage]
     public class UserManager: IUserManager, IDisposable

@@ -29,6 +29,7 @@ namespace AuthorizationLib.Utils
     }
     public static class AuthenticationHelper
     {
+        public const string HttpAuthenticationSchemeBasic = RequestHeaderString.BasicAuthResponseHeaderValue;
         private static readonly MachineKeySection MachineKey;
         private static readonly int logLevel;
         static AuthenticationHelper()
