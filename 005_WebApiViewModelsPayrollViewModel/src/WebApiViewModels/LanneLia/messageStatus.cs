@@ -33,5 +33,29 @@ namespace WebApiViewModels.LanneLia
         ATO_ERROR,
 
         PAYEVNT_EXPORTED,
+
+        RECEIVED,
+
+        SCHEMA_INVALID,
+
+        SCHEMA_INVALID_FROM_AGENT,
+
+        SCHEMA_OK,
+
+        SCHEMA_OK_FROM_AGENT,
+
+        SCHEMA_OK_PENDING_SUBMISSION,
+
+        VALIDATION_FAILED_TECHNICAL,
+
+        VALIDATION_FAILED_ALL,
+
+        VALIDATION_FAILED_BUSINESS,
+
+        VALIDATION_FAILED_NO_CUSTOMERS,
+
+        VALIDATION_OK,
+
+        SUBMISSION_FAILED_OTHER,
     }
 }

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+
+namespace WebApiViewModels.FenteVikPayrollViewModels
+{
+    public class AwardLeave
+    {
+        public virtual int Id { get; set; }
+        public virtual int ParentId { get; set; }
+        public virtual long LeaveTypeId { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+namespace WebApiViewModels.FenteVikPayrollViewModels
+{
+    /// <summary>
+    /// The unit of a FenteVik long service leave entitlement period.
+    /// </summary>
+    public enum EWeEntitlementUnit
+    {
+        Year,
+        Month,
+        Income,
+    }
+
+    /// <summary>
+    /// How FenteVik accrues long service leave.
+    /// </summary>
+    public enum EWeLslAccrualCalculationType
+    {
+        None,
+        Accrual,
+        DailyRate,
+        AnnualSalary,
+    }
+}

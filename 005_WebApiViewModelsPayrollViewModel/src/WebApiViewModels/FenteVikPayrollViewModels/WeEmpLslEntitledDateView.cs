@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace WebApiViewModels.FenteVikPayrollViewModels
+{
+    public class WeEmpLslEntitledDateView
+    {
+        public virtual Nullable<DateTime> AwardDate { get; set; }
+        public virtual Nullable<DateTime> EmploymentDate { get; set; }
+        public virtual int EntitlementCalcDate { get; set; }
+        public virtual Nullable<double> EntitlementPeriod { get; set; }
+        public virtual Nullable<long> EntitlementUnit { get; set; }
+    }
+}

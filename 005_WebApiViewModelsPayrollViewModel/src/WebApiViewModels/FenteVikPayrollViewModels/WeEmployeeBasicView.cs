@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+
+namespace WebApiViewModels.FenteVikPayrollViewModels
+{
+    public class WeEmployeeBasicView
+    {
+        public virtual string EmployeeNo { get; set; }
+        public virtual string FirstName { get; set; }
+        public virtual string LastName { get; set; }
+    }
+}

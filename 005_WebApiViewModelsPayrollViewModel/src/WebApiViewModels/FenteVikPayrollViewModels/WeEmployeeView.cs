@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+
+namespace WebApiViewModels.FenteVikPayrollViewModels
+{
+    public class WeEmployeeView
+    {
+        public virtual int Id { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+
+namespace WebApiViewModels.FenteVikPayrollViewModels
+{
+    public class WeLeaveTypeView
+    {
+        public virtual long Id { get; set; }
+        public virtual string ShortDesc { get; set; }
+        public virtual string Type { get; set; }
+    }
+}
