@@ -1,10 +1,11 @@
 using System;
-using System.Collections.Generic;
 
 namespace WebApiViewModels.FenteVikPayrollViewModels
 {
     public class WeLslAccrualRateView
     {
+        public virtual Nullable<DateTime> AwardDate { get; set; }
+        public virtual Nullable<DateTime> EmploymentDate { get; set; }
         public virtual long DaysEmployed { get; set; }
         public virtual double Rate { get; set; }
         public virtual int EntitlementCalcDate { get; set; }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace WebApiViewModels.FenteVikViewModels
 {
@@ -10,7 +9,7 @@ namespace WebApiViewModels.FenteVikViewModels
         public virtual string AllowanceKey { get; set; }
         public virtual Nullable<float> Amount { get; set; }
         public virtual bool Active { get; set; }
-        public virtual bool OverrideDefault { get; set; }
+        public virtual Nullable<bool> OverrideDefault { get; set; }
         public virtual bool PayAlways { get; set; }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace WebApiViewModels.FenteVikViewModels
 {
@@ -14,7 +13,7 @@ namespace WebApiViewModels.FenteVikViewModels
         public virtual string AccountName { get; set; }
         public virtual string PayMethod { get; set; }
         public virtual Nullable<float> Amount { get; set; }
-        public virtual bool Default { get; set; }
+        public virtual Nullable<bool> Default { get; set; }
         public virtual Nullable<int> Sequence { get; set; }
     }
 }

@@ -27,7 +27,7 @@ namespace WebApiViewModels.FenteVikViewModels
         public virtual string PayPeriod { get; set; }
         public virtual string AwardKey { get; set; }
         public virtual Nullable<DateTime> AwardDate { get; set; }
-        public virtual Nullable<int> Salaried { get; set; }
+        public virtual Nullable<bool> Salaried { get; set; }
         public virtual bool IsStandardPays { get; set; }
         public virtual float StandardPayHours { get; set; }
         public virtual Nullable<DateTime> NormalDayHours { get; set; }

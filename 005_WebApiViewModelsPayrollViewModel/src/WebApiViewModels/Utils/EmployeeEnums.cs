@@ -19,9 +19,14 @@ namespace WebApiViewModels.Utils
             S, V, E,
         }
 
+        /// <summary>
+        /// A staged employee's ChangeType is stored as a number: Add, Update and Remove keep the
+        /// numbers of DorriRex's Constants.ChangeType, and NewStarter takes the next one, which a
+        /// new starter's change (not Add, Update or Remove) is stored under.
+        /// </summary>
         public enum EChangeType
         {
-            Add, Update, Remove, New, NewStarter, Terminate,
+            Add, Update, Remove, NewStarter, New, Terminate,
         }
 
         public enum ESignalRRequestType
@@ -43,11 +48,18 @@ namespace WebApiViewModels.Utils
         }
 
         /// <summary>
-        /// Leave types by the payroll's leave type id (the same ids as LeaveTypeDE and
-        /// WebApiViewModels.Enums.LeaveApplicationType). UDL is another name for user defined leave.
+        /// The Web API's leave type names by the payroll's leave type id (the same ids as LeaveTypeDE
+        /// and WebApiViewModels.Enums.LeaveApplicationType). UDL is another name for user defined
+        /// leave.
         /// </summary>
         public enum ELeaveType
         {
+            SickLeave = 0,
+            AnnualLeave = 1,
+            LongServiceLeave = 2,
+            OtherLeave = 3,
+            PublicHoliday = 4,
+            ExtraLeave = 5,
             UserDefinedLeave = 6,
             UDL = UserDefinedLeave,
             AccumulatedTime = 7,
@@ -101,7 +113,8 @@ namespace WebApiViewModels.Utils
         public enum EWeMaritalStatus { }
 
         /// <summary>
-        /// Where a FenteVik staged employee came from (its SourceID).
+        /// Where a FenteVik staged employee came from (its SourceID). Api is the same number as
+        /// EConnectSource.Valbedor, the SourceID a change staged from the Web API gets.
         /// </summary>
         public enum EWeSourceID { Api, FenteVik }
 
@@ -114,29 +127,17 @@ namespace WebApiViewModels.Utils
         }
 
         /// <summary>
-        /// The payroll's leave type id for a leave type name (any case; "SickLeave" or "UDL"), or
-        /// -1 for no or an unknown name.
+        /// The payroll's leave type id for a leave type name of ELeaveType (any case), or
+        /// Unknown (-1) for no or another name, so that the caller takes the type from the leave
+        /// reason.
         /// </summary>
         public static int LeaveTypeId(string leaveType)
         {
-            int leaveTypeId = (int)WebApiViewModels.Enums.LeaveApplicationType.Unknown;
-            if (string.IsNullOrEmpty(leaveType))
-            {
-                return leaveTypeId;
-            }
             if (Enum.TryParse(leaveType, true, out ELeaveType eLeaveType) && Enum.IsDefined(typeof(ELeaveType), eLeaveType))
             {
                 return LeaveTypeId(eLeaveType);
             }
-            foreach (WebApiViewModels.Enums.LeaveApplicationType type in Enum.GetValues(typeof(WebApiViewModels.Enums.LeaveApplicationType)))
-            {
-                if (string.Equals(leaveType, type + "Leave", StringComparison.OrdinalIgnoreCase)
-                    || string.Equals(leaveType, type.ToString(), StringComparison.OrdinalIgnoreCase))
-                {
-                    leaveTypeId = (int)type;
-                }
-            }
-            return leaveTypeId;
+            return (int)WebApiViewModels.Enums.LeaveApplicationType.Unknown;
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace WebApiViewModels.ViewModels
 {
@@ -33,7 +32,7 @@ namespace WebApiViewModels.ViewModels
         public virtual Nullable<decimal> SpecifyTaxRate { get; set; }
         public virtual Nullable<decimal> OtherIncome { get; set; }
         public virtual Nullable<decimal> NonCashBenefit { get; set; }
-        public virtual Nullable<double> ReportableFringeBenefit { get; set; }
+        public virtual Nullable<decimal> ReportableFringeBenefit { get; set; }
         public virtual string IRDEmployeeName { get; set; }
         public virtual Nullable<bool> NZStudentLoan { get; set; }
         public virtual Nullable<bool> NZSpecifySLRate { get; set; }
@@ -48,8 +47,8 @@ namespace WebApiViewModels.ViewModels
         public virtual string GenerateAutopay { get; set; }
         public virtual string AutopayType { get; set; }
         public virtual Nullable<decimal> AutopayAmount { get; set; }
-        public virtual Nullable<double> MinimumPay { get; set; }
-        public virtual Nullable<double> MaximumPay { get; set; }
+        public virtual Nullable<decimal> MinimumPay { get; set; }
+        public virtual Nullable<decimal> MaximumPay { get; set; }
         public virtual Nullable<decimal> ServiceHoursToDate { get; set; }
         public virtual Nullable<decimal> NormalHours { get; set; }
         public virtual string PayClass { get; set; }

@@ -35,7 +35,7 @@ namespace WebApiViewModels.ViewModels
         public virtual string Telephone1 { get; set; }
         public virtual string Telephone2 { get; set; }
         public virtual string DefaultEmail { get; set; }
-        public virtual Nullable<int> DefaultEmailUsedForPayslips { get; set; }
+        public virtual Nullable<bool> DefaultEmailUsedForPayslips { get; set; }
         public virtual string PayrollCompany { get; set; }
         public virtual string PayFrequency { get; set; }
         public virtual string Location { get; set; }

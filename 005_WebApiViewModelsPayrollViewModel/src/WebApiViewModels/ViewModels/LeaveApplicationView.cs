@@ -13,6 +13,8 @@ namespace WebApiViewModels.ViewModels
         public virtual string LeaveCode { get; set; }
         public virtual Nullable<DateTime> StartDate { get; set; }
         public virtual Nullable<DateTime> EndDate { get; set; }
+        public virtual Nullable<bool> PayInAdvance { get; set; }
+        public virtual bool Override { get; set; }
         public virtual Nullable<double> LeaveHours { get; set; }
         public virtual Nullable<decimal> LeaveDays { get; set; }
         public virtual string ChangeStatus { get; set; }

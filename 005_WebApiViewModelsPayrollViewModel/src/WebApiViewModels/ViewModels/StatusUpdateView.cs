@@ -9,7 +9,7 @@ namespace WebApiViewModels.ViewModels
     public abstract class StatusUpdateView
     {
         public virtual string ChangeStatus { get; set; }
-        public virtual DateTime ChangeStatusDate { get; set; }
+        public virtual Nullable<DateTime> ChangeStatusDate { get; set; }
         public virtual Nullable<DateTime> ChangeStatusDateTime { get; set; }
         public virtual string ErrorMessage { get; set; }
 
