@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Reflection;
 
 namespace WebApiViewModels.Utils
@@ -141,18 +142,19 @@ namespace WebApiViewModels.Utils
         }
 
         /// <summary>
-        /// The payroll's code for a value the Web API names by a member of T: the member's
-        /// [Description], else its name. A value that names no member is returned as given.
+        /// The payroll's code for a value the Web API names by a member of T (any case): the
+        /// member's [Description], else its name. A value that names no member is returned as
+        /// given.
         /// </summary>
         public static string ToValbedor<T>(string value) where T : struct
         {
-            if (string.IsNullOrEmpty(value) || !Enum.TryParse(value, true, out T member) || !Enum.IsDefined(typeof(T), member))
+            string name = Enum.GetNames(typeof(T)).FirstOrDefault(n => string.Equals(n, value, StringComparison.OrdinalIgnoreCase));
+            if (name == null)
             {
                 return value;
             }
-            FieldInfo field = typeof(T).GetField(member.ToString());
-            DescriptionAttribute description = field.GetCustomAttribute<DescriptionAttribute>();
-            return description == null ? member.ToString() : description.Description;
+            DescriptionAttribute description = typeof(T).GetField(name).GetCustomAttribute<DescriptionAttribute>();
+            return description == null ? name : description.Description;
         }
 
         /// <summary>
