@@ -5,9 +5,9 @@ namespace WebApiViewModels.FenteVikPayrollViewModels
     /// </summary>
     public enum EWeEntitlementUnit
     {
-        Year,
-        Month,
         Income,
+        Month,
+        Year,
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ namespace WebApiViewModels.Utils
             New, Received, Ready, Staged, Processing, Processed, ProcessingError, Implemented, Completed,
             CompleteExceptions, Success, Active, Added, Approved, Rejected, Invalid, Error, Errored, Failed,
             APIfailed, Skipped, Suppressed, Unprocessed, NewEmployee, SendPaySlip,
-            // One-letter statuses of the FenteVik and staged-employee exchanges: sent, validated, error.
+            // One-letter statuses the Web API also sends and reads.
             S, V, E,
         }
 
