@@ -308,7 +308,7 @@ namespace EllaLor
             }
             try
             {
-                var targets = WebhookNotificationService.FetchActiveWebhookTargets(
+                var targets = WebhookNotificationService.WebhookNotificationService.FetchActiveWebhookTargets(
                     GetWebApiConnectForWebhooks(dblt),
                     msg => LogMessageToDBAndConfig(dblt, MessageEnum.Error, msg));
                 // A null result from the fetch is stored as an empty list. Webhooks count as

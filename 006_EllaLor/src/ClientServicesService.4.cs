@@ -344,7 +344,7 @@ namespace EllaLor
                     Source = source
                 };
 
-                WebhookNotificationService.SendNotifications(
+                WebhookNotificationService.WebhookNotificationService.SendNotifications(
                     wac, targets, request,
                     msg => LogMessageToDBAndConfig(dblt, MessageEnum.information, msg, false),
                     msg => LogMessageToDBAndConfig(dblt, MessageEnum.error, msg, true));
