@@ -7,17 +7,17 @@ namespace Dradatix.Core.Services.Requester
     /// Exception returned by the Base service classes.
     /// </summary>
     [Serializable]
-    public class DRADATIXCommunicationException : DRADATIXException, ISerializable
+    public class SBRCommunicationException : SBRException, ISerializable
     {
         /// <summary>
         /// Constructors are internal, so only this assembly raises this exception; callers catch it
         /// rather than create it.
         /// </summary>
-        internal DRADATIXCommunicationException() : base()
+        internal SBRCommunicationException() : base()
         {
         }
 
-        internal DRADATIXCommunicationException(string message) : base(message)
+        internal SBRCommunicationException(string message) : base(message)
         {
         }
 
@@ -25,12 +25,12 @@ namespace Dradatix.Core.Services.Requester
         /// The inner exception becomes the underlying exception that the base class forwards Data,
         /// StackTrace and ToString to.
         /// </summary>
-        internal DRADATIXCommunicationException(string message, Exception inner) : base(message, inner)
+        internal SBRCommunicationException(string message, Exception inner) : base(message, inner)
         {
         }
 
         //If the class is sealed then it should have a private constructor; othewise it should be protected
-        protected DRADATIXCommunicationException(SerializationInfo info, StreamingContext context) : base(info, context)
+        protected SBRCommunicationException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         } 
     }

@@ -11,20 +11,20 @@ namespace Dradatix.Core.Services.Requester
     /// Exception returned by the Base service classes.
     /// </summary>
     [Serializable]
-    public class DRADATIXCoreException : DRADATIXException, ISerializable
+    public class SBRCoreException : SBRException, ISerializable
     {
-        internal DRADATIXCoreException() : base()
+        internal SBRCoreException() : base()
         {
         }
 
-        internal DRADATIXCoreException(string message) : base(message)
+        internal SBRCoreException(string message) : base(message)
         {
         }
 
         /// <summary>
         /// The fault is read at construction, and the sub-codes are captured then too.
         /// </summary>
-        internal DRADATIXCoreException(string message, FaultException inner) : base(message, inner)
+        internal SBRCoreException(string message, FaultException inner) : base(message, inner)
         {
             soapFault = inner;
             messageFault = soapFault.CreateMessageFault();
@@ -35,7 +35,7 @@ namespace Dradatix.Core.Services.Requester
         }
 
         //If the class is sealed then it should have a private constructor; othewise it should be protected
-        protected DRADATIXCoreException(SerializationInfo info, StreamingContext context) : base(info, context)
+        protected SBRCoreException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         } 
 

@@ -9,14 +9,14 @@ namespace Dradatix.Core.Services.Requester
     /// to be readily accessible without using the underlying framework.
     /// </summary>
     [Serializable]
-    public class DRADATIXException : Exception, ISerializable
+    public class SBRException : Exception, ISerializable
     {
         /// <summary>
         /// The required serialisation constructor.
         /// </summary>
         /// <param name="info"></param>
         /// <param name="context"></param>
-        protected DRADATIXException(SerializationInfo info, StreamingContext context)
+        protected SBRException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
         }
@@ -25,12 +25,12 @@ namespace Dradatix.Core.Services.Requester
         /// This constructor leaves underlyingException unset, so the overridden members below that
         /// read it throw a null reference exception.
         /// </summary>
-        internal DRADATIXException()
+        internal SBRException()
             : base()
         {
         }
 
-        internal DRADATIXException(string message)
+        internal SBRException(string message)
             : base(message)
         {
         }
@@ -39,7 +39,7 @@ namespace Dradatix.Core.Services.Requester
         /// Only this constructor sets underlyingException; every override below forwards to it, so
         /// the inner exception passed here decides what callers see.
         /// </summary>
-        internal DRADATIXException(string message, Exception inner)
+        internal SBRException(string message, Exception inner)
             : base(message, inner)
         {
             // Stored separately from InnerException so derived classes can reach the original
