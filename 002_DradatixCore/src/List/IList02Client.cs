@@ -14,6 +14,7 @@ namespace Dradatix.Core.List {
     public class RequestList {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data")]
         public Dradatix.Core.Services.StandardBusinessDocumentMessageType StandardBusinessDocumentMessage;
         
         public RequestList() {
@@ -30,6 +31,7 @@ namespace Dradatix.Core.List {
     public class ResponseList {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data")]
         public Dradatix.Core.Services.StandardBusinessDocumentMessageType StandardBusinessDocumentMessage;
         
         public ResponseList() {

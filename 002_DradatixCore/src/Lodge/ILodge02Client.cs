@@ -13,6 +13,7 @@ namespace Dradatix.Core.Lodge {
     public class RequestLodgeReport {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data")]
         public Dradatix.Core.Services.StandardBusinessDocumentMessageType StandardBusinessDocumentMessage;
         
         public RequestLodgeReport() {
@@ -33,6 +34,7 @@ namespace Dradatix.Core.Lodge {
         public Dradatix.Core.Services.NonRepudiationType NonRepudiation;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data")]
         public Dradatix.Core.Services.StandardBusinessDocumentMessageType StandardBusinessDocumentMessage;
         
         public ResponseLodgeReport() {

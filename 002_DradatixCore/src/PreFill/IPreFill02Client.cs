@@ -12,6 +12,7 @@ namespace Dradatix.Core.PreFill {
     public class RequestPreFillReport {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data")]
         public Dradatix.Core.Services.StandardBusinessDocumentMessageType StandardBusinessDocumentMessage;
         
         public RequestPreFillReport() {
@@ -27,6 +28,7 @@ namespace Dradatix.Core.PreFill {
     public class ResponsePreFillReport {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data")]
         public Dradatix.Core.Services.StandardBusinessDocumentMessageType StandardBusinessDocumentMessage;
         
         public ResponsePreFillReport() {

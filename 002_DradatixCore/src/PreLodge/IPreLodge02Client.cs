@@ -12,6 +12,7 @@ namespace Dradatix.Core.PreLodge {
     public class RequestPreLodgeReport {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data")]
         public Dradatix.Core.Services.StandardBusinessDocumentMessageType StandardBusinessDocumentMessage;
         
         public RequestPreLodgeReport() {
@@ -31,6 +32,7 @@ namespace Dradatix.Core.PreLodge {
         public Dradatix.Core.Services.NonRepudiationType NonRepudiation;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://sbr.gov.au/comn/sbdm.02.data")]
         public Dradatix.Core.Services.StandardBusinessDocumentMessageType StandardBusinessDocumentMessage;
         
         public ResponsePreLodgeReport() {

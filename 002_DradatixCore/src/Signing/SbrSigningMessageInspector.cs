@@ -416,9 +416,9 @@ namespace Dradatix.Core.Signing
                     XmlElement soapHeader;
                     if (soapHeaderNavigator == null)
                     {
-                        var soapEnvelope = xmlNavigator.SelectSingleNode(SOAP_ENVELOPE_NAME, NamespaceManager).UnderlyingObject as XmlElement;
+                        var soapEnvelope = xmlNavigator.SelectSingleNode(SOAP_NS_PREFIX + ":" + SOAP_ENVELOPE_NAME, NamespaceManager).UnderlyingObject as XmlElement;
                         soapHeader = xmlRequest.CreateElement(SOAP_NS_PREFIX, SOAP_HEADER_NAME, SOAP_1_2_NS);
-                        soapEnvelope.AppendChild(soapHeader);
+                        soapEnvelope.PrependChild(soapHeader);
                     }
                     else
                     {

@@ -40,7 +40,7 @@ namespace Dradatix.Core.Services.Model
                 expiryDateTime,
                 supportedDateFormats,
                 null,
-                DateTimeStyles.None,
+                DateTimeStyles.AssumeUniversal,
                 out result))
             {
                 // A parse failure only logs a warning. The out value is then DateTime.MinValue, so
