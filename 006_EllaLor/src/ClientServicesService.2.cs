@@ -475,9 +475,9 @@ namespace EllaLor {
                         } else if (dbListTable.DbType == DbTypeEnum.Valbedor && msg.RequestType == Enums.ESignalRRequestType.GetEmployeeLeaveBalancesChangedSinceForAllEmployees.ToString()) {
                             GetEmployeeLeaveBalancesChangedSinceForAllEmployees(msg, dbListTable);
                         } else if (dbListTable.DbType == DbTypeEnum.Valbedor && 
-                            (msg.RequestType == Enums.ESignalRRequestType.AddEditMultiplePaymentsForEmployees.ToString() ||
-                            msg.RequestType == Enums.ESignalRRequestType.AddEditMultiplePaymentsWithReplaceForEmployees.ToString() ||
-                            msg.RequestType == Enums.ESignalRRequestType.AddEditDetailOrBasicMultiplePayments.ToString())) {
+                            (msg.RequestType == Enums.ESignalRRequestType.GetPaymentSummaryPDFSingle.ToString() ||
+                            msg.RequestType == Enums.ESignalRRequestType.GetPaymentSummaryPDFList.ToString() ||
+                            msg.RequestType == Enums.ESignalRRequestType.GetPaymentSummaryData.ToString())) {
                             PaymentSummaryServices(msg, dbListTable);
                         } else if (dbListTable.DbType == DbTypeEnum.Valbedor && msg.RequestType == Enums.ESignalRRequestType.ExportStagedTables.ToString()) {
                             // Runs the export and then replies OK with an empty body.
@@ -864,6 +864,9 @@ namespace EllaLor {
                 if (msg.ResponseStatusCode != HttpStatusCode.OK) {
                     msg.Response = JsonConvert.SerializeObject(responseDictionary);
                 }
+                // A handler that answers OK without a body (a pay advice request with no
+                // periodEndFromDate) replies with an empty one.
+                msg.Response = msg.Response ?? "";
                 // Logged responses are cut to 20 characters plus "...". A 25-character reply logs
                 // as its first 20.
                 var maxLoggingLength = 20;

@@ -482,8 +482,8 @@ namespace EllaLor
 
                     if (!string.IsNullOrEmpty(id))
                     {
-                        // Any request type other than WeGetEmployeeDetail gets the basic view.
-                        var employee = msg.RequestType == ESignalRRequestType.WeGetEmployeeDetail.ToString() ?
+                        // Any request type other than GetEmployeesDetailedView gets the basic view.
+                        var employee = msg.RequestType == ESignalRRequestType.GetEmployeesDetailedView.ToString() ?
                                         weEmployeeController.WeGetEmployeeDetail(id) :
                                         (object)weEmployeeController.WeGetEmployeeBasic(id);
                         if (employee != null)
@@ -502,7 +502,7 @@ namespace EllaLor
                     }
                     else
                     {
-                        var employee = msg.RequestType == ESignalRRequestType.WeGetEmployeeDetail.ToString()
+                        var employee = msg.RequestType == ESignalRRequestType.GetEmployeesDetailedView.ToString()
                                                 ? weEmployeeController.WeGetEmployeeDetails(includeTerminated, terminatedSince, pageNo, pageSize)
                                                 : weEmployeeController.WeGetEmployeeBasics(includeTerminated, terminatedSince, pageNo, pageSize);
                         msg.ResponseStatusCode = HttpStatusCode.OK;
@@ -549,7 +549,7 @@ namespace EllaLor
                             changedSince = parsedChangedSince;
                     }
 
-                    var employee = msg.RequestType == ESignalRRequestType.WeGetEmployeeDetail.ToString()
+                    var employee = msg.RequestType == ESignalRRequestType.GetEmployeesDetailedViewChangedSince.ToString()
                                                         ? weEmployeeController.WeGetEmployeeDetailsChangedSince(includeTerminated, changedSince, pageNo, pageSize)
                                                         : weEmployeeController.WeGetEmployeeBasicsChangedSince(includeTerminated, changedSince, pageNo, pageSize);
                     msg.ResponseStatusCode = HttpStatusCode.OK;

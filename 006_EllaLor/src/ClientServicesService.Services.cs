@@ -479,9 +479,9 @@ namespace EllaLor
             using (var empController = new EmployeeController(mdbContext))
             {
                 string empCode = string.Empty;
-                if (msg.RequestParams.ContainsKey("empcode"))
+                if (msg.RequestParams.ContainsKey(ParamEmpCode))
                 {
-                    empCode = msg.RequestParams["empcode"];
+                    empCode = msg.RequestParams[ParamEmpCode];
                 }
 
                 DateTime? changedSince = null;

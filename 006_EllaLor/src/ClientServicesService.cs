@@ -73,7 +73,7 @@ namespace EllaLor
 
         private bool isValidWebApiConfig(ClientServicesConfigLib.DbListTable dblt)
         {
-            if (string.IsNullOrEmpty(dblt.IntegrationTypes) ||dblt.IntegrationTypes.Contains(ClientServicesConfigLib.IntegrationTypeEnum.WebApi.ToString()))
+            if (string.IsNullOrEmpty(dblt.IntegrationTypes) ||dblt.IntegrationTypes.Contains(ClientServicesConfigLib.IntegrationTypeEnum.WebAPI.ToString()))
             {
                 if(!string.IsNullOrEmpty(dblt.ApiConnection.ApiKey) && !string.IsNullOrEmpty(dblt.ApiConnection.UserName) && !string.IsNullOrEmpty(dblt.ApiConnection.Password))
                 {

@@ -66,7 +66,7 @@ namespace EllaLor
                                                                     DbName = args[3].Trim(),
                                                                     DbPassword = (args.Length > 4 ? args[4].Trim() : ""),
                                                                     DbUserName = (args.Length > 5 ? args[5].Trim() : ""),
-                                                                    IntegrationTypes = "SBR",
+                                                                    IntegrationTypes = "Sbr",
                                                                     SbrConfig = new SbrConfiguration 
                                                                                 {
                                                                                     RetrySeconds = 15,
@@ -138,10 +138,10 @@ namespace EllaLor
                         p.Setup(arg => arg.id2).As("id2").SetDefault("");
                         p.Setup(arg => arg.id3).As("id3").SetDefault("");
                         p.Setup(arg => arg.id4).As("id4").SetDefault("");
-                        p.Setup(arg => arg.CmnDbServerName).As("").SetDefault("");
-                        p.Setup(arg => arg.CmnDbName).As("").SetDefault("");
-                        p.Setup(arg => arg.CmnDbUserName).As("").SetDefault("");
-                        p.Setup(arg => arg.CmnDbPassword).As("").SetDefault("");
+                        p.Setup(arg => arg.CmnDbServerName).As("cmndbserver").SetDefault("");
+                        p.Setup(arg => arg.CmnDbName).As("cmndbname").SetDefault("");
+                        p.Setup(arg => arg.CmnDbUserName).As("cmndbuser").SetDefault("");
+                        p.Setup(arg => arg.CmnDbPassword).As("cmndbpass").SetDefault("");
 
                         var result = p.Parse(args2);
                         if (!result.HasErrors)
@@ -197,7 +197,7 @@ namespace EllaLor
                                     };
                                     msxc = scGateway.ProcessRequest();
                                 }
-                                if (msxc == McsExitCodes.OK)
+                                if (msxc == McsExitCodes.Success)
                                 {
                                     LogMessage(p.Object.DbName, MessageEnum.StatusMessage, "STP Process completed successfully");
                                 }
@@ -319,7 +319,7 @@ namespace EllaLor
                                         System.Environment.Exit((int)1);
                                         break;
                                 }
-                                if (msxc == EvlaVo.McsSaExitCode.OK)
+                                if (msxc == EvlaVo.McsSaExitCode.Success)
                                 {
                                     mcsStandalone.McsLogMessage("MCS " + p.Object.Option, MessageEnum.StatusMessage, "");
                                 }
