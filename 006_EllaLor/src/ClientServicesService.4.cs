@@ -11,7 +11,7 @@ using ClientServicesConfigLib;
 using DorriRex;
 using DorriRex.Controllers;
 using DorriRex.Utils;
-using DorriRex.Utils.Enums;
+using static DorriRex.Utils.Enums;
 using NHibernate;
 using WebAPIConnectLib;
 using WebApiViewModels.Utils;

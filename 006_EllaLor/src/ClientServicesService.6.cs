@@ -12,7 +12,7 @@ using WebAPIConnectLib;
 using WebApiViewModels.ViewModels;
 using WebUtils.Utils;
 using SignalRCore;
-using WebApiViewModels.Utils.EmployeeEnums;
+using static WebApiViewModels.Utils.EmployeeEnums;
 
 namespace EllaLor
 {
