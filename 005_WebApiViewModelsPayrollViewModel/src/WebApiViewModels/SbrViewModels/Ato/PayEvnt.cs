@@ -39,6 +39,8 @@ namespace WebApiViewModels.SbrViewModels.Ato.PayEvnt
     [XmlRoot("PAYEVNT", Namespace = PAYEVNT0002NameSpaces.PayEvntNamespace)]
     public class PAYEVNT0003
     {
+        public Rp Rp { get; set; }
+        public Int Int { get; set; }
     }
 
     public static class PAYEVNT0003NameSpaces

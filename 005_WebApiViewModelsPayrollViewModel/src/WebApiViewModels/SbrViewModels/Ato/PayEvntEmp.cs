@@ -27,6 +27,7 @@ namespace WebApiViewModels.SbrViewModels.Ato.PayEvntEmp
     [XmlRoot("PAYEVNTEMP", Namespace = PAYEVNTEMP0002NameSpaces.PayEvntEmpNamespace)]
     public class PAYEVNTEMP0003
     {
+        public Payee Payee { get; set; }
     }
 
     public static class PAYEVNTEMP0003NameSpaces
