@@ -34,7 +34,7 @@ namespace EllaLor
 
                     using (var m = new StagedEmployeeController(GetValbedorDBContext(dblt), 5))
                     {
-                        var changeEmployeeStatusUpdates = m.GetChangeEmployeeStatusUpdateList(GetStagedEmployeeFilters.changedByValbedor, 0);
+                        var changeEmployeeStatusUpdates = m.GetChangeEmployeeStatusUpdateList(GetStagedEmployeeFilters.Changed, 0);
                         // The list is materialised once, so Any, Count and foreach do not each
                         // enumerate the source again.
                         var updates = changeEmployeeStatusUpdates as IList<ChangeEmployeeStatusUpdateView> ?? changeEmployeeStatusUpdates.ToList();

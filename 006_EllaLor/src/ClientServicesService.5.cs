@@ -209,7 +209,7 @@ namespace EllaLor
                             "Getting GetAnnualisedSalImportHeasderByMaxIdAndChangeStatus", false);
                     }
 
-                    PagedObjectForDeserialize<AnnualisedSalImportHeaderView> pagedResult;
+                    WebApiViewModels.ViewModels.PagedObjectForDeserialize<AnnualisedSalImportHeaderView> pagedResult;
                     int pageNum = 1;
 
                     var statusUpdateList = new List<AnnualisedSalImportHeaderStatusUpdateView>();

@@ -18,6 +18,7 @@ using WebAPIConnectLib;
 using WebApiViewModels.PayrollViewModels;
 using WebApiViewModels.ViewModels;
 using WebApiViewModels.Utils;
+using static WebApiViewModels.Utils.EmployeeEnums;
 using EvlaVo.Controllers;
 using WebApiViewModels.FenteVikViewModels;
 using WebAPIConnectLib.Models;
@@ -504,7 +505,7 @@ namespace EllaLor
                     {
                         var employee = msg.RequestType == ESignalRRequestType.GetEmployeesDetailedView.ToString()
                                                 ? weEmployeeController.WeGetEmployeeDetails(includeTerminated, terminatedSince, pageNo, pageSize)
-                                                : weEmployeeController.WeGetEmployeeBasics(includeTerminated, terminatedSince, pageNo, pageSize);
+                                                : (object)weEmployeeController.WeGetEmployeeBasics(includeTerminated, terminatedSince, pageNo, pageSize);
                         msg.ResponseStatusCode = HttpStatusCode.OK;
                         msg.Response = JsonConvert.SerializeObject(employee);
                     }
@@ -551,7 +552,7 @@ namespace EllaLor
 
                     var employee = msg.RequestType == ESignalRRequestType.GetEmployeesDetailedViewChangedSince.ToString()
                                                         ? weEmployeeController.WeGetEmployeeDetailsChangedSince(includeTerminated, changedSince, pageNo, pageSize)
-                                                        : weEmployeeController.WeGetEmployeeBasicsChangedSince(includeTerminated, changedSince, pageNo, pageSize);
+                                                        : (object)weEmployeeController.WeGetEmployeeBasicsChangedSince(includeTerminated, changedSince, pageNo, pageSize);
                     msg.ResponseStatusCode = HttpStatusCode.OK;
                     msg.Response = JsonConvert.SerializeObject(employee);
 

@@ -11,6 +11,7 @@ using System.Net.Http;
 using DorriRex;
 using Newtonsoft.Json;
 using SbrConnectLib;
+using WebAPIConnectLib;
 using Fclp;
 
 using System.Linq.Expressions;

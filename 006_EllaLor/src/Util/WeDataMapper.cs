@@ -19,7 +19,7 @@ namespace EllaLor.Util
         /// <summary>
         /// Map WE Employee details get from fentevik into Galnomex Employee View
         /// </summary>
-        public static List<EmployeeView> MapWeEmployeeToEmployeeView(List<WeEmployeeDetailView> weEmpList, out McsSaExitCode mcsExitCodes)
+        public static List<EmployeeView> MapWeEmployeeToEmployeeView(this List<WeEmployeeDetailView> weEmpList, out McsSaExitCode mcsExitCodes)
         {
             // Starts as OK and is overwritten by any failing sub-mapping, so only the last failing
             // code survives across all employees.
@@ -332,7 +332,7 @@ namespace EllaLor.Util
         /// <summary>
         /// to send a change mapped from galnomex to we
         /// </summary>
-        public static List<WeChangeEmployeeView> MapChangeEmpViewToWeChangeEmpView(List<ChangeEmployeeView> changeEmpViewList, out McsSaExitCode mcsExitCodes)
+        public static List<WeChangeEmployeeView> MapChangeEmpViewToWeChangeEmpView(this List<ChangeEmployeeView> changeEmpViewList, out McsSaExitCode mcsExitCodes)
         {
             // The reverse direction, from Galnomex change records to WE. Per-item failures go into
             // ErrorMessage on each change, and only a wider failure sets CannotReadHeader and

@@ -33,7 +33,7 @@ namespace WebApiViewModels.FenteVikPayrollViewModels
         public virtual string Telephone1 { get; set; }
         public virtual string Telephone2 { get; set; }
         public virtual string DefaultEmail { get; set; }
-        public virtual Nullable<int> DefaultEmailUsedForPayslips { get; set; }
+        public virtual string DefaultEmailUsedForPayslips { get; set; }
         public virtual string DefaultPayRateKey { get; set; }
         public virtual Nullable<double> DefaultPayRateAmount { get; set; }
         public virtual string TaxFileNo { get; set; }

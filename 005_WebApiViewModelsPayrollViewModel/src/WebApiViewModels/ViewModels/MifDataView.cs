@@ -4,7 +4,7 @@ namespace WebApiViewModels.ViewModels
 {
     public class MifDataView
     {
-        public virtual int MifDataId { get; set; }
+        public virtual Nullable<int> MifDataId { get; set; }
         public virtual string ChangeStatus { get; set; }
         public virtual string Data { get; set; }
         public virtual string Description { get; set; }
