@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 using SignalRCore;
 using SbrConnectLib;
 using EllaLor.Util;
+using WebAPIConnectLib.Utils;
 
 namespace EllaLor
 {

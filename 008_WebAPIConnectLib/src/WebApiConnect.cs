@@ -103,17 +103,26 @@ namespace WebAPIConnectLib
             return (baseUrl ?? "").TrimEnd('/') + "/" + route;
         }
 
-        private HttpClient CreateClient()
+        /// <summary>
+        /// A handler that goes through the proxy when one is set (with its credentials when a
+        /// user is set).
+        /// </summary>
+        internal static HttpClientHandler CreateHandler(string proxyUrl, string proxyUsername, string proxyPassword)
         {
             var handler = new HttpClientHandler();
-            if (_proxyUrl != "")
+            if (!string.IsNullOrEmpty(proxyUrl))
             {
-                handler.Proxy = _proxyUsername != ""
-                    ? new WebProxy(_proxyUrl, true, null, new NetworkCredential(_proxyUsername, _proxyPassword))
-                    : new WebProxy(_proxyUrl);
+                handler.Proxy = !string.IsNullOrEmpty(proxyUsername)
+                    ? new WebProxy(proxyUrl, true, null, new NetworkCredential(proxyUsername, proxyPassword))
+                    : new WebProxy(proxyUrl);
                 handler.UseProxy = true;
             }
-            var client = new HttpClient(handler);
+            return handler;
+        }
+
+        private HttpClient CreateClient()
+        {
+            var client = new HttpClient(CreateHandler(_proxyUrl, _proxyUsername, _proxyPassword));
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic",
                 Convert.ToBase64String(Encoding.ASCII.GetBytes($"{_userName}:{_password}")));
             client.DefaultRequestHeaders.Add("Api-Key", Convert.ToBase64String(Encoding.ASCII.GetBytes(_apiKey)));
