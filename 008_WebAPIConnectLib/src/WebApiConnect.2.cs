@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using WebApiViewModels.FenteVikPayrollViewModels;
 using WebApiViewModels.FenteVikViewModels;
 using WebApiViewModels.PayrollViewModels;
 using WebApiViewModels.ViewModels;
