@@ -10,13 +10,4 @@ namespace WebUtils.Utils
         public List<T> Items { get; set; }
         public PagedListPageInfo PageInfo { get; set; }
     }
-
-    /// <summary>
-    /// The shape a paged reply from the Web API is read back into.
-    /// </summary>
-    public class PagedObjectForDeserialize<T>
-    {
-        public IEnumerable<T> Items { get; set; }
-        public PagedListPageInfo PageInfo { get; set; }
-    }
 }
