@@ -209,7 +209,7 @@ namespace EllaLor
                             "Getting GetAnnualisedSalImportHeasderByMaxIdAndChangeStatus", false);
                     }
 
-                    WebApiViewModels.ViewModels.PagedObjectForDeserialize<AnnualisedSalImportHeaderView> pagedResult;
+                    PagedObjectForDeserialize<AnnualisedSalImportHeaderView> pagedResult;
                     int pageNum = 1;
 
                     var statusUpdateList = new List<AnnualisedSalImportHeaderStatusUpdateView>();
