@@ -15,9 +15,8 @@ namespace DorriRex.Controllers
     /// <summary>
     /// Facade over EmployeeManager. A controller built with the constructor that takes a context
     /// owns two open sessions, one for payroll and one for common data, until Dispose is called.
-    /// The class does not implement IDisposable, so callers must call Dispose themselves.
     /// </summary>
-    public class EmployeeController
+    public class EmployeeController : System.IDisposable
     {
         #region PrivateVariables
         public readonly ValbedorDbContext ValbedorDbContext;

@@ -1,7 +1,7 @@
 using DorriRex.Entities;
 using DorriRex.Managers;
 using DorriRex.Utils;
-using DorriRex.Utils.Enums;
+using static DorriRex.Utils.Enums;
 using NHibernate;
 using System;
 using System.Collections.Generic;
@@ -16,7 +16,7 @@ namespace DorriRex.Controllers
     /// Opens both payroll and common sessions, but only the payroll session reaches the manager;
     /// the common session is used only in Dispose.
     /// </summary>
-    public class LeaveApplicationController
+    public class LeaveApplicationController : System.IDisposable
     {
         public readonly ValbedorDbContext ValbedorDbContext;
         public ISessionFactory ValbedorContext;

@@ -12,7 +12,7 @@ namespace DorriRex.Controllers
     /// The manager is readonly and never nulled, unlike the other controllers; Dispose only closes
     /// the session.
     /// </summary>
-    public class LeaveReasonsController
+    public class LeaveReasonsController : System.IDisposable
     {
         public readonly ValbedorDbContext ValbedorDbContext;
         public ISessionFactory ValbedorContext;

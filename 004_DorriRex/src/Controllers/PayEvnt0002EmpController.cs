@@ -8,10 +8,9 @@ namespace DorriRex.Controllers
     using WebApiViewModels.SbrViewModels;
 
     /// <summary>
-    /// Holds one payroll session for the life of the instance; callers must call Dispose, since the
-    /// class does not implement IDisposable.
+    /// Holds one payroll session for the life of the instance; callers must call Dispose.
     /// </summary>
-    public class PayEvnt0002EmpController
+    public class PayEvnt0002EmpController : System.IDisposable
     {
         public readonly ValbedorDbContext ValbedorDbContext;
         public ISessionFactory ValbedorContext;

@@ -15,7 +15,7 @@ namespace DorriRex.Controllers
     /// and hands both to a single StagedEmployeeManager. Call Dispose when finished, because the
     /// sessions stay open until then.
     /// </summary>
-    public class StagedEmployeeController
+    public class StagedEmployeeController : System.IDisposable
     {
         public readonly ValbedorDbContext ValbedorDbContext;
 

@@ -3,7 +3,7 @@ using WebApiViewModels.PayrollViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DorriRex.Managers.EmployeeManager;
+using static DorriRex.Managers.EmployeeManager;
 using NHibernate;
 using NHibernate.Linq;
 
