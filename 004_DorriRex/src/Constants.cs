@@ -32,5 +32,30 @@ namespace DorriRex
         /// Income type value for a working holiday maker.
         /// </summary>
         public const string Stp2IncomeType = "WHM";
+
+        /// <summary>
+        /// Change types as stored in the staged tables; Unknown (-1) for a name that is not one of
+        /// them.
+        /// </summary>
+        public enum ChangeType
+        {
+            Unknown = -1,
+            Add = 0,
+            Update = 1,
+            Remove = 2
+        }
+
+        /// <summary>
+        /// Leave application statuses as stored; Unknown (-1) for a name that is not one of them.
+        /// </summary>
+        public enum LeaveAppStatus
+        {
+            Unknown = -1,
+            Pending = 0,
+            Approved = 1,
+            Declined = 2,
+            Applied = 3,
+            Cancelled = 4
+        }
     }
 }

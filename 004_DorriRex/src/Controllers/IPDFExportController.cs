@@ -8,7 +8,7 @@ using DorriRex.Utils;
 using NHibernate;
 using NHibernate.Linq;
 using WebApiViewModels.PayrollViewModels;
-using Enums = WebApiViewModels.Utils.Enums;
+using Enums = WebApiViewModels.Enums;
 
 namespace DorriRex.Controllers
 {

@@ -941,7 +941,7 @@ namespace DorriRex.Managers
                 var unProcessedhoursList = this.GetEmployeeUnprocessedLeave(empCode, null, null, null, true);
 
                 var fromDate = sysSettingsC.GetLeaveBalanceFromDate();
-                var exportList = leaveBExportController.GetLeaveBalanceExportList(fromDate, true, useESPLogic: false);
+                var exportList = leaveBExportController.GetLeaveBalanceExportList(fromDate, true, eopOnly: false);
 
                 try
                 {

@@ -47,11 +47,12 @@ namespace DorriRex.Utils
         }
 
         /// <summary>
-        /// No explicit values are given, so members number from zero in declaration order;
-        /// inserting a member shifts every later one.
+        /// Unknown (-1, for a payroll whose Defaults hold no country) aside, members number from
+        /// zero in declaration order; inserting a member shifts every later one.
         /// </summary>
         public enum CountryCode
         {
+            Unknown = -1,
             SouthAfrica,
             Botswana,
             Zimbabwe,
