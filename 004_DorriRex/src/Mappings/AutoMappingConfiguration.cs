@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Diagnostics.CodeAnalysis;
 using FluentNHibernate;
 using FluentNHibernate.Automapping;
@@ -41,6 +42,12 @@ namespace DorriRex.Mappings
       }
       if (type.Namespace == "WebApiViewModels.PayrollViewModels") {
         return true;
+      }
+      // The SBR pay event views are read with AddEntity and Get; those with a ClassMap here are
+      // mapped by it.
+      if (type.Namespace == "WebApiViewModels.SbrViewModels" && type.Name.EndsWith("View")) {
+        return !typeof(AutoMappingConfiguration).Assembly.GetTypes()
+          .Any(t => t.BaseType == typeof(ClassMap<>).MakeGenericType(type));
       }
 
       return false;

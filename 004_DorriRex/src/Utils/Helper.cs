@@ -205,7 +205,8 @@ namespace DorriRex.Utils
                         // The common factory uses the same 600-second command timeout and retrying
                         // provider as the payroll one. Its mappings differ: fluent mappings use a
                         // foreign-key convention ending in "ID", and the automapping adds no
-                        // cascade, dynamic-update or lazy conventions.
+                        // cascade, dynamic-update or lazy conventions. The view models are mapped
+                        // too, for the pay-advice and payment-summary PDFs read from this database.
                         newSessionFactory = Fluently.Configure()
                        .ExposeConfiguration(c =>
                        {
@@ -214,7 +215,8 @@ namespace DorriRex.Utils
                        })
                        .Database(commonDatabaseConfiguration)
                        .Mappings(m => m.FluentMappings.AddFromAssemblyOf<StagedEmployee>().Conventions.Add<ForeignKeyConvention>(ForeignKey.EndsWith("ID")))
-                       .Mappings(m => m.AutoMappings.Add(AutoMap.AssemblyOf<StagedEmployee>(cfg).Conventions.AddFromAssemblyOf<StagedEmployee>())).BuildSessionFactory();
+                       .Mappings(m => m.AutoMappings.Add(AutoMap.AssemblyOf<StagedEmployee>(cfg).Conventions.AddFromAssemblyOf<StagedEmployee>())
+                           .Add(AutoMap.AssemblyOf<EmployeeView>(cfg).Conventions.AddFromAssemblyOf<StagedEmployee>())).BuildSessionFactory();
                     }
                     // As for payroll, the factory is cached under the database name only after a
                     // successful build.
