@@ -66,6 +66,11 @@ namespace DorriRex.Mappings
       if (member.Name == "UserDefinedFieldsJson") {
         return false;
       }
+      // EmployeeView's detail and leave rows are read on their own (GetEmployeeDetail,
+      // GetEmployeeLeave), not loaded as its collections.
+      if (member.Name == "EmployeeDetail" || member.Name == "EmployeeLeaves") {
+        return false;
+      }
 
       return base.ShouldMap(member);
     }
