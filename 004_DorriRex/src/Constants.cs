@@ -34,15 +34,16 @@ namespace DorriRex
         public const string Stp2IncomeType = "WHM";
 
         /// <summary>
-        /// Change types as stored in the staged tables; Unknown (-1) for a name that is not one of
-        /// them.
+        /// Change types as stored in the staged tables, the numbers of EmployeeEnums.EChangeType.
+        /// Any other name, a new starter among them, is stored as Unknown (3), the number the
+        /// new-starter checks look for.
         /// </summary>
         public enum ChangeType
         {
-            Unknown = -1,
             Add = 0,
             Update = 1,
-            Remove = 2
+            Remove = 2,
+            Unknown = 3
         }
 
         /// <summary>
