@@ -66,9 +66,9 @@ namespace DorriRex.Mappings
       if (member.Name == "UserDefinedFieldsJson") {
         return false;
       }
-      // EmployeeView's detail and leave rows are read on their own (GetEmployeeDetail,
-      // GetEmployeeLeave), not loaded as its collections.
-      if (member.Name == "EmployeeDetail" || member.Name == "EmployeeLeaves") {
+      // EmployeeView's child rows are read on their own (GetEmployeeDetail, GetEmployeeLeave, ...),
+      // not loaded as its collections; most of their views are not mapped at all.
+      if (member.DeclaringType == typeof(EmployeeView) && member.PropertyType.IsGenericType) {
         return false;
       }
 

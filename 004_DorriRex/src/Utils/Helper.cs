@@ -214,7 +214,7 @@ namespace DorriRex.Utils
                        .Database(commonDatabaseConfiguration)
                        .Mappings(m => m.FluentMappings.AddFromAssemblyOf<StagedEmployee>().Conventions.Add<ForeignKeyConvention>(ForeignKey.EndsWith("ID")))
                        .Mappings(m => m.AutoMappings.Add(AutoMap.AssemblyOf<StagedEmployee>(cfg).Conventions.AddFromAssemblyOf<StagedEmployee>())
-                           .Add(AutoMap.AssemblyOf<EmployeeView>(cfg).Conventions.AddFromAssemblyOf<StagedEmployee>())).BuildSessionFactory();
+                           .Add(AutoMap.AssemblyOf<EmployeeView>(cfg).Conventions.AddFromAssemblyOf<StagedEmployee>().Conventions.Add(DefaultLazy.Never()))).BuildSessionFactory();
                     }
                     // As for payroll, the factory is cached under the database name only after a
                     // successful build.

@@ -55,6 +55,11 @@ namespace DorriRex.Utils
         // when it opens.
         return connectionString;
       }
+      catch ( NotImplementedException )
+      {
+        // Mono's builder has no PoolBlockingPeriod; the string is passed through as it is.
+        return connectionString;
+      }
     }
   }
 }
