@@ -1,5 +1,6 @@
 using DorriRex.Managers;
 using DorriRex.Utils;
+using EvlaVo.RecordFactories.PAYEVNT0004;
 using NHibernate;
 using SbrConnectUtilsLib;
 using System;
