@@ -204,7 +204,8 @@ namespace DorriRex.Utils
                         // provider as the payroll one. Its mappings differ: fluent mappings use a
                         // foreign-key convention ending in "ID", and the automapping adds no
                         // cascade, dynamic-update or lazy conventions. The view models are mapped
-                        // too, for the pay-advice and payment-summary PDFs read from this database.
+                        // too, not lazy as in the payroll factory, for the pay-advice and
+                        // payment-summary PDFs read from this database.
                         newSessionFactory = Fluently.Configure()
                        .ExposeConfiguration(c =>
                        {
