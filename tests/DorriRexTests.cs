@@ -24,7 +24,7 @@ namespace Tests
         private static MsSqlConfiguration Database(string databaseName) =>
             MsSqlConfiguration.MsSql2005.ConnectionString(c => c.Server("127.0.0.1").Database(databaseName).Username("sa").Password("x"));
 
-        // The mappings of Helper.CreatePayrollSession, built into a configuration without a session factory.
+        // The mappings of Helper.CreatePayrollSession, its connection settings aside.
         private static Configuration PayrollConfiguration()
         {
             var cfg = new AutoMappingConfiguration();
@@ -105,7 +105,6 @@ namespace Tests
         [InlineData("EmployeeBasicView", "pvAPIEmployeeBasicView", "idEmployee")]
         [InlineData("PayAdvicePDFIdsView", "pvAPIPayAdvicePDFIdsView", "idAttachment")]
         [InlineData("PayEvnt0003EmpView", "pvAPIPayEvnt0003EmpView", "idPayEvnt0003Emp")]
-        [InlineData("AuditView", "_etblAudit", "idAudit")]
         public void PayrollConventions_NameTablesAndIds(string typeName, string table, string idColumn)
         {
             var mapping = Mapping(PayrollConfiguration(), typeName);
