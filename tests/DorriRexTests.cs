@@ -188,6 +188,7 @@ namespace Tests
             PayeeFirstName = "Jan",
             PeriodStartDate = new DateTime(2024, 6, 1),
             PeriodEndDate = new DateTime(2024, 6, 28),
+            PayeeCommencementDate = new DateTime(2020, 1, 6),
             FinalEventIndicator = false,
             InbPayeeGrossPayments = 3000,
             InbPayeeTotalInbPaygwAmount = 600,
@@ -214,6 +215,13 @@ namespace Tests
             Assert.Equal(2, xml.Descendants().Count(e => e.Name.LocalName == "Allowance"));
             Assert.DoesNotContain(xml.Descendants(), e => e.Name.LocalName == "Deduction" || e.Name.LocalName == "DeductionCollection");
             Assert.DoesNotContain(xml.Descendants(), e => e.Name.LocalName == "Onboarding");
+            // A payee still employed has a start date and no end date.
+            Assert.Equal("2020-01-06", xml.Descendants().First(e => e.Name.LocalName == "EmploymentStartD").Value);
+            Assert.DoesNotContain(xml.Descendants(), e => e.Name.LocalName == "EmploymentEndD");
+            var ceased = Employee();
+            ceased.PayeeCessationDate = new DateTime(2024, 6, 28);
+            xml = XDocument.Parse(new PayEvnt0002Controller().SerializeToString(PayEvnt0002Controller.GeneratePayEvntEmpPayloadDb(ceased, etps, allowances, new List<PayEvnt0002EmpDeductionItemView>())));
+            Assert.Equal("2024-06-28", xml.Descendants().First(e => e.Name.LocalName == "EmploymentEndD").Value);
         }
 
         [Fact]

@@ -152,6 +152,7 @@ namespace SbrConnectUtilsLib
             if (view.PayeeCessationDate != null)
             {
                 payee.EmployerConditions.EmploymentEndD = (DateTime)view.PayeeCessationDate;
+                payee.EmployerConditions.EmploymentEndDSpecified = true;
             }
 
             payee.RemunerationIncomeTaxPayAsYouGoWithholding = new RemunerationIncomeTaxPayAsYouGoWithholding

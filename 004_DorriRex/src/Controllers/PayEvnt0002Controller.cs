@@ -367,7 +367,7 @@ namespace DorriRex.Controllers
             if (payEvntEmpView.PayeeCessationDate != null)
             {
                 PayEvnt.Payee.EmployerConditions.EmploymentEndD = (DateTime)payEvntEmpView.PayeeCessationDate;
-                PayEvnt.Payee.EmployerConditions.EmploymentStartDSpecified = true;
+                PayEvnt.Payee.EmployerConditions.EmploymentEndDSpecified = true;
             }
 
             PayEvnt.Payee.RemunerationIncomeTaxPayAsYouGoWithholding = new RemunerationIncomeTaxPayAsYouGoWithholding();

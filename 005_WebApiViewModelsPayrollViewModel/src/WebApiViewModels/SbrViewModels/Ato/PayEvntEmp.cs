@@ -99,6 +99,8 @@ namespace WebApiViewModels.SbrViewModels.Ato.PayEvntEmp
         public bool EmploymentStartDSpecified { get; set; }
         [XmlElement(DataType = "date")]
         public DateTime EmploymentEndD { get; set; }
+        [XmlIgnore]
+        public bool EmploymentEndDSpecified { get; set; }
     }
 
     public class Onboarding
