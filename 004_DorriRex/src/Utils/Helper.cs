@@ -124,12 +124,10 @@ namespace DorriRex.Utils
                             .Mappings(m => m.AutoMappings.Add(AutoMap.AssemblyOf<StagedEmployee>(cfg).Conventions.Add<StringColumnLengthConvention>().Conventions.AddFromAssemblyOf<StagedEmployee>()
                                 .Conventions.Add(DefaultCascade.All(), DynamicUpdate.AlwaysTrue(), DynamicInsert.AlwaysTrue(), DefaultLazy.Always()))
                                 .Add(AutoMap.AssemblyOf<EmployeeView>(cfg).Conventions.AddFromAssemblyOf<StagedEmployee>()
-                                .IgnoreBase<EmployeeDetailView>()
                                 .IgnoreBase<EmployeeAddDedView>()
                                 .IgnoreBase<EmployeeAddRateView>()
                                 .IgnoreBase<EmployeeBankView>()
                                 .IgnoreBase<EmployeeEmailView>()
-                                .IgnoreBase<EmployeeLeaveView>()
                                 .IgnoreBase<EmployeeSuperContView>()
                                 .Conventions.Add(DefaultCascade.None(), DynamicUpdate.AlwaysTrue(), DynamicInsert.AlwaysTrue(), DefaultLazy.Never()))
                             ).BuildSessionFactory();
@@ -205,7 +203,9 @@ namespace DorriRex.Utils
                         // The common factory uses the same 600-second command timeout and retrying
                         // provider as the payroll one. Its mappings differ: fluent mappings use a
                         // foreign-key convention ending in "ID", and the automapping adds no
-                        // cascade, dynamic-update or lazy conventions.
+                        // cascade, dynamic-update or lazy conventions. The view models are mapped
+                        // too, not lazy as in the payroll factory, for the pay-advice and
+                        // payment-summary PDFs read from this database.
                         newSessionFactory = Fluently.Configure()
                        .ExposeConfiguration(c =>
                        {
@@ -214,7 +214,8 @@ namespace DorriRex.Utils
                        })
                        .Database(commonDatabaseConfiguration)
                        .Mappings(m => m.FluentMappings.AddFromAssemblyOf<StagedEmployee>().Conventions.Add<ForeignKeyConvention>(ForeignKey.EndsWith("ID")))
-                       .Mappings(m => m.AutoMappings.Add(AutoMap.AssemblyOf<StagedEmployee>(cfg).Conventions.AddFromAssemblyOf<StagedEmployee>())).BuildSessionFactory();
+                       .Mappings(m => m.AutoMappings.Add(AutoMap.AssemblyOf<StagedEmployee>(cfg).Conventions.AddFromAssemblyOf<StagedEmployee>())
+                           .Add(AutoMap.AssemblyOf<EmployeeView>(cfg).Conventions.AddFromAssemblyOf<StagedEmployee>().Conventions.Add(DefaultLazy.Never()))).BuildSessionFactory();
                     }
                     // As for payroll, the factory is cached under the database name only after a
                     // successful build.
