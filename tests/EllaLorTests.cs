@@ -97,7 +97,7 @@ namespace Tests
             var api = "--dbtype FenteVik --dbpath /nonexistent/payroll.mdb --apiuserid u --apipassword p --apikey k --apiurl http://127.0.0.1:9/ --batchid 1 --option ";
             foreach (var option in new[] { "ConnectApi", "SendLookups", "SendLeaveBalances", "SendPayAdvices", "SendEmployees" })
             {
-                Assert.Contains("OleDb", Run("/sageapi", api + option).Item2);
+                Assert.Contains("could not execute query", Run("/sageapi", api + option).Item2);
             }
             Assert.Contains("Connection refused", Run("/sageapi", api + "GetLeaveApplication").Item2);
             Assert.Contains("MCS option not found: Bogus", Run("/sageapi", api + "Bogus").Item2);
@@ -130,13 +130,16 @@ namespace Tests
             DbListTable database;
             var service = ServiceWith("WebAPI,SignalRHub", DbTypeEnum.Valbedor, "http://127.0.0.1:9/", out database);
 
+            // No hub connection: the reply can't be sent, which is added to InternalError.
             var unmatched = Dispatch(service, Guid.NewGuid(), "GetEmployees");
             Assert.Equal(HttpStatusCode.InternalServerError, unmatched.ResponseStatusCode);
-            Assert.Contains("ApiKey couldn't be matched", unmatched.Response);
+            Assert.StartsWith("Error: ApiKey couldn't be matched by service", unmatched.InternalError);
 
             var unsupported = Dispatch(service, database.ApiConnection.ApiKeyGuid, "AddEditMultiplePaymentsForEmployees");
             Assert.Equal(HttpStatusCode.BadRequest, unsupported.ResponseStatusCode);
-            Assert.Contains("Request type not supported for this DB type", unsupported.Response);
+            var eventLog = Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE").Substring("local:".Length);
+            Assert.Contains(Directory.GetFiles(eventLog, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText),
+                entry => entry.Contains("RequestType AddEditMultiplePaymentsForEmployees for DB type") && entry.Contains("not supported by client service"));
         }
 
         [Fact]
