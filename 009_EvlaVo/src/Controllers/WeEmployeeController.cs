@@ -15,7 +15,7 @@ namespace EvlaVo.Controllers
     /// <summary>
     /// Owns one session factory and one session for its lifetime, so call Dispose when done.
     /// </summary>
-    public class WeEmployeeController
+    public class WeEmployeeController : IDisposable
     {
         // DB CONTEXT
         public readonly FenteVikDbContext WeDbContext;

@@ -11,7 +11,7 @@ namespace EvlaVo.Controllers
     /// Each instance creates a session factory and one session; Dispose must be called to release
     /// them.
     /// </summary>
-    public class WePayEvnt0002EmpController
+    public class WePayEvnt0002EmpController : System.IDisposable
     {
         // DB CONTEXT
         public readonly FenteVikDbContext FenteVikDbContext;

@@ -9,7 +9,7 @@ namespace EvlaVo.Controllers
     /// <summary>
     /// Holds its own session factory and session; call Dispose to release them.
     /// </summary>
-    public class WePayFrequencyController
+    public class WePayFrequencyController : System.IDisposable
     {
         public readonly FenteVikDbContext WeDbContext;
         public ISessionFactory WeContext = null;

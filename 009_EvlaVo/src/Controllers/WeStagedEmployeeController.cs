@@ -13,7 +13,7 @@ namespace EvlaVo.Controllers
     /// <summary>
     /// Opens a private session factory and session per instance, held until Dispose.
     /// </summary>
-    public class WeStagedEmployeeController
+    public class WeStagedEmployeeController : IDisposable
     {
         // DB CONTEXT
         public readonly FenteVikDbContext WeDbContext;

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 namespace EvlaVo.Controllers
 {
-    public class WeStatusUpdateController
+    public class WeStatusUpdateController : System.IDisposable
     {
         public readonly FenteVikDbContext WeDbContext;
         public ISessionFactory WeContext;

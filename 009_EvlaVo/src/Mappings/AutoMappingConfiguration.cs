@@ -15,12 +15,17 @@ namespace EvlaVo.Mappings
             // Exact namespace match, so types in sub-namespaces are not mapped.
             if(type.Namespace == "EvlaVo.Entities") return true;
             if (type.Namespace == "WebApiViewModels.FenteVikPayrollViewModels") return true;
+            // The pay event views and the lodgement records that the managers read.
+            if (type.Namespace == "WebApiViewModels.SbrViewModels" && type.Name.StartsWith("PayEvnt")) return true;
+            if (type.Namespace == "WebApiViewModels.PayrollViewModels" && (type.Name == "SbrHeader" || type.Name == "SbrConnection" || type.Name == "SbrDocumentLink" || type.Name == "EmployeeLeaveForecastView" || type.Name == "PayAdvicePDFView")) return true;
             return false;
         }
 
         public override bool IsId(Member member)
         {
-            return member.Name == "Id";
+            // Views of the other namespaces name their key idName, e.g. idPayEvntEmp.
+            return member.Name == "Id"
+                || ((member.DeclaringType.Namespace == "WebApiViewModels.SbrViewModels" || member.DeclaringType.Namespace == "WebApiViewModels.PayrollViewModels") && member.Name.StartsWith("id"));
         }
     }
 }

@@ -115,6 +115,11 @@ namespace EvlaVo.Mappings
             {
                 instance.Table("PayslipPDF");
             }
+            else if (instance.EntityType.Name == "PayEvnt0004View")
+            {
+                // Read by id (Session.Get), so it needs the real table and key.
+                instance.Table("Stp2PayEvnt");
+            }
         }
     }
 
@@ -176,6 +181,10 @@ namespace EvlaVo.Mappings
             {
                 // Pay event views use their own id column names instead of Id.
                 instance.Column("idPayEvnt");
+            }
+            else if (instance.EntityType.Name == "PayEvnt0004View")
+            {
+                instance.Column("Id");
             }
             else if (instance.EntityType.Name == "PayEvnt0002EmpView")
             {
