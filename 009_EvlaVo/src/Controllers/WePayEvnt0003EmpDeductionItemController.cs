@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using NHibernate;
 using WeHelper = EvlaVo.Utils.WeHelper;
-using WebApiViewModels.ViewModels.EmploymentsViewModels;
 using EvlaVo.Managers;
 using WebApiViewModels.SbrViewModels;
 
