@@ -38,6 +38,10 @@ namespace NHibernate.JetDriver
             RegisterFunction("upper", new StandardSQLFunction("UCase"));
             RegisterFunction("lower", new StandardSQLFunction("LCase"));
             RegisterFunction("concat", new VarArgsSQLFunction(NHibernateUtil.String, "(", "&", ")"));
+
+            // There is no schema reader for Jet, so reserved words are not read from the file
+            // when the session factory is built.
+            DefaultProperties[NHibernate.Cfg.Environment.Hbm2ddlKeyWords] = "none";
         }
 
         public override char OpenQuote => '[';
