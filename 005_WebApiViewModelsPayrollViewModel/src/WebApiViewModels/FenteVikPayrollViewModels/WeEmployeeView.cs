@@ -1,0 +1,8 @@
+
+namespace WebApiViewModels.FenteVikPayrollViewModels
+{
+    public class WeEmployeeView
+    {
+        public virtual int Id { get; set; }
+    }
+}
