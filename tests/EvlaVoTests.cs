@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Configuration;
 using System.IO;
-using System.Reflection;
-using AuthorizationLib.Utils;
 using EvlaVo;
 using EvlaVo.Entities;
 using EvlaVo.RecordFactories.PAYEVNT0004;
 using EvlaVo.Utils;
 using NHibernate.Persister.Entity;
+using WebApiViewModels;
 using WebApiViewModels.FenteVikPayrollViewModels;
 using WebApiViewModels.PayrollViewModels;
 using WebApiViewModels.SbrViewModels;
@@ -20,22 +17,9 @@ namespace Tests
 {
     public class EvlaVoTests
     {
-        /// <summary>
-        /// Puts the two settings ConfigurationHelper reads into the running program's appSettings.
-        /// </summary>
-        private static void UseDbPassword(string password)
-        {
-            const string key = "an encryption key of the test";
-            NameValueCollection settings = ConfigurationManager.AppSettings;
-            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settings, false);
-            settings["WeEncryptionKey"] = key;
-            settings["WeEncryptedMessage"] = AESThenHMAC.SimpleEncryptWithPassword(password, key);
-        }
-
         [Fact]
         public void SessionFactoryMapsEveryEntityAndViewTheManagersQuery()
         {
-            UseDbPassword("db secret");
             Assert.Equal(@"Provider=Microsoft.Jet.OLEDB.4.0;Persist Security Info=False;Jet OLEDB:Database Password=db secret;Data Source=C:\Payroll\payroll.mdb",
                 ConfigurationHelper.GetConnectionString(@"C:\Payroll\payroll.mdb"));
 

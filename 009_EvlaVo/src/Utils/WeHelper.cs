@@ -70,7 +70,6 @@ namespace EvlaVo.Utils
                                 AutoMap
                                     .AssemblyOf<WeEmployeeDetailView>(autoCfgMap)
                                     .Conventions.AddFromAssemblyOf<WeStagedEmployee>()
-                                    .IgnoreBase<WeEmployeeBankView>()
                                     .Conventions.Add(DefaultCascade.None())
                                     .Conventions.Add(DynamicUpdate.AlwaysTrue())
                                     .Conventions.Add(DynamicInsert.AlwaysTrue())

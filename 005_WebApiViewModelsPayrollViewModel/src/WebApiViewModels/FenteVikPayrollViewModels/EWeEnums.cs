@@ -1,4 +1,6 @@
-namespace WebApiViewModels.FenteVikPayrollViewModels
+// In WebApiViewModels, which WeLeaveTypeHelper imports beside the FenteVik views: EvlaVo
+// automaps every type of WebApiViewModels.FenteVikPayrollViewModels as a table.
+namespace WebApiViewModels
 {
     /// <summary>
     /// The unit of a FenteVik long service leave entitlement period.

@@ -4,6 +4,7 @@ namespace WebApiViewModels.FenteVikPayrollViewModels
 {
     public class WeEmpLslEntitledDateView
     {
+        public virtual int Id { get; set; }
         public virtual Nullable<DateTime> AwardDate { get; set; }
         public virtual Nullable<DateTime> EmploymentDate { get; set; }
         public virtual int EntitlementCalcDate { get; set; }

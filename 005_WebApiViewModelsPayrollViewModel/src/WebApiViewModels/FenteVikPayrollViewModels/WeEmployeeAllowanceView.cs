@@ -4,6 +4,7 @@ namespace WebApiViewModels.FenteVikPayrollViewModels
 {
     public class WeEmployeeAllowanceView
     {
+        public virtual int Id { get; set; }
         public virtual string EmployeeNo { get; set; }
         public virtual string AllowanceKey { get; set; }
         public virtual string Department { get; set; }

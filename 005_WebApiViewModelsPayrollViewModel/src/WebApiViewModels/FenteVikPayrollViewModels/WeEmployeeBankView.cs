@@ -4,6 +4,7 @@ namespace WebApiViewModels.FenteVikPayrollViewModels
 {
     public class WeEmployeeBankView
     {
+        public virtual int Id { get; set; }
         public virtual string EmployeeNo { get; set; }
         public virtual string Bank { get; set; }
         public virtual string BSB { get; set; }

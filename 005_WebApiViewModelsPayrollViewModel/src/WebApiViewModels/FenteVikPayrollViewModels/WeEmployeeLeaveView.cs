@@ -4,6 +4,7 @@ namespace WebApiViewModels.FenteVikPayrollViewModels
 {
     public class WeEmployeeLeaveView
     {
+        public virtual int Id { get; set; }
         public virtual string EmployeeNo { get; set; }
         public virtual string LeaveType { get; set; }
         public virtual string LeaveCode { get; set; }

@@ -4,6 +4,7 @@ namespace WebApiViewModels.FenteVikPayrollViewModels
 {
     public class WeEmployeeSuperView
     {
+        public virtual int Id { get; set; }
         public virtual string EmployeeNo { get; set; }
         public virtual string SuperFund { get; set; }
         public virtual string MembershipNo { get; set; }

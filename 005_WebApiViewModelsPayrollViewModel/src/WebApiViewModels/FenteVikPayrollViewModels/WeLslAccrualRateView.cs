@@ -4,6 +4,7 @@ namespace WebApiViewModels.FenteVikPayrollViewModels
 {
     public class WeLslAccrualRateView
     {
+        public virtual int Id { get; set; }
         public virtual Nullable<DateTime> AwardDate { get; set; }
         public virtual Nullable<DateTime> EmploymentDate { get; set; }
         public virtual long DaysEmployed { get; set; }
