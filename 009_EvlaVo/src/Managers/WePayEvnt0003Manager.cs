@@ -1,6 +1,6 @@
 using NHibernate;
-using System.Collections.Generic;
 using System.Linq;
+using EvlaVo.Utils;
 using WebApiViewModels.SbrViewModels;
 
 namespace EvlaVo.Managers
@@ -22,47 +22,12 @@ namespace EvlaVo.Managers
         /// </summary>
         public PayEvnt0003View GetWePayEvntDetails(int idPayEvnt)
         {
-            var queryString = "SELECT Id as idPayEvnt, * from EmpPayEvnt WHERE Id = :pIdPayEvnt";
-            var payEvntList = _session.CreateSQLQuery(queryString).AddEntity(typeof(PayEvnt0003View)).SetParameter("pIdPayEvnt", idPayEvnt).List<PayEvnt0003View>();
-
-            if (!payEvntList.Any())
-            {
-                return null;
-            }
-
-            return payEvntList.First();
+            return WePayEvntHelper.GetRowsByColumn<PayEvnt0003View>(_session, "idPayEvnt", "EmpPayEvnt", "Id", idPayEvnt).FirstOrDefault();
         }
 
-        /// <summary>
-        /// Stores the message in ErrorMessage in its own transaction; a failure is rolled back and
-        /// rethrown.
-        /// </summary>
         public void SavePayEvnt0003Message(int payEvntId, string message)
         {
-            using (var transaction = _session.BeginTransaction())
-            {
-                try
-                {
-                    _session.CreateSQLQuery("UPDATE EmpPayEvnt SET ErrorMessage = :message WHERE Id = :id")
-                            .SetParameter("message", message)
-                            .SetParameter("id", payEvntId)
-                            .ExecuteUpdate();
-
-                    if (transaction.IsActive)
-                    {
-                        transaction.Commit();
-                    }
-                }
-                catch
-                {
-                    if (transaction.IsActive)
-                    {
-                        transaction.Rollback();
-                    }
-
-                    throw;
-                }
-            }
+            WePayEvntHelper.SaveMessage(_session, "EmpPayEvnt", payEvntId, message);
         }
     }
 }

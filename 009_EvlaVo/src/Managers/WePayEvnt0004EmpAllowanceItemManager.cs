@@ -1,12 +1,13 @@
 using NHibernate;
 using System.Collections.Generic;
-using System.Linq;
+using EvlaVo.Utils;
 using WebApiViewModels.SbrViewModels;
 
 namespace EvlaVo.Managers
 {
     /// <summary>
-    /// Reads the allowance items of one income stream from Stp2PayEvntAllowanceItem, aliasing Id to the view's id.
+    /// Reads the allowance items of one income stream from Stp2PayEvntAllowanceItem, aliasing Id to the
+    /// view's id.
     /// </summary>
     public class WePayEvnt0004EmpAllowanceItemManager
     {
@@ -22,8 +23,7 @@ namespace EvlaVo.Managers
         /// </summary>
         public List<PayEvnt0004EmpAllowanceItemView> GetWePayEvnt0004EmpAllowanceItemList(int idStp2PayEvntEmpIncomeStream)
         {
-            var queryString = "SELECT Id as idPayEvnt0004EmpAllowanceItem, * from Stp2PayEvntAllowanceItem WHERE Stp2PayEvntEmpIncomeStreamID = :pIdStp2PayEvntEmpIncomeStream order by Id";
-            return _session.CreateSQLQuery(queryString).AddEntity(typeof(PayEvnt0004EmpAllowanceItemView)).SetParameter("pIdStp2PayEvntEmpIncomeStream", idStp2PayEvntEmpIncomeStream).List<PayEvnt0004EmpAllowanceItemView>().ToList();
+            return WePayEvntHelper.GetRowsByColumn<PayEvnt0004EmpAllowanceItemView>(_session, "idPayEvnt0004EmpAllowanceItem", "Stp2PayEvntAllowanceItem", "Stp2PayEvntEmpIncomeStreamID", idStp2PayEvntEmpIncomeStream);
         }
     }
 }

@@ -1,12 +1,13 @@
 using NHibernate;
 using System.Collections.Generic;
-using System.Linq;
+using EvlaVo.Utils;
 using WebApiViewModels.SbrViewModels;
 
 namespace EvlaVo.Managers
 {
     /// <summary>
-    /// Reads the deduction items of one pay event employee from Stp2PayEvntEmpDeductionItem, aliasing Id to the view's id.
+    /// Reads the deduction items of one pay event employee from Stp2PayEvntEmpDeductionItem, aliasing
+    /// Id to the view's id.
     /// </summary>
     public class WePayEvnt0004EmpDeductionItemManager
     {
@@ -22,8 +23,7 @@ namespace EvlaVo.Managers
         /// </summary>
         public List<PayEvnt0004EmpDeductionItemView> GetWePayEvnt0004EmpDeductionItemList(int idStp2PayEvntEmp)
         {
-            var queryString = "SELECT Id as idPayEvnt0004EmpDeductionItem, * from Stp2PayEvntEmpDeductionItem WHERE Stp2PayEvntEmpID = :pIdStp2PayEvntEmp order by Id";
-            return _session.CreateSQLQuery(queryString).AddEntity(typeof(PayEvnt0004EmpDeductionItemView)).SetParameter("pIdStp2PayEvntEmp", idStp2PayEvntEmp).List<PayEvnt0004EmpDeductionItemView>().ToList();
+            return WePayEvntHelper.GetRowsByColumn<PayEvnt0004EmpDeductionItemView>(_session, "idPayEvnt0004EmpDeductionItem", "Stp2PayEvntEmpDeductionItem", "Stp2PayEvntEmpID", idStp2PayEvntEmp);
         }
     }
 }

@@ -1,12 +1,13 @@
 using NHibernate;
 using System.Collections.Generic;
-using System.Linq;
+using EvlaVo.Utils;
 using WebApiViewModels.SbrViewModels;
 
 namespace EvlaVo.Managers
 {
     /// <summary>
-    /// Reads the termination payments of one income stream from Stp2PayEvntEmpEtp, aliasing Id to the view's id.
+    /// Reads the termination payments of one income stream from Stp2PayEvntEmpEtp, aliasing Id to the
+    /// view's id.
     /// </summary>
     public class WePayEvnt0004EmpEtpManager
     {
@@ -22,8 +23,7 @@ namespace EvlaVo.Managers
         /// </summary>
         public List<PayEvnt0004EmpEtpView> GetWePayEvnt0004EmpEtpList(int idStp2PayEvntEmpIncomeStream)
         {
-            var queryString = "SELECT Id as idPayEvnt0004EmpEtp, * from Stp2PayEvntEmpEtp WHERE Stp2PayEvntEmpIncomeStreamID = :pIdStp2PayEvntEmpIncomeStream order by Id";
-            return _session.CreateSQLQuery(queryString).AddEntity(typeof(PayEvnt0004EmpEtpView)).SetParameter("pIdStp2PayEvntEmpIncomeStream", idStp2PayEvntEmpIncomeStream).List<PayEvnt0004EmpEtpView>().ToList();
+            return WePayEvntHelper.GetRowsByColumn<PayEvnt0004EmpEtpView>(_session, "idPayEvnt0004EmpEtp", "Stp2PayEvntEmpEtp", "Stp2PayEvntEmpIncomeStreamID", idStp2PayEvntEmpIncomeStream);
         }
     }
 }

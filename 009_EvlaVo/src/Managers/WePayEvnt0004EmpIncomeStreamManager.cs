@@ -1,12 +1,13 @@
 using NHibernate;
 using System.Collections.Generic;
-using System.Linq;
+using EvlaVo.Utils;
 using WebApiViewModels.SbrViewModels;
 
 namespace EvlaVo.Managers
 {
     /// <summary>
-    /// Reads the income streams of one pay event employee from Stp2PayEvntEmpIncomeStream, aliasing Id to the view's id.
+    /// Reads the income streams of one pay event employee from Stp2PayEvntEmpIncomeStream, aliasing Id
+    /// to the view's id.
     /// </summary>
     public class WePayEvnt0004EmpIncomeStreamManager
     {
@@ -22,8 +23,7 @@ namespace EvlaVo.Managers
         /// </summary>
         public List<PayEvnt0004EmpIncomeStreamView> GetWePayEvnt0004EmpIncomeStreamList(int idStp2PayEvntEmp)
         {
-            var queryString = "SELECT Id as idPayEvnt0004EmpIncomeStream, * from Stp2PayEvntEmpIncomeStream WHERE Stp2PayEvntEmpID = :pIdStp2PayEvntEmp order by Id";
-            return _session.CreateSQLQuery(queryString).AddEntity(typeof(PayEvnt0004EmpIncomeStreamView)).SetParameter("pIdStp2PayEvntEmp", idStp2PayEvntEmp).List<PayEvnt0004EmpIncomeStreamView>().ToList();
+            return WePayEvntHelper.GetRowsByColumn<PayEvnt0004EmpIncomeStreamView>(_session, "idPayEvnt0004EmpIncomeStream", "Stp2PayEvntEmpIncomeStream", "Stp2PayEvntEmpID", idStp2PayEvntEmp);
         }
     }
 }

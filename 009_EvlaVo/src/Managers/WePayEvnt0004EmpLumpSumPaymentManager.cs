@@ -1,12 +1,13 @@
 using NHibernate;
 using System.Collections.Generic;
-using System.Linq;
+using EvlaVo.Utils;
 using WebApiViewModels.SbrViewModels;
 
 namespace EvlaVo.Managers
 {
     /// <summary>
-    /// Reads the lump sum payments of one income stream from Stp2PayEvntEmpLumpSumPayment, aliasing Id to the view's id.
+    /// Reads the lump sum payments of one income stream from Stp2PayEvntEmpLumpSumPayment, aliasing Id
+    /// to the view's id.
     /// </summary>
     public class WePayEvnt0004EmpLumpSumPaymentManager
     {
@@ -22,8 +23,7 @@ namespace EvlaVo.Managers
         /// </summary>
         public List<PayEvnt0004EmpLumpSumPaymentView> GetWePayEvnt0004EmpLumpSumPaymentList(int idStp2PayEvntEmpIncomeStream)
         {
-            var queryString = "SELECT Id as idPayEvnt0004EmpLumpSumPayment, * from Stp2PayEvntEmpLumpSumPayment WHERE Stp2PayEvntEmpIncomeStreamID = :pIdStp2PayEvntEmpIncomeStream order by Id";
-            return _session.CreateSQLQuery(queryString).AddEntity(typeof(PayEvnt0004EmpLumpSumPaymentView)).SetParameter("pIdStp2PayEvntEmpIncomeStream", idStp2PayEvntEmpIncomeStream).List<PayEvnt0004EmpLumpSumPaymentView>().ToList();
+            return WePayEvntHelper.GetRowsByColumn<PayEvnt0004EmpLumpSumPaymentView>(_session, "idPayEvnt0004EmpLumpSumPayment", "Stp2PayEvntEmpLumpSumPayment", "Stp2PayEvntEmpIncomeStreamID", idStp2PayEvntEmpIncomeStream);
         }
     }
 }

@@ -1,6 +1,7 @@
 using NHibernate;
 using System.Collections.Generic;
 using System.Linq;
+using EvlaVo.Utils;
 using WebApiViewModels.SbrViewModels;
 
 namespace EvlaVo.Managers
@@ -31,63 +32,17 @@ namespace EvlaVo.Managers
         /// </summary>
         public List<PayEvnt0004EmpView> GetWePayEvnt0004EmpList(int idPayEvnt)
         {
-            var queryString = "SELECT Id as idPayEvnt0004Emp, * from Stp2PayEvntEmp WHERE Stp2PayEvntID = :pIdPayEvnt order by Id";
-            return _session.CreateSQLQuery(queryString).AddEntity(typeof(PayEvnt0004EmpView)).SetParameter("pIdPayEvnt", idPayEvnt).List<PayEvnt0004EmpView>().ToList();
+            return WePayEvntHelper.GetRowsByColumn<PayEvnt0004EmpView>(_session, "idPayEvnt0004Emp", "Stp2PayEvntEmp", "Stp2PayEvntID", idPayEvnt);
         }
 
-        /// <summary>
-        /// Position n of the ebms message is the employee row of rank n-1 by Id, so position 2 is
-        /// the first row. Past the last row, the highest-Id row comes back; null only when the
-        /// event has no rows.
-        /// </summary>
         public PayEvnt0004EmpView GetWePayEvnt0004EmpByLocation(int idPayEvnt, int position)
         {
-            if (position <= 1)
-            {
-                throw new System.Exception("position must be the location from ebms message, which starts at 2");
-            }
-            // Only an int is interpolated, as Jet takes no parameter for TOP.
-            var queryString = $@"select top 1 id as idPayEvnt0004Emp, * from
-            (
-                select top {position - 1} * from Stp2PayEvntEmp
-                where Stp2PayEvntID = :pIdPayEvnt
-                order by id
-            )
-            order by 1 desc";
-
-            return _session.CreateSQLQuery(queryString).AddEntity(typeof(PayEvnt0004EmpView)).SetParameter("pIdPayEvnt", idPayEvnt).List<PayEvnt0004EmpView>().FirstOrDefault();
+            return WePayEvntHelper.GetRowByLocation<PayEvnt0004EmpView>(_session, "idPayEvnt0004Emp", "Stp2PayEvntEmp", "Stp2PayEvntID", idPayEvnt, position);
         }
 
-        /// <summary>
-        /// Stores the message in ErrorMessage in its own transaction; a failure is rolled back and
-        /// rethrown.
-        /// </summary>
         public void SavePayEvntEmp0004Message(int payEvntEmpId, string message)
         {
-            using (var transaction = _session.BeginTransaction())
-            {
-                try
-                {
-                    _session.CreateSQLQuery("UPDATE Stp2PayEvntEmp SET ErrorMessage = :message WHERE Id = :id")
-                            .SetParameter("message", message)
-                            .SetParameter("id", payEvntEmpId)
-                            .ExecuteUpdate();
-
-                    if (transaction.IsActive)
-                    {
-                        transaction.Commit();
-                    }
-                }
-                catch
-                {
-                    if (transaction.IsActive)
-                    {
-                        transaction.Rollback();
-                    }
-
-                    throw;
-                }
-            }
+            WePayEvntHelper.SaveMessage(_session, "Stp2PayEvntEmp", payEvntEmpId, message);
         }
     }
 }

@@ -1,12 +1,13 @@
 using NHibernate;
 using System.Collections.Generic;
-using System.Linq;
+using EvlaVo.Utils;
 using WebApiViewModels.SbrViewModels;
 
 namespace EvlaVo.Managers
 {
     /// <summary>
-    /// Reads the paid leave rows of one income stream from Stp2PayEvntEmpPaidLeave, aliasing Id to the view's id.
+    /// Reads the paid leave rows of one income stream from Stp2PayEvntEmpPaidLeave, aliasing Id to the
+    /// view's id.
     /// </summary>
     public class WePayEvnt0004EmpPaidLeaveManager
     {
@@ -22,8 +23,7 @@ namespace EvlaVo.Managers
         /// </summary>
         public List<PayEvnt0004EmpPaidLeaveView> GetWePayEvnt0004EmpPaidLeaveList(int idStp2PayEvntEmpIncomeStream)
         {
-            var queryString = "SELECT Id as idPayEvnt0004EmpPaidLeave, * from Stp2PayEvntEmpPaidLeave WHERE Stp2PayEvntEmpIncomeStreamID = :pIdStp2PayEvntEmpIncomeStream order by Id";
-            return _session.CreateSQLQuery(queryString).AddEntity(typeof(PayEvnt0004EmpPaidLeaveView)).SetParameter("pIdStp2PayEvntEmpIncomeStream", idStp2PayEvntEmpIncomeStream).List<PayEvnt0004EmpPaidLeaveView>().ToList();
+            return WePayEvntHelper.GetRowsByColumn<PayEvnt0004EmpPaidLeaveView>(_session, "idPayEvnt0004EmpPaidLeave", "Stp2PayEvntEmpPaidLeave", "Stp2PayEvntEmpIncomeStreamID", idStp2PayEvntEmpIncomeStream);
         }
     }
 }

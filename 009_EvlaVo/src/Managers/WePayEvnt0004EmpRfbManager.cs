@@ -1,12 +1,13 @@
 using NHibernate;
 using System.Collections.Generic;
-using System.Linq;
+using EvlaVo.Utils;
 using WebApiViewModels.SbrViewModels;
 
 namespace EvlaVo.Managers
 {
     /// <summary>
-    /// Reads the reportable fringe benefit rows of one pay event employee from Stp2PayEvntEmpRFB, aliasing Id to the view's id.
+    /// Reads the reportable fringe benefit rows of one pay event employee from Stp2PayEvntEmpRFB,
+    /// aliasing Id to the view's id.
     /// </summary>
     public class WePayEvnt0004EmpRfbManager
     {
@@ -22,8 +23,7 @@ namespace EvlaVo.Managers
         /// </summary>
         public List<PayEvnt0004EmpRfbView> GetWePayEvnt0004EmpRfbList(int idStp2PayEvntEmp)
         {
-            var queryString = "SELECT Id as idPayEvnt0004EmpRfb, * from Stp2PayEvntEmpRFB WHERE Stp2PayEvntEmpID = :pIdStp2PayEvntEmp order by Id";
-            return _session.CreateSQLQuery(queryString).AddEntity(typeof(PayEvnt0004EmpRfbView)).SetParameter("pIdStp2PayEvntEmp", idStp2PayEvntEmp).List<PayEvnt0004EmpRfbView>().ToList();
+            return WePayEvntHelper.GetRowsByColumn<PayEvnt0004EmpRfbView>(_session, "idPayEvnt0004EmpRfb", "Stp2PayEvntEmpRFB", "Stp2PayEvntEmpID", idStp2PayEvntEmp);
         }
     }
 }

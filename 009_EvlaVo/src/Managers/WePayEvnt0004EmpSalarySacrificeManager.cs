@@ -1,12 +1,13 @@
 using NHibernate;
 using System.Collections.Generic;
-using System.Linq;
+using EvlaVo.Utils;
 using WebApiViewModels.SbrViewModels;
 
 namespace EvlaVo.Managers
 {
     /// <summary>
-    /// Reads the salary sacrifice rows of one income stream from Stp2PayEvntEmpSalaryScrifice, aliasing Id to the view's id.
+    /// Reads the salary sacrifice rows of one income stream from Stp2PayEvntEmpSalaryScrifice, aliasing
+    /// Id to the view's id.
     /// </summary>
     public class WePayEvnt0004EmpSalarySacrificeManager
     {
@@ -22,8 +23,7 @@ namespace EvlaVo.Managers
         /// </summary>
         public List<PayEvnt0004EmpSalarySacrificeView> GetWePayEvnt0004EmpSalarySacrificeList(int idStp2PayEvntEmpIncomeStream)
         {
-            var queryString = "SELECT Id as idPayEvnt0004EmpSalarySacrifice, * from Stp2PayEvntEmpSalaryScrifice WHERE Stp2PayEvntEmpIncomeStreamID = :pIdStp2PayEvntEmpIncomeStream order by Id";
-            return _session.CreateSQLQuery(queryString).AddEntity(typeof(PayEvnt0004EmpSalarySacrificeView)).SetParameter("pIdStp2PayEvntEmpIncomeStream", idStp2PayEvntEmpIncomeStream).List<PayEvnt0004EmpSalarySacrificeView>().ToList();
+            return WePayEvntHelper.GetRowsByColumn<PayEvnt0004EmpSalarySacrificeView>(_session, "idPayEvnt0004EmpSalarySacrifice", "Stp2PayEvntEmpSalaryScrifice", "Stp2PayEvntEmpIncomeStreamID", idStp2PayEvntEmpIncomeStream);
         }
     }
 }

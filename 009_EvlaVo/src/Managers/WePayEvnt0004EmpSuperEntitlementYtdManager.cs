@@ -1,12 +1,13 @@
 using NHibernate;
 using System.Collections.Generic;
-using System.Linq;
+using EvlaVo.Utils;
 using WebApiViewModels.SbrViewModels;
 
 namespace EvlaVo.Managers
 {
     /// <summary>
-    /// Reads the super entitlement year-to-date rows of one pay event employee from Stp2PayEvntEmpSuperEntitlementYTD, aliasing Id to the view's id.
+    /// Reads the super entitlement year-to-date rows of one pay event employee from
+    /// Stp2PayEvntEmpSuperEntitlementYTD, aliasing Id to the view's id.
     /// </summary>
     public class WePayEvnt0004EmpSuperEntitlementYtdManager
     {
@@ -22,8 +23,7 @@ namespace EvlaVo.Managers
         /// </summary>
         public List<PayEvnt0004EmpSuperEntitlementYtdView> GetWePayEvnt0004EmpSuperEntitlementYtdList(int idStp2PayEvntEmp)
         {
-            var queryString = "SELECT Id as idPayEvnt0004EmpSuperEntitlementYtd, * from Stp2PayEvntEmpSuperEntitlementYTD WHERE Stp2PayEvntEmpID = :pIdStp2PayEvntEmp order by Id";
-            return _session.CreateSQLQuery(queryString).AddEntity(typeof(PayEvnt0004EmpSuperEntitlementYtdView)).SetParameter("pIdStp2PayEvntEmp", idStp2PayEvntEmp).List<PayEvnt0004EmpSuperEntitlementYtdView>().ToList();
+            return WePayEvntHelper.GetRowsByColumn<PayEvnt0004EmpSuperEntitlementYtdView>(_session, "idPayEvnt0004EmpSuperEntitlementYtd", "Stp2PayEvntEmpSuperEntitlementYTD", "Stp2PayEvntEmpID", idStp2PayEvntEmp);
         }
     }
 }
