@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using EvlaVo;
 using EvlaVo.Entities;
-using EvlaVo.RecordFactories.PAYEVNT0004;
+using SbrConnectUtilsLib;
 using EvlaVo.Utils;
 using NHibernate.Persister.Entity;
 using WebApiViewModels;
