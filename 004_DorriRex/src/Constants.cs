@@ -32,5 +32,31 @@ namespace DorriRex
         /// Income type value for a working holiday maker.
         /// </summary>
         public const string Stp2IncomeType = "WHM";
+
+        /// <summary>
+        /// Change types as stored in the staged tables, the numbers of EmployeeEnums.EChangeType.
+        /// Any other name, a new starter among them, is stored as Unknown (3), the number the
+        /// new-starter checks look for.
+        /// </summary>
+        public enum ChangeType
+        {
+            Add = 0,
+            Update = 1,
+            Remove = 2,
+            Unknown = 3
+        }
+
+        /// <summary>
+        /// Leave application statuses as stored; Unknown (-1) for a name that is not one of them.
+        /// </summary>
+        public enum LeaveAppStatus
+        {
+            Unknown = -1,
+            Pending = 0,
+            Approved = 1,
+            Declined = 2,
+            Applied = 3,
+            Cancelled = 4
+        }
     }
 }

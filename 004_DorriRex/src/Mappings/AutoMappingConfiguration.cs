@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Diagnostics.CodeAnalysis;
 using FluentNHibernate;
 using FluentNHibernate.Automapping;
@@ -42,6 +43,12 @@ namespace DorriRex.Mappings
       if (type.Namespace == "WebApiViewModels.PayrollViewModels") {
         return true;
       }
+      // The SBR pay event views are read with AddEntity and Get; those with a ClassMap here are
+      // mapped by it.
+      if (type.Namespace == "WebApiViewModels.SbrViewModels" && type.Name.EndsWith("View")) {
+        return !typeof(AutoMappingConfiguration).Assembly.GetTypes()
+          .Any(t => t.BaseType == typeof(ClassMap<>).MakeGenericType(type));
+      }
 
       return false;
     }
@@ -57,6 +64,11 @@ namespace DorriRex.Mappings
         return false;
       }
       if (member.Name == "UserDefinedFieldsJson") {
+        return false;
+      }
+      // EmployeeView's child rows are read on their own (GetEmployeeDetail, GetEmployeeLeave, ...),
+      // not loaded as its collections; most of their views are not mapped at all.
+      if (member.DeclaringType == typeof(EmployeeView) && member.PropertyType.IsGenericType) {
         return false;
       }
 
