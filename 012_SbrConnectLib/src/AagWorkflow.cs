@@ -43,7 +43,7 @@ namespace SbrConnectLib
             return rec;
         }
 
-        private static LanneLiaServiceTypes GetLanneLiaServiceType(SbrHeader sbrheaderrec)
+        internal static LanneLiaServiceTypes GetLanneLiaServiceType(SbrHeader sbrheaderrec)
         {
             // The header's numeric status decides the action. Unsent headers are lodged, and
             // headers awaiting a response or finalisation are queried. Any other status yields
@@ -165,10 +165,9 @@ namespace SbrConnectLib
 
                 switch (LanneLiaParams.ServiceType)
                 {
-                    // Returned only after GetToken has succeeded, so a valid token is still
-                    // fetched and stored, yet the exit code reports invalid parameters.
+                    // Reached only after GetToken has succeeded, so the token is fetched and stored.
                     case LanneLiaServiceTypes.AuthenticateCredential:
-                        return McsExitCodes.InvalidParamsError;
+                        return McsExitCodes.Success;
                     case LanneLiaServiceTypes.PreSubmitReport:
                     case LanneLiaServiceTypes.PreSubmitUpdate:
                     case LanneLiaServiceTypes.SubmitReport:

@@ -747,6 +747,19 @@ namespace ClientServicesConfigLib
             }
         }
 
+        /// <summary>
+        /// The part of the service a message comes from; logged where a database description goes.
+        /// </summary>
+        public enum MessageProcessSection
+        {
+            Application
+        }
+
+        public void LogMessage(MessageProcessSection section, MessageEnum messageType, string errorMessage)
+        {
+            LogMessage(section.ToString(), messageType, errorMessage);
+        }
+
         public static bool IsFileLocked(string filePath)
         {
             try

@@ -9,7 +9,7 @@ namespace WebApiViewModels.SbrViewModels
     /// Progress text and result XML reach the caller only through the two events. SendPayload
     /// itself returns just an int.
     /// </summary>
-    interface Iebms3Sender
+    public interface Iebms3Sender
     {
         event progressLogsHandler progressLogs;
         event resultMessagesHandler resultMessages;
