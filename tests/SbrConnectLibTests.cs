@@ -88,13 +88,13 @@ namespace Tests
             {
                 var aagc = new AagConnect(AagParameters().RequestURI);
                 var token = AagAuthentication.GetToken(AagParameters());
-                var payload = "{\"payEvent\":\"" + Guid.NewGuid() + "\"}";
+                var payload = "{\"documentId\":\"41\",\"functionId\":\"Submit\"}";
 
                 var lodged = aagc.DoLodge(payload, token).GetAwaiter().GetResult();
                 Assert.Equal(AagEnums.AagPayloadStatus.AwaitingResponse, lodged.Status);
                 Assert.True(lodged.SuccessfulInteraction);
 
-                // The same batch again: the gateway's duplicate code 3 leaves nothing to save.
+                // The same document again: the gateway's duplicate code 3 leaves nothing to save.
                 var duplicate = aagc.DoLodge(payload, token).GetAwaiter().GetResult();
                 Assert.Equal(AagEnums.AagPayloadStatus.NotSent, duplicate.Status);
                 Assert.Null(duplicate.ErrorMessage);

@@ -1,10 +1,10 @@
 // Stand-in for the Access ATO Gateway (AAG), which cannot be reached from here: a loopback HTTP
 // server for the calls 012 AagConnect makes. user-auth/onboard issues an HS256 JWT with an "exp"
 // for the tertiary data it receives (packet type 6) and, with ?req=conskey and a live token in
-// Authorization, a fresh one (packet type 7). batch-lodge takes a JSON payload under a live
-// "authorizationtoken", keeps it under a new request id (the same payload again is a duplicate,
-// code 3), and answers ?requestId= with the kept batch's status. Nothing is passed to the ATO,
-// so a kept batch stays Pending.
+// Authorization, a fresh one (packet type 7). batch-lodge takes a JSON batch under a live
+// "authorizationtoken" and keeps its documentId and functionId under a new request id (the same
+// documentId again for the same function is a duplicate, code 3); ?requestId= answers with the
+// kept batch's status. Nothing is passed to the ATO, so a kept batch stays Pending.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,7 +26,7 @@ namespace AccessAtoGateway
 
         // Live tokens and the tertiary data each was issued for.
         private readonly Dictionary<string, string> tokens = new Dictionary<string, string>();
-        // Kept batches by request id.
+        // Kept batches ("functionId documentId") by request id.
         private readonly Dictionary<string, string> batches = new Dictionary<string, string>();
 
         /// <param name="baseUri">The prefix to listen on, such as http://127.0.0.1:18443/.</param>
@@ -134,17 +134,23 @@ namespace AccessAtoGateway
                         status = 404;
                         return new { code = 2, message = "No batch has request id " + requestId };
                     }
-                    return new { requestId, status = "Pending", payload = JObject.Parse(batches[requestId]) };
+                    return new { status = "Pending", messages = new object[0] };
                 }
 
-                JObject.Parse(body);
-                if (batches.ContainsValue(body))
+                var batch = JObject.Parse(body);
+                var documentKey = (string)batch["functionId"] + " " + (string)batch["documentId"];
+                if (batch["documentId"] == null)
+                {
+                    status = 400;
+                    return new { code = 1, message = "The batch has no documentId" };
+                }
+                if (batches.ContainsValue(documentKey))
                 {
                     status = 409;
-                    return new { code = 3, message = "Duplicate batch" };
+                    return new { code = 3, message = "Duplicate documentId " + batch["documentId"] };
                 }
                 var newRequestId = Guid.NewGuid().ToString();
-                batches[newRequestId] = body;
+                batches[newRequestId] = documentKey;
                 return new { result = "Success", requestId = newRequestId };
             }
 
