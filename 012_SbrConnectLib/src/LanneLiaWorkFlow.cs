@@ -9,7 +9,6 @@ using ClientServicesConfigLib;
 using DorriRex;
 using DorriRex.Controllers;
 using WebApiViewModels.LanneLia;
-using WebApiViewModels.PayrollViewModels;
 using WebApiViewModels.SbrViewModels;
 
 namespace SbrConnectLib
