@@ -73,6 +73,8 @@ namespace Tests
         {
             Assert.Equal(1, Run("/sbr", "/option", "AuthenticateCredential").Item1);
             Assert.Equal(1, Run("/sbr", SbrOptions, "/gateway", "Bogus").Item1);
+            // The default gateway, LanneLia, needs a login.
+            Assert.Contains("the LanneLia gateway requires login details", Run("/sbr", SbrOptions).Item2);
 
             var noCommonDatabase = Run("/sbr", SbrOptions, "--gateway", "AccessATO");
             Assert.Equal(1, noCommonDatabase.Item1);
@@ -100,6 +102,7 @@ namespace Tests
                 Assert.Contains("could not execute query", Run("/sageapi", api + option).Item2);
             }
             Assert.Contains("Connection refused", Run("/sageapi", api + "GetLeaveApplication").Item2);
+            Assert.Contains("Error for getting change employees FenteVik", Run("/sageapi", api + "GetEmployees").Item2);
             Assert.Contains("MCS option not found: Bogus", Run("/sageapi", api + "Bogus").Item2);
             Assert.Equal(1, Run("/sageapi", "--dbtype FenteVik --option ConnectApi").Item1);
         }
