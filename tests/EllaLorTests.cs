@@ -1,14 +1,10 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading;
 using AccessAtoGateway;
 using ClientServicesConfigLib;
 using EllaLor;
@@ -16,7 +12,6 @@ using EllaLor.Util;
 using SignalRCore;
 using WebApiViewModels.FenteVikPayrollViewModels;
 using WebApiViewModels.PayrollViewModels;
-using WebhookNotificationService;
 using Xunit;
 
 namespace Tests
@@ -42,7 +37,8 @@ namespace Tests
             var eventLog = TestEnvironment.NewFolder();
             var start = new ProcessStartInfo("mono", "\"" + Exe + "\" " + string.Join(" ", args))
             {
-                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
+                // Mono writes its crash reports (the OLE DB finalizers of /sageapi) where the process runs.
+                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = eventLog
             };
             start.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + eventLog;
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
@@ -148,47 +144,24 @@ namespace Tests
         [Fact]
         public void WebhookTargetsAreReadOnlyForTheSqlPayrollWithAValidWebApi()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var requests = new ConcurrentQueue<string>();
-            using (var api = new HttpListener())
+            var targets = "[{\"Name\":\"crm\",\"CallbackUrl\":\"http://127.0.0.1:9/\",\"IsActive\":true},{\"Name\":\"old\",\"IsActive\":false}]";
+            using (var api = new TestWebApi(TestWebApi.Reply(200, targets)))
             {
-                api.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                api.Start();
-                new Thread(() =>
-                {
-                    while (api.IsListening)
-                    {
-                        try
-                        {
-                            var context = api.GetContext();
-                            requests.Enqueue(context.Request.Url.PathAndQuery);
-                            var body = Encoding.UTF8.GetBytes("[{\"Name\":\"crm\",\"CallbackUrl\":\"http://127.0.0.1:9/\",\"IsActive\":true},{\"Name\":\"old\",\"IsActive\":false}]");
-                            context.Response.ContentType = "application/json";
-                            context.Response.OutputStream.Write(body, 0, body.Length);
-                            context.Response.Close();
-                        }
-                        catch (Exception) { }
-                    }
-                }) { IsBackground = true }.Start();
-
                 var refresh = typeof(ClientServicesService).GetMethod("RefreshWebhooksEnabled", Private);
                 var isValidWebApiConfig = typeof(ClientServicesService).GetMethod("isValidWebApiConfig", Private);
                 DbListTable database;
 
                 // A database saved with no integration types loads as "WebAPI", which the gate takes.
-                var service = ServiceWith("", DbTypeEnum.Valbedor, "http://127.0.0.1:" + port + "/", out database);
+                var service = ServiceWith("", DbTypeEnum.Valbedor, api.Url, out database);
                 Assert.True((bool)isValidWebApiConfig.Invoke(service, new object[] { database }));
                 refresh.Invoke(service, new object[] { database });
                 Assert.True(database.WebhooksEnabled);
-                Assert.Equal(new[] { "/api/Webhooks" }, requests.ToArray());
+                Assert.Equal("/api/Webhooks", api.Requests.Single().PathAndQuery);
 
-                service = ServiceWith("WebAPI", DbTypeEnum.FenteVik, "http://127.0.0.1:" + port + "/", out database);
+                service = ServiceWith("WebAPI", DbTypeEnum.FenteVik, api.Url, out database);
                 refresh.Invoke(service, new object[] { database });
                 Assert.False(database.WebhooksEnabled);
-                Assert.Single(requests);
+                Assert.Single(api.Requests);
             }
         }
 
