@@ -14,6 +14,10 @@ namespace EvlaVo.Managers
     {
         private readonly ISession _session;
 
+        // EmpPayEvntEmp has no PeriodID column, so a constant 0 fills it for the entity mapping,
+        // as in WePayEvnt0002EmpManager.
+        private const string IdAndPeriodColumns = "idPayEvntEmp, 0 as PeriodID";
+
         public WePayEvnt0003EmpManager(ISession session)
         {
             _session = session;
@@ -32,12 +36,12 @@ namespace EvlaVo.Managers
         /// </summary>
         public List<PayEvnt0003EmpView> GetWePayEvnt0003EmpList(int idPayEvnt)
         {
-            return WePayEvntHelper.GetRowsByColumn<PayEvnt0003EmpView>(_session, "idPayEvntEmp", "EmpPayEvntEmp", "EmpPayEvntID", idPayEvnt);
+            return WePayEvntHelper.GetRowsByColumn<PayEvnt0003EmpView>(_session, IdAndPeriodColumns, "EmpPayEvntEmp", "EmpPayEvntID", idPayEvnt);
         }
 
         public PayEvnt0003EmpView GetWePayEvnt0003EmpByLocation(int idPayEvnt, int position)
         {
-            return WePayEvntHelper.GetRowByLocation<PayEvnt0003EmpView>(_session, "idPayEvntEmp", "EmpPayEvntEmp", "EmpPayEvntID", idPayEvnt, position);
+            return WePayEvntHelper.GetRowByLocation<PayEvnt0003EmpView>(_session, IdAndPeriodColumns, "EmpPayEvntEmp", "EmpPayEvntID", idPayEvnt, position);
         }
 
         public void SavePayEvntEmp0003Message(int payEvntEmpId, string message)
