@@ -1,7 +1,9 @@
 using System;
 using System.ComponentModel;
-using System.IO;
-using System.Xml.Serialization;
+using System.Collections.Generic;
+using DorriRex.Controllers;
+using SbrConnectUtilsLib;
+using WebApiViewModels.SbrViewModels;
 using WebApiViewModels.SbrViewModels.Ato.PayEvntEmp;
 using WebApiViewModels.Utils;
 using Xunit;
@@ -25,27 +27,10 @@ namespace Tests
         [Fact]
         public void EmployeePayEventIsWrittenUnderTheTnsRootAndLeavesOutUnspecifiedAmounts()
         {
-            var payEvntEmp = new PAYEVNTEMP0002
-            {
-                Payee = new Payee
-                {
-                    Identifiers = new Identifiers { EmploymentPayrollNumberId = "E001" },
-                    RemunerationIncomeTaxPayAsYouGoWithholding = new RemunerationIncomeTaxPayAsYouGoWithholding
-                    {
-                        SuperannuationContribution = new SuperannuationContribution
-                        {
-                            OrdinaryTimeEarningsA = 0,
-                            OrdinaryTimeEarningsASpecified = false,
-                            EmployerContributionsSuperannuationGuaranteeA = 100m,
-                            EmployerContributionsSuperannuationGuaranteeASpecified = true
-                        }
-                    }
-                }
-            };
-
-            var writer = new StringWriter();
-            new XmlSerializer(typeof(PAYEVNTEMP0002)).Serialize(writer, payEvntEmp, PAYEVNTEMP0002NameSpaces.GetNameSpaces());
-            var xml = writer.ToString();
+            // As WePayEvnt0002Controller builds and writes an employee of the Access file.
+            var payEvntEmp = PayEvnt0002Controller.GeneratePayEvntEmpPayloadDb(new PayEvnt0002EmpView { PayeePayrollID = "E001" },
+                new List<PayEvnt0002EmpEtpView>(), new List<PayEvnt0002EmpAllowanceItemView>(), new List<PayEvnt0002EmpDeductionItemView>());
+            var xml = SbrUtils.SerializeToString(typeof(PAYEVNTEMP0002), payEvntEmp, PAYEVNTEMP0002NameSpaces.GetNameSpaces());
 
             Assert.Contains("<tns:PAYEVNTEMP xmlns:", xml);
             Assert.Contains("xmlns:tns=\"http://www.sbr.gov.au/ato/payevntemp\"", xml);
