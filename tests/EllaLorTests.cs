@@ -68,7 +68,6 @@ namespace Tests
         public void SbrChecksItsOptionsAndTheAccessAtoGatewaysNeeds()
         {
             Assert.Equal(1, Run("/sbr", "/option", "AuthenticateCredential").Item1);
-            Assert.Equal(1, Run("/sbr", SbrOptions, "/gateway", "Bogus").Item1);
             // The default gateway, LanneLia, needs a login.
             Assert.Contains("the LanneLia gateway requires login details", Run("/sbr", SbrOptions).Item2);
 

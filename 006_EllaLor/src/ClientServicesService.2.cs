@@ -386,7 +386,8 @@ namespace EllaLor {
                                     }
                                 }
 
-                                if (msg.RequestType == Enums.ESignalRRequestType.GetPayAdvicePDF.ToString()) {
+                                if (msg.RequestType == Enums.ESignalRRequestType.GetPayAdvicePDF.ToString() ||
+                                    msg.RequestType == Enums.ESignalRRequestType.GetPayAdvicePdfByEmpCodeChangedSince.ToString()) {
                                     var empCode = msg.RequestParams.ContainsKey(ParamEmpCode)
                                                     ? msg.RequestParams[ParamEmpCode].ToString()
                                                     : string.Empty;

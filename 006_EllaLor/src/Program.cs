@@ -198,7 +198,7 @@ namespace EllaLor
                                     };
                                     msxc = scGateway.ProcessRequest();
                                 }
-                                if (msxc == McsExitCodes.Success)
+                                if (msxc == McsExitCodes.OK)
                                 {
                                     LogMessage(p.Object.DbName, MessageEnum.StatusMessage, "STP Process completed successfully");
                                 }
@@ -320,7 +320,7 @@ namespace EllaLor
                                         System.Environment.Exit((int)1);
                                         break;
                                 }
-                                if (msxc == EvlaVo.McsSaExitCode.Success)
+                                if (msxc == EvlaVo.McsSaExitCode.OK)
                                 {
                                     mcsStandalone.McsLogMessage("MCS " + p.Object.Option, MessageEnum.StatusMessage, "");
                                 }

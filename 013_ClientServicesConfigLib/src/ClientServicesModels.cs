@@ -16,7 +16,6 @@ namespace ClientServicesConfigLib
         SBR,
         // Each name is compared as text with a database's IntegrationTypes, so each keeps a
         // value of its own.
-        WebApi,
         Sbr,
         ZalsaZoSftp,
         SignalRHub
