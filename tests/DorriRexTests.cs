@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Resources;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using DorriRex.Controllers;
 using DorriRex.Entities;
@@ -125,10 +126,17 @@ namespace Tests
         [Fact]
         public void ClassMappedViews_ReadTheirColumnsFromTheSqlTexts()
         {
-            var payClass = Mapping(PayrollConfiguration(), "PayClassView");
+            var payroll = PayrollConfiguration();
+            var payClass = Mapping(payroll, "PayClassView");
 
             Assert.Contains("from _iptblPayClasses", payClass.Table.Subselect);
             Assert.Contains(":offset", payClass.Table.Subselect);
+            // Each column a map reads is one its text selects.
+            foreach (var mapping in new[] { payClass, Mapping(payroll, "LeaveReasonView") })
+            {
+                Assert.Empty(mapping.Table.ColumnIterator.Select(column => column.Name)
+                    .Where(column => !Regex.IsMatch(mapping.Table.Subselect, @"\b" + column + @"\b", RegexOptions.IgnoreCase)));
+            }
         }
 
         [Fact]
@@ -143,6 +151,8 @@ namespace Tests
             Assert.Empty(names.Where(name => string.IsNullOrWhiteSpace(resources.GetString(name))));
             Assert.Contains("@Top", ResourceHelper.SpAPIEmployeeView);
             Assert.Contains("@UDF", ResourceHelper.SpAPIEmployeeChangedView);
+            // The last changes are read from every table the audit tracks for an employee.
+            Assert.Empty(AuditFieldMapping.TrackedTableNames.Where(table => !ResourceHelper.SpAPIAuditLogLastChangesView.Contains("'" + table + "'")));
         }
 
         private static PayEvnt0002View PayEvent() => new PayEvnt0002View
