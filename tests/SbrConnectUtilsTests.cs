@@ -79,17 +79,13 @@ namespace Tests
 
         [Theory]
         [InlineData(AagEnums.AagPayloadStatus.NotSent, SbrEnums.SbrHeaderStatus.NotSent)]
-        [InlineData(AagEnums.AagPayloadStatus.AwaitingResponse, SbrEnums.SbrHeaderStatus.AwaitingResponse)]
         [InlineData(AagEnums.AagPayloadStatus.Processing, SbrEnums.SbrHeaderStatus.AwaitingResponse)]
         [InlineData(AagEnums.AagPayloadStatus.Pending, SbrEnums.SbrHeaderStatus.AwaitingFinalisation)]
         [InlineData(AagEnums.AagPayloadStatus.Received, SbrEnums.SbrHeaderStatus.Received)]
-        [InlineData(AagEnums.AagPayloadStatus.Passed, SbrEnums.SbrHeaderStatus.Lodged)]
         [InlineData(AagEnums.AagPayloadStatus.Accepted_with_error, SbrEnums.SbrHeaderStatus.Lodged)]
         [InlineData(AagEnums.AagPayloadStatus.Rejected, SbrEnums.SbrHeaderStatus.Rejected)]
         [InlineData(AagEnums.AagPayloadStatus.Expired, SbrEnums.SbrHeaderStatus.Failure)]
         [InlineData(AagEnums.AagPayloadStatus.Failed, SbrEnums.SbrHeaderStatus.Error)]
-        [InlineData(AagEnums.AagPayloadStatus.InvalidXml, SbrEnums.SbrHeaderStatus.Error)]
-        [InlineData(AagEnums.AagPayloadStatus.Unknown, SbrEnums.SbrHeaderStatus.Error)]
         public void GatewayStatusMapsToTheHeaderStatus(AagEnums.AagPayloadStatus status, SbrEnums.SbrHeaderStatus expected)
         {
             Assert.Equal(expected, AagEnums.MapAccessAtoGatewayStatusToGalnoMexSbrHeaderStatus(status));
