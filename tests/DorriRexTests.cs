@@ -34,9 +34,7 @@ namespace Tests
                 .Mappings(m => m.AutoMappings.Add(AutoMap.AssemblyOf<StagedEmployee>(cfg).Conventions.Add<StringColumnLengthConvention>().Conventions.AddFromAssemblyOf<StagedEmployee>()
                         .Conventions.Add(DefaultCascade.All(), DynamicUpdate.AlwaysTrue(), DynamicInsert.AlwaysTrue(), DefaultLazy.Always()))
                     .Add(AutoMap.AssemblyOf<EmployeeView>(cfg).Conventions.AddFromAssemblyOf<StagedEmployee>()
-                        .IgnoreBase<EmployeeAddDedView>().IgnoreBase<EmployeeAddRateView>()
-                        .IgnoreBase<EmployeeBankView>().IgnoreBase<EmployeeEmailView>()
-                        .IgnoreBase<EmployeeSuperContView>()
+                        .IgnoreBase<EmployeeBankView>()
                         .Conventions.Add(DefaultCascade.None(), DynamicUpdate.AlwaysTrue(), DynamicInsert.AlwaysTrue(), DefaultLazy.Never())))
                 .BuildConfiguration();
         }
@@ -95,6 +93,10 @@ namespace Tests
 
             Assert.Empty(PayrollQueried.Where(name => Mapping(payroll, name) == null));
             Assert.Empty(CommonQueried.Where(name => Mapping(common, name) == null));
+            // EmployeeView's child lists load with it, joined by EmpCode; banks and leaves do not.
+            var employeeLists = payroll.CollectionMappings.Where(c => c.Owner.MappedClass == typeof(EmployeeView)).ToList();
+            Assert.Equal(5, employeeLists.Count);
+            Assert.All(employeeLists, c => Assert.Equal(("EmpCode", "EmpCode", false), (c.Key.ColumnIterator.Single().Text, c.ReferencedPropertyName, c.IsLazy)));
         }
 
         [Theory]

@@ -66,9 +66,10 @@ namespace DorriRex.Mappings
       if (member.Name == "UserDefinedFieldsJson") {
         return false;
       }
-      // EmployeeView's child rows are read on their own (GetEmployeeDetail, GetEmployeeLeave, ...),
-      // not loaded as its collections; most of their views are not mapped at all.
-      if (member.DeclaringType == typeof(EmployeeView) && member.PropertyType.IsGenericType) {
+      // EmployeeView's EmployeeBanks and EmployeeLeaves stay unloaded: their views hold the columns
+      // Order and Grant, reserved words the SQL loading a list would need quoted, and quoted names
+      // break the AddEntity reads of the same views (GetEmployeeLeave, ...).
+      if (member.DeclaringType == typeof(EmployeeView) && (member.Name == "EmployeeBanks" || member.Name == "EmployeeLeaves")) {
         return false;
       }
 

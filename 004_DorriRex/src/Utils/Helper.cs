@@ -124,11 +124,7 @@ namespace DorriRex.Utils
                             .Mappings(m => m.AutoMappings.Add(AutoMap.AssemblyOf<StagedEmployee>(cfg).Conventions.Add<StringColumnLengthConvention>().Conventions.AddFromAssemblyOf<StagedEmployee>()
                                 .Conventions.Add(DefaultCascade.All(), DynamicUpdate.AlwaysTrue(), DynamicInsert.AlwaysTrue(), DefaultLazy.Always()))
                                 .Add(AutoMap.AssemblyOf<EmployeeView>(cfg).Conventions.AddFromAssemblyOf<StagedEmployee>()
-                                .IgnoreBase<EmployeeAddDedView>()
-                                .IgnoreBase<EmployeeAddRateView>()
                                 .IgnoreBase<EmployeeBankView>()
-                                .IgnoreBase<EmployeeEmailView>()
-                                .IgnoreBase<EmployeeSuperContView>()
                                 .Conventions.Add(DefaultCascade.None(), DynamicUpdate.AlwaysTrue(), DynamicInsert.AlwaysTrue(), DefaultLazy.Never()))
                             ).BuildSessionFactory();
                     }
