@@ -4,12 +4,15 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using AccessAtoGateway;
 using ClientServicesConfigLib;
 using EllaLor;
 using EllaLor.Util;
 using SignalRCore;
+using SignalRHub;
 using WebApiViewModels.FenteVikPayrollViewModels;
 using WebApiViewModels.PayrollViewModels;
 using Xunit;
@@ -115,29 +118,39 @@ namespace Tests
             return service;
         }
 
-        private static SignalRMessage Dispatch(ClientServicesService service, Guid token, string requestType)
-        {
-            var message = new SignalRMessage { DatabaseToken = token, RequestType = requestType, RequestParams = new Dictionary<string, string>() };
-            typeof(ClientServicesService).GetMethod("OnRecieveSignalRMessageCore", Private).Invoke(service, new object[] { message, null });
-            return message;
-        }
-
         [Fact]
-        public void SignalRRequestsAreMatchedByTokenAndType()
+        public void HubRequestsAreAnsweredByTokenAndTypeOverTheServicesConnection()
         {
-            DbListTable database;
-            var service = ServiceWith("WebAPI,SignalRHub", DbTypeEnum.Valbedor, "http://127.0.0.1:9/", out database);
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            var hubUrl = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
+            port.Stop();
+            using (var hub = new SignalRHubServer(hubUrl, "AddEditMultiplePaymentsForEmployees"))
+            {
+                DbListTable database;
+                var service = ServiceWith("WebAPI,SignalRHub", DbTypeEnum.FenteVik, hubUrl, out database);
+                // A second database registers on the hub too, but takes no hub requests.
+                new ClientServicesConfigClass().AddToDbList("Payroll B", DbTypeEnum.FenteVik, "WebAPI", "", "", "Payroll B", "", "", "", "", "", "", null,
+                    Guid.NewGuid().ToString(), "apiuser", "apisecret", hubUrl, hubUrl, "", "", "", 60, 600, 60, 60, 600, false,
+                    new ZalsaZoConfiguration("", "", "", "", "", "", "", "", "", "", 3600, 3600), new SbrConfiguration());
+                typeof(ClientServicesService).GetMethod("SetConfigDetails", Private).Invoke(service, null);
 
-            // No hub connection: the reply can't be sent, which is added to InternalError.
-            var unmatched = Dispatch(service, Guid.NewGuid(), "GetEmployees");
-            Assert.Equal(HttpStatusCode.InternalServerError, unmatched.ResponseStatusCode);
-            Assert.StartsWith("Error: ApiKey couldn't be matched by service", unmatched.InternalError);
+                typeof(ClientServicesService).GetMethod("EnsureSignalRConnection", Private).Invoke(service, null);
+                var replies = hub.Replies.GetConsumingEnumerable(new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token).Take(2).ToList();
+                typeof(ClientServicesService).GetMethod("DisposeSignalRClient", Private).Invoke(service, null);
 
-            var unsupported = Dispatch(service, database.ApiConnection.ApiKeyGuid, "AddEditMultiplePaymentsForEmployees");
-            Assert.Equal(HttpStatusCode.BadRequest, unsupported.ResponseStatusCode);
-            var eventLog = Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE").Substring("local:".Length);
-            Assert.Contains(Directory.GetFiles(eventLog, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText),
-                entry => entry.Contains("RequestType AddEditMultiplePaymentsForEmployees for DB type") && entry.Contains("not supported by client service"));
+                var unsupported = replies.Single(reply => reply.DatabaseToken == database.ApiConnection.ApiKeyGuid);
+                Assert.Equal(HttpStatusCode.BadRequest, unsupported.ResponseStatusCode);
+                Assert.Contains("Request type not supported for this DB type", unsupported.Response);
+                var unmatched = replies.Single(reply => reply != unsupported);
+                Assert.Equal(HttpStatusCode.InternalServerError, unmatched.ResponseStatusCode);
+                Assert.Equal("Error: ApiKey couldn't be matched by service", unmatched.InternalError);
+
+                var eventLog = string.Join("\n", Directory.GetFiles(Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE").Substring("local:".Length), "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+                Assert.Contains("Connecting 2 DBs to SignalR Hub", eventLog);
+                Assert.Contains("RequestType AddEditMultiplePaymentsForEmployees for DB type DbtypeFenteVik not supported by client service", eventLog);
+                Assert.Contains("SentSignalRMessage=<" + unsupported.MessageId + ">", eventLog);
+            }
         }
 
         [Fact]

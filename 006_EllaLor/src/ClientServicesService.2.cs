@@ -814,21 +814,19 @@ namespace EllaLor {
                                     responseDictionary.Add(ErrorNotFound, "Employee not found or no audit records exist for employee " + employeeId);
                                 }
                             }
-                        } else if (dbListTable.DbType == DbTypeEnum.FenteVik) {
-                            if (msg.RequestType == Enums.ESignalRRequestType.PostChangedEmployees.ToString()) {
-                                WePostChangedEmployeeServices(dbListTable);
-                            } else if (msg.RequestType == Enums.ESignalRRequestType.GetEmployeesMasterView.ToString()) { 
-                                WeGetEmployeeServices(msg, dbListTable);
-                            } else if (msg.RequestType == Enums.ESignalRRequestType.GetEmployeesDetailedView.ToString() ||
-                                       msg.RequestType == Enums.ESignalRRequestType.GetEmployeesShortView.ToString()) { 
-                                WeGetEmployeeBasicOrDetailServices(msg, dbListTable, responseDictionary);
-                            } else if (msg.RequestType == Enums.ESignalRRequestType.GetEmployeesDetailedViewChangedSince.ToString() ||
-                                        msg.RequestType == Enums.ESignalRRequestType.GetEmployeesShortViewChangedSince.ToString()) { 
-                                WeGetEmployeeBasicOrDetailChangedSinceServices(msg, dbListTable, responseDictionary);
-                            }
+                        } else if (dbListTable.DbType == DbTypeEnum.FenteVik && msg.RequestType == Enums.ESignalRRequestType.PostChangedEmployees.ToString()) {
+                            WePostChangedEmployeeServices(dbListTable);
+                        } else if (dbListTable.DbType == DbTypeEnum.FenteVik && msg.RequestType == Enums.ESignalRRequestType.GetEmployeesMasterView.ToString()) { 
+                            WeGetEmployeeServices(msg, dbListTable);
+                        } else if (dbListTable.DbType == DbTypeEnum.FenteVik && (msg.RequestType == Enums.ESignalRRequestType.GetEmployeesDetailedView.ToString() ||
+                            msg.RequestType == Enums.ESignalRRequestType.GetEmployeesShortView.ToString())) { 
+                            WeGetEmployeeBasicOrDetailServices(msg, dbListTable, responseDictionary);
+                        } else if (dbListTable.DbType == DbTypeEnum.FenteVik && (msg.RequestType == Enums.ESignalRRequestType.GetEmployeesDetailedViewChangedSince.ToString() ||
+                            msg.RequestType == Enums.ESignalRRequestType.GetEmployeesShortViewChangedSince.ToString())) { 
+                            WeGetEmployeeBasicOrDetailChangedSinceServices(msg, dbListTable, responseDictionary);
                         } else {
-                            // This is reached for any Valbedor request type not listed above and
-                            // for any other database type.
+                            // This is reached for any request type not listed above for its
+                            // database type, and for any other database type.
                             LogMessageToDBAndConfig(dbListTable, MessageEnum.Error,
                                 "RequestType " + msg.RequestType + " for DB type " + dbListTable.DbType.ToString() + " not supported by client service", true);
                             msg.ResponseStatusCode = HttpStatusCode.BadRequest;

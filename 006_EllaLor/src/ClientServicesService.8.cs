@@ -515,6 +515,8 @@ namespace EllaLor
             catch (Exception ex)
             {
                 _config.LogMessage(dblt.DbDescription, MessageEnum.Error, "Unhandled Exception WeGetEmployeeBasicOrDetailServices: " + GetInnerExceptionMessages(ex));
+                msg.ResponseStatusCode = HttpStatusCode.InternalServerError;
+                msg.InternalError = "WeGetEmployeeBasicOrDetailServices Error: " + GetInnerExceptionMessages(ex);
             }
         }
 
@@ -561,6 +563,8 @@ namespace EllaLor
             catch (Exception ex)
             {
                 _config.LogMessage(dblt.DbDescription, MessageEnum.Error, "Unhandled Exception WeGetEmployeeBasicOrDetailChangedSinceServices: " + GetInnerExceptionMessages(ex));
+                msg.ResponseStatusCode = HttpStatusCode.InternalServerError;
+                msg.InternalError = "WeGetEmployeeBasicOrDetailChangedSinceServices Error: " + GetInnerExceptionMessages(ex);
             }
         }
 
