@@ -15,6 +15,7 @@ using SignalRCore;
 using SignalRHub;
 using WebApiViewModels.FenteVikPayrollViewModels;
 using WebApiViewModels.PayrollViewModels;
+using WebApiViewModels.Utils;
 using Xunit;
 
 namespace Tests
@@ -198,10 +199,16 @@ namespace Tests
         }
 
         [Fact]
-        public void WeSuperMappingReadsContributionTypesByDescription()
+        public void WeMappingReadsFenteVikCodesByDescription()
         {
-            var super = new EmployeeSuperContView();
             EvlaVo.McsSaExitCode exitCode;
+            var employees = WeDataMapper.MapWeEmployeeToEmployeeView(new List<WeEmployeeDetailView> { new WeEmployeeDetailView { EmployeeNo = "E1", Gender = "F",
+                WeEmployeeAllowance = new List<WeEmployeeAllowanceView>(), WeEmployeeBank = new List<WeEmployeeBankView>(),
+                WeEmployeeLeave = new List<WeEmployeeLeaveView>(), WeEmployeeSuper = new List<WeEmployeeSuperView>() } }, out exitCode);
+            Assert.Equal("Female", employees.Single().Gender);
+            Assert.Equal("M", EmployeeEnums.ToValbedor<EmployeeEnums.EWeGender>("Male"));
+
+            var super = new EmployeeSuperContView();
             WeDataMapper.MapWeSubSuperView(new WeEmployeeSuperView { EmployeeNo = "E1", ContributionType = "Salary Sacrifice", JoinDate = DateTime.MinValue, OutDate = new DateTime(2025, 6, 30) }, super, out exitCode);
             Assert.Equal(EvlaVo.McsSaExitCode.OK, exitCode);
             Assert.Equal("SalarySacrifice", super.ContributionType);

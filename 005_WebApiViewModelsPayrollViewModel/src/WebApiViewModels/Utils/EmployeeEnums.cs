@@ -99,7 +99,15 @@ namespace WebApiViewModels.Utils
             SuperannuationGuarantee = 0, AdditionalEmployer = 1, AdditionalEmployee = 2, SalarySacrifice = 3,
         }
 
-        public enum EWeGender { }
+        /// <summary>
+        /// The Web API's and the SQL Server payroll's gender words, with the code FenteVik keeps in
+        /// Employee.Gender (its LookupGender code).
+        /// </summary>
+        public enum EWeGender
+        {
+            [Description("M")] Male,
+            [Description("F")] Female,
+        }
 
         /// <summary>
         /// FenteVik's employment category numbers (Employee.EmploymentCategory).
