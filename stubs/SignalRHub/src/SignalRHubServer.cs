@@ -243,9 +243,9 @@ namespace SignalRHub
                     break;
                 case "DisconnectHubConnections":
                     var userNames = arguments[0].ToObject<List<string>>();
-                    foreach (var token2 in client.Registrations.Where(registration => userNames.Contains(registration.Value)).Select(registration => registration.Key).ToList())
+                    foreach (var registeredToken in client.Registrations.Where(registration => userNames.Contains(registration.Value)).Select(registration => registration.Key).ToList())
                     {
-                        client.Registrations.Remove(token2);
+                        client.Registrations.Remove(registeredToken);
                     }
                     break;
                 case "EndSendMessage":
