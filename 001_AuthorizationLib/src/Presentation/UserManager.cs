@@ -47,7 +47,7 @@ namespace AuthorizationLib.Presentation
             { 
                 if (disposing) 
                 { 
-                    _context.Dispose(); 
+                    _context?.Dispose(); 
                 } 
             } 
             this.disposed = true; 
@@ -359,9 +359,8 @@ namespace AuthorizationLib.Presentation
         {
             User user = GetUser(username);
 
-            // Throws when the username does not exist, because user is dereferenced before
-            // validation.
-            if (ValidateUser(user.LoginName, oldPassword))
+            // An unknown username returns false without validation.
+            if (user != null && ValidateUser(user.LoginName, oldPassword))
             {
                 user.PasswordHash = AuthenticationHelper.EncodePassword(newPassword);
                 _context.SaveChanges();
@@ -1188,7 +1187,7 @@ namespace AuthorizationLib.Presentation
                 DeleteUser(u.GuidId);
             }
 
-            foreach (var p in customer.PayrollDatabase)
+            foreach (var p in customer.PayrollDatabase.ToList())
             {
                 DeletePayrollDatabase(p.PayrollDatabaseToken);
             }
