@@ -25,7 +25,8 @@ namespace AuthorizationLib.Providers
         public string Resource { get; set; }
         public string UsersConfigKey { get; set; }
         public string RolesConfigKey { get; set; }
-        string reasonPhrase = "";
+        [ThreadStatic]
+        static string reasonPhrase;
 
         private void AddPayrollClaims(ClaimsIdentity identity, User user, Credentials credentials)
         {
@@ -111,7 +112,7 @@ namespace AuthorizationLib.Providers
             // https://www.owasp.org/index.php/HTTP_Response_Splitting
             // Cannot set Reason phrase with header that contains new line, OWASP
             actionContext.Response = AuthenticationHelper.CreateUnauthorizedResponse(actionContext.ControllerContext.Request);
-            actionContext.Response.ReasonPhrase = reasonPhrase.Replace("\n", "").Replace("\r", "");
+            actionContext.Response.ReasonPhrase = (reasonPhrase ?? "").Replace("\n", "").Replace("\r", "");
         }
         public override void OnAuthorization(HttpActionContext actionContext)
         {
