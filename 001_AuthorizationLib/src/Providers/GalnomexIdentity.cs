@@ -64,7 +64,7 @@ namespace AuthorizationLib.Providers
 
         public string UserType
         {
-            get { return this.FindFirst("UserType").Value; }
+            get { return this.FindFirst("UserType")?.Value; }
         }
 
         public string ApiVersion
