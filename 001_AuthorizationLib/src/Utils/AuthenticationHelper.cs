@@ -97,7 +97,7 @@ namespace AuthorizationLib.Utils
             {
                 try
                 {
-                    authValues = Encoding.ASCII.GetString(Convert.FromBase64String(authHeader.Parameter)).Split(':');
+                    authValues = Encoding.ASCII.GetString(Convert.FromBase64String(authHeader.Parameter)).Split(new[] { ':' }, 2);
                 }
                 catch (Exception ex)
                 {
@@ -161,7 +161,14 @@ namespace AuthorizationLib.Utils
                 credential = new Credentials();
                 if (tokenString != null)
                 {
-                    credential.PayrollToken = Encoding.ASCII.GetString(Convert.FromBase64String(tokenString));
+                    try
+                    {
+                        credential.PayrollToken = Encoding.ASCII.GetString(Convert.FromBase64String(tokenString));
+                    }
+                    catch (FormatException)
+                    {
+                        credential.PayrollToken = "";
+                    }
                 }
                 credential.Username = "";
                 credential.DisplayError = "Unable to parse Credentials";
