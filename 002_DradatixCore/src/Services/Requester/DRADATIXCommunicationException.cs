@@ -23,7 +23,7 @@ namespace Dradatix.Core.Services.Requester
 
         /// <summary>
         /// The inner exception becomes the underlying exception that the base class forwards Data,
-        /// StackTrace and ToString to.
+        /// Source and StackTrace to.
         /// </summary>
         internal SBRCommunicationException(string message, Exception inner) : base(message, inner)
         {

@@ -22,7 +22,7 @@ namespace Dradatix.Core.Services.Requester
         }
 
         /// <summary>
-        /// This constructor leaves underlyingException unset, so the overridden members below that
+        /// This constructor leaves underlyingException unset, so some overridden members below that
         /// read it throw a null reference exception.
         /// </summary>
         internal SBRException()
@@ -36,7 +36,7 @@ namespace Dradatix.Core.Services.Requester
         }
 
         /// <summary>
-        /// Only this constructor sets underlyingException; every override below forwards to it, so
+        /// Only this constructor sets underlyingException; several overrides below forward to it, so
         /// the inner exception passed here decides what callers see.
         /// </summary>
         internal SBRException(string message, Exception inner)
@@ -52,11 +52,11 @@ namespace Dradatix.Core.Services.Requester
         /// </summary>
         public override System.Collections.IDictionary Data
         {
-            // Returns the inner exception's dictionary, so entries added here land on the inner
-            // exception.
+            // Returns the inner exception's dictionary when there is one, so entries added here land
+            // on the inner exception.
             get
             {
-                return underlyingException.Data;
+                return underlyingException != null ? underlyingException.Data : base.Data;
             }
         }
 
@@ -84,9 +84,8 @@ namespace Dradatix.Core.Services.Requester
         [SecurityPermission(SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.SerializationFormatter)]
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
-            // Serialises the inner exception's state in place of this one's, so fields of this
-            // wrapper are not written.
-            underlyingException.GetObjectData(info, context);
+            // Serialises this exception's state, including its inner exception.
+            base.GetObjectData(info, context);
         }
 
         /// <summary>
@@ -113,7 +112,7 @@ namespace Dradatix.Core.Services.Requester
         {
             get
             {
-                return underlyingException.Source;
+                return underlyingException != null ? underlyingException.Source : base.Source;
             }
             set
             {
@@ -131,8 +130,9 @@ namespace Dradatix.Core.Services.Requester
         {
             get
             {
-                // Reports where the inner exception was thrown, not where this wrapper was thrown.
-                return underlyingException.StackTrace;
+                // Reports where the inner exception was thrown when there is one, else where this
+                // exception was thrown.
+                return underlyingException != null ? underlyingException.StackTrace : base.StackTrace;
             }
         }
 
@@ -142,9 +142,8 @@ namespace Dradatix.Core.Services.Requester
         /// <returns>A string representation of the current exception.</returns>
         public override string ToString()
         {
-            // Text comes from the inner exception alone, so the message given to this constructor
-            // does not appear.
-            return underlyingException.ToString();
+            // Text includes this exception's message and, when present, the inner exception.
+            return base.ToString();
         }
 
         /// <summary>
