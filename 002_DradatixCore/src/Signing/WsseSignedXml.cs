@@ -55,8 +55,9 @@ namespace Dradatix.Core.Signing
             // not looked up.
             if (elem == null && !(idValue ?? string.Empty).Contains("\""))
             {
-                // The first element in document order wins.
-                elem = document.SelectSingleNode("//*[@wsu:Id=\"" + idValue + "\"]", SbrSigningMessageInspector.NamespaceManager) as XmlElement;
+                // The id must match exactly one element; otherwise the reference does not resolve.
+                var nodes = document.SelectNodes("//*[@wsu:Id=\"" + idValue + "\"]", SbrSigningMessageInspector.NamespaceManager);
+                elem = nodes != null && nodes.Count == 1 ? nodes[0] as XmlElement : null;
             }
 
             return elem;
