@@ -27,6 +27,9 @@ namespace RalreNo
             this.IncomingFolder = sFTPIncomingFolder;
             this.OutgoingFolder = sFTPOutgoingFolder;
             this.IncomingLeaveFolder = sFTPIncomingLeaveFolder;
+            this.SftpProxyUrl = sFTPProxyUrl;
+            this.SftpUsername = sFTPProxyUsername;
+            this.SftpPassword = sFTPProxyPassword;
          }
 
         [DataMember]
