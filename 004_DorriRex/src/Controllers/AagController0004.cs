@@ -40,7 +40,7 @@ public class AagController0004
         List<string> earningsLocationRefs = new List<string>();
         List<int> attachedEmployeesId = new List<int>();
 
-        var sbrCtlr = new SbrController(_ctx);
+        using var sbrCtlr = new SbrController(_ctx);
         var sbrHeader = sbrCtlr.GetSbrHeaderById(sbrHeaderId);
         // The payroll controller shares the SBR controller's context, and the finally block
         // disposes it even when the read throws.
@@ -144,8 +144,8 @@ public class AagController0004
     /// </summary>
     public void SavePayEvntExportMsgToPayEvent(int sbrHeaderId, string msg)
     {
-        var pec = new PayEvnt0004Controller(_ctx);
-        var sbrCtlr = new SbrController(_ctx);
+        using var pec = new PayEvnt0004Controller(_ctx);
+        using var sbrCtlr = new SbrController(_ctx);
         var sbrHeader = sbrCtlr.GetSbrHeaderById(sbrHeaderId);
         if (sbrHeader == null)
         {
@@ -163,8 +163,8 @@ public class AagController0004
     /// </summary>
     public void SaveResponseToPayEvent(int sbrHeaderId, BatchLodgeQueryResult batchLodgeQueryResult)
     {
-        var pec = new PayEvnt0004Controller(_ctx);
-        var sbrCtlr = new SbrController(_ctx);
+        using var pec = new PayEvnt0004Controller(_ctx);
+        using var sbrCtlr = new SbrController(_ctx);
         var sbrHeader = sbrCtlr.GetSbrHeaderById(sbrHeaderId) ?? throw new ArgumentException("The pay event was not found.");
         int PayEventID = sbrHeader.SbrDocumentId;
 

@@ -55,7 +55,7 @@ namespace DorriRex.Controllers
             List<string> payEvntEmpMsg = new List<string>();
             List<int> tempIds = new List<int>();
 
-            SbrController sbrController = new SbrController(_ctx);
+            using SbrController sbrController = new SbrController(_ctx);
             var sbrHeader = sbrController.GetSbrHeaderById(sbrHeaderId);
 
             PayEvnt0003Controller payEvnt003Processor = new PayEvnt0003Controller(sbrController.ValbedorDbContext);
@@ -147,8 +147,8 @@ namespace DorriRex.Controllers
         public void SavePayEvntExportMsgToPayEvent(int sbrHeaderId, string msg)
         {
             //Get the sbrHeader ID from SbrHeaderId
-            SbrController sbrController = new SbrController(_ctx);
-            PayEvnt0003Controller payEvent = new PayEvnt0003Controller(_ctx);
+            using SbrController sbrController = new SbrController(_ctx);
+            using PayEvnt0003Controller payEvent = new PayEvnt0003Controller(_ctx);
 
             var sbrheaderByID = sbrController.GetSbrHeaderById(sbrHeaderId);
             if (sbrheaderByID == null)
@@ -160,8 +160,8 @@ namespace DorriRex.Controllers
         public void SaveResponseToPayEvent(int sbrHeaderId, payrollReportingResponse response)
         {
             //Get the sbrHeader ID from SbrHeaderId
-            SbrController sbrController = new SbrController(_ctx);
-            PayEvnt0003Controller payEvent = new PayEvnt0003Controller(_ctx);
+            using SbrController sbrController = new SbrController(_ctx);
+            using PayEvnt0003Controller payEvent = new PayEvnt0003Controller(_ctx);
 
             var sbrheaderByID = sbrController.GetSbrHeaderById(sbrHeaderId);
             string errorMsg = "";
