@@ -34,16 +34,20 @@ namespace DorriRex.Controllers
         
        public int GetMaxLeavePlanningId()
         {
-            // The sessions opened here are never closed, and nothing returns them to the caller.
+            // The sessions opened here are closed before returning.
             var valbedorContext = Helper.CreatePayrollSession(ValbedorDbContext);
-            var session = valbedorContext.OpenSession();
-            ISessionFactory commonContext = Helper.CreateCommonSession(ValbedorDbContext);
-            ISession commonSession = commonContext.OpenSession();
-            // The result of this call is not used afterwards.
-            var stagedEmployeeManager = new StagedEmployeeManager(session, commonSession);
-            var leavePlanningManager = new LeavePlanningManager(session);
-            int maxApiLeavePlanningId = leavePlanningManager.GetMaxApiLeavePlanningId();
-            return maxApiLeavePlanningId;
+            using (var session = valbedorContext.OpenSession())
+            {
+                ISessionFactory commonContext = Helper.CreateCommonSession(ValbedorDbContext);
+                using (ISession commonSession = commonContext.OpenSession())
+                {
+                    // The result of this call is not used afterwards.
+                    var stagedEmployeeManager = new StagedEmployeeManager(session, commonSession);
+                    var leavePlanningManager = new LeavePlanningManager(session);
+                    int maxApiLeavePlanningId = leavePlanningManager.GetMaxApiLeavePlanningId();
+                    return maxApiLeavePlanningId;
+                }
+            }
         }
 
        
