@@ -29,8 +29,8 @@ namespace DorriRex.Controllers
                 case messageStatus.SCHEMA_INVALID: return SbrEnums.SbrHeaderStatus.Failure;
                 case messageStatus.SCHEMA_INVALID_FROM_AGENT: return SbrEnums.SbrHeaderStatus.Failure;
                 case messageStatus.VALIDATION_FAILED_TECHNICAL: return SbrEnums.SbrHeaderStatus.Questioned;
-                case messageStatus.VALIDATION_FAILED_ALL: return SbrEnums.SbrHeaderStatus.Transacted;
-                case messageStatus.VALIDATION_FAILED_BUSINESS: return SbrEnums.SbrHeaderStatus.Lodged;
+                case messageStatus.VALIDATION_FAILED_ALL: return SbrEnums.SbrHeaderStatus.Failure;
+                case messageStatus.VALIDATION_FAILED_BUSINESS: return SbrEnums.SbrHeaderStatus.Failure;
                 case messageStatus.VALIDATION_FAILED_NO_CUSTOMERS: return SbrEnums.SbrHeaderStatus.Questioned;
                 case messageStatus.VALIDATION_OK: return SbrEnums.SbrHeaderStatus.Lodged;
                 case messageStatus.SCHEMA_OK: return SbrEnums.SbrHeaderStatus.Transacted;
