@@ -149,8 +149,8 @@ namespace DorriRex.Controllers
         }
 
         /// <summary>
-        /// On success, returns the bytes the native call wrote; on any nonzero result, returns a
-        /// zero-filled array the same length as the input.
+        /// On success, returns the bytes the native call wrote; on any nonzero result, throws an
+        /// IOException.
         /// </summary>
         public byte[] DecryptPdf(byte[] inPdfData)
         {
@@ -210,6 +210,10 @@ namespace DorriRex.Controllers
                             Console.Write(ex.Message);
                         }
                     }
+                }
+                else
+                {
+                    throw new IOException("Decryption of the PDF data failed.");
                 }
 
                 return outPdfData;

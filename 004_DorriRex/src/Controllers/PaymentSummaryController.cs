@@ -130,8 +130,8 @@ namespace DorriRex.Controllers
                 StringBuilder keyValidator = new StringBuilder("<KEY_VALIDATOR>");
                 byte[] outData = new byte[inPdfData.Length];
                 // The native call writes the decrypted copy beside the input with a ".pdf" suffix
-                // and returns 0 on success; on any other code the method returns a zeroed buffer
-                // the size of the input and leaves both temp files on disk.
+                // and returns 0 on success; on any other code the method throws and leaves both
+                // temp files on disk.
                 if (DecryptFile(SbFilename, SbOutputFolder, keyValidator) == 0) //Decrypt the file.  0 = Success
                 {
                     outData = File.ReadAllBytes(SbOutputFolder.ToString());
@@ -157,6 +157,10 @@ namespace DorriRex.Controllers
                             Console.Write(e.ToString());
                         }
                     }
+                }
+                else
+                {
+                    throw new IOException("Decryption of the PDF data failed.");
                 }
                 return outData;
             }
