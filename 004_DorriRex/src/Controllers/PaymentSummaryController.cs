@@ -76,7 +76,7 @@ namespace DorriRex.Controllers
             PaymentSummaryPDFView pdfView = paymentSummaryManager.GetPaymentSummaryPDFSingleView(empCode, financialYear);
             // Null or empty contents are passed back as they are, because there is nothing to
             // decrypt.
-            if (pdfView != null && pdfView.PDFContents.Count() > 0)
+            if (pdfView != null && pdfView.PDFContents != null && pdfView.PDFContents.Count() > 0)
             {
                 byte[] decryptedPdfData = DecryptPdf(pdfView.PDFContents);
                 pdfView.PDFContents = decryptedPdfData;
@@ -89,9 +89,9 @@ namespace DorriRex.Controllers
             PagedObject<PaymentSummaryPDFView> pdfView = paymentSummaryManager.GetPaymentSummaryPdfView(financialYear, page, pageSize);
             for (int i = 0; i < pdfView.Items.Count; i++)
             {
-                // Each item is decrypted on its own; an item with empty contents is left
+                // Each item is decrypted on its own; an item with null or empty contents is left
                 // unchanged.
-                if (pdfView.Items[i] != null && pdfView.Items[i].PDFContents.Count() > 0)
+                if (pdfView.Items[i] != null && pdfView.Items[i].PDFContents != null && pdfView.Items[i].PDFContents.Count() > 0)
                 {
                     byte[] decryptedPdfData = DecryptPdf(pdfView.Items[i].PDFContents);
                     pdfView.Items[i].PDFContents = decryptedPdfData;
