@@ -414,7 +414,7 @@ namespace DorriRex.Managers
         /// <summary>
         /// Returns one row per result of the procedure: leave type, user-defined leave class and
         /// hours rounded to 4 places. Null columns keep their defaults. Returns null for an empty
-        /// code, no rows, or any exception, so callers cannot tell failure from no data.
+        /// code or no rows; exceptions are passed on to the caller.
         /// </summary>
         public List<EmployeeUnprocessedLeaveView> GetEmployeeUnprocessedLeave(string empCode,
             ValbedorDbContext valbedorDbContext = null,
@@ -423,60 +423,53 @@ namespace DorriRex.Managers
             if (string.IsNullOrEmpty(empCode))
                 return null;
 
-            try
+            var sqlSP = ResourceHelper.SpFinaliseGetEmpLeaveBalances;
+            // The ZalsaZo flag switches to the procedure that totals unprocessed hours;
+            // both are called with the same three parameters.
+            if (ZalsaZo)
+                sqlSP = ResourceHelper.SpAPIGetTotalUnprocessedHours;
+
+            var _id = Helper.GetEmployeeIdByCode(_session, empCode);
+            var _leaveType = Helper.GetLeaveTypeIdByName(leaveType);
+            // -1 is passed when no user-defined leave class applies.
+            var _udlLveID = -1;
+
+            // The leave type is compared to the lowercase literal case-sensitively, so only an
+            // exact "userdefinedleave" looks up the class ID. GetUnpaidLeave compares ignoring
+            // case.
+            if (!string.IsNullOrEmpty(leaveCode) && leaveType == "UserDefinedLeave".ToLower())
+                _udlLveID = Helper.GetUuserDefinedLeaveIdByLeaveCode(_session, leaveCode);
+
+            var iList = _session.CreateSQLQuery(sqlSP)
+                .SetParameter("pEmpId", _id)
+                .SetParameter("pLeaveType", _leaveType)
+                .SetParameter("pUdlLeaveClassID", _udlLveID)
+                .List();
+            if (iList.Count <= 0) return null;
+
+            var unprocessedLeaveViews = new List<EmployeeUnprocessedLeaveView>();
+            for (var i = 0; i < iList.Count; i++)
             {
-                var sqlSP = ResourceHelper.SpFinaliseGetEmpLeaveBalances;
-                // The ZalsaZo flag switches to the procedure that totals unprocessed hours;
-                // both are called with the same three parameters.
-                if (ZalsaZo)
-                    sqlSP = ResourceHelper.SpAPIGetTotalUnprocessedHours;
+                var _unprocessedLeave = new EmployeeUnprocessedLeaveView();
+                _unprocessedLeave.EmpCode = empCode;
+                // The columns are read by position 0..2 and cast directly; a different column
+                // order or type from the procedure throws to the caller.
+                var column = ((object[])(iList[i]))[0];
+                if (column != null)
+                    _unprocessedLeave.LeaveType = (int)column;
 
-                var _id = Helper.GetEmployeeIdByCode(_session, empCode);
-                var _leaveType = Helper.GetLeaveTypeIdByName(leaveType);
-                // -1 is passed when no user-defined leave class applies.
-                var _udlLveID = -1;
+                column = ((object[])(iList[i]))[1];
+                if (column != null)
+                    _unprocessedLeave.UdlLeaveClassID = (int)column;
 
-                // The leave type is compared to the lowercase literal case-sensitively, so only an
-                // exact "userdefinedleave" looks up the class ID. GetUnpaidLeave compares ignoring
-                // case.
-                if (!string.IsNullOrEmpty(leaveCode) && leaveType == "UserDefinedLeave".ToLower())
-                    _udlLveID = Helper.GetUuserDefinedLeaveIdByLeaveCode(_session, leaveCode);
+                column = ((object[])(iList[i]))[2];
+                if (column != null)
+                    _unprocessedLeave.UnprocesedHours = Math.Round((double)column, 4);
 
-                var iList = _session.CreateSQLQuery(sqlSP)
-                    .SetParameter("pEmpId", _id)
-                    .SetParameter("pLeaveType", _leaveType)
-                    .SetParameter("pUdlLeaveClassID", _udlLveID)
-                    .List();
-                if (iList.Count <= 0) return null;
-
-                var unprocessedLeaveViews = new List<EmployeeUnprocessedLeaveView>();
-                for (var i = 0; i < iList.Count; i++)
-                {
-                    var _unprocessedLeave = new EmployeeUnprocessedLeaveView();
-                    _unprocessedLeave.EmpCode = empCode;
-                    // The columns are read by position 0..2 and cast directly; a different column
-                    // order or type from the procedure throws and ends in a null return.
-                    var column = ((object[])(iList[i]))[0];
-                    if (column != null)
-                        _unprocessedLeave.LeaveType = (int)column;
-
-                    column = ((object[])(iList[i]))[1];
-                    if (column != null)
-                        _unprocessedLeave.UdlLeaveClassID = (int)column;
-
-                    column = ((object[])(iList[i]))[2];
-                    if (column != null)
-                        _unprocessedLeave.UnprocesedHours = Math.Round((double)column, 4);
-
-                    unprocessedLeaveViews.Add(_unprocessedLeave);
-                }
-
-                return unprocessedLeaveViews;
+                unprocessedLeaveViews.Add(_unprocessedLeave);
             }
-            catch
-            {
-                return null;
-            }
+
+            return unprocessedLeaveViews;
         }
 
         /// <summary>
@@ -491,50 +484,43 @@ namespace DorriRex.Managers
             if (string.IsNullOrEmpty(empCode) || string.IsNullOrEmpty(leaveType))
                 return null;
 
-            try
+            var sqlSP = ResourceHelper.SpGetUnpaidLeaveFinaliseBalance;
+
+            var _id = Helper.GetEmployeeIdByCode(_session, empCode);
+            var _leaveType = Helper.GetLeaveTypeIdByName(leaveType);
+            var _udlLveID = -1;
+
+            if (!string.IsNullOrEmpty(leaveCode) && string.Equals(leaveType, "UserDefinedLeave", StringComparison.OrdinalIgnoreCase))
+                _udlLveID = Helper.GetUuserDefinedLeaveIdByLeaveCode(_session, leaveCode); 
+
+            var iList = _session.CreateSQLQuery(sqlSP)
+                .SetParameter("pEmpId", _id)
+                .SetParameter("pLeaveType", _leaveType)
+                .SetParameter("pUdlLeaveClassID", _udlLveID)
+                .List();
+            if (iList.Count <= 0) return null;
+
+            var unpaidLeaveBalanceViews = new List<EmployeeUnpaidLeaveBalanceView>();
+            for (var i = 0; i < iList.Count; i++)
             {
-                var sqlSP = ResourceHelper.SpGetUnpaidLeaveFinaliseBalance;
+                var leaveBalanceView = new EmployeeUnpaidLeaveBalanceView();
+                var column = ((object[])(iList[i]))[1];
+                if (column != null)
+                    leaveBalanceView.StartDate = (DateTime)column;
+                column = ((object[])(iList[i]))[2];
+                if (column != null)
+                    leaveBalanceView.EndDate = (DateTime)column;
+                column = ((object[])(iList[i]))[4];
+                if (column != null)
+                    leaveBalanceView.UnprocessedHours = Math.Round((double)column, 4);
+                column = ((object[])(iList[i]))[6];
+                if (column != null)
+                    leaveBalanceView.ReferenceNumber = (string)column;
 
-                var _id = Helper.GetEmployeeIdByCode(_session, empCode);
-                var _leaveType = Helper.GetLeaveTypeIdByName(leaveType);
-                var _udlLveID = -1;
-
-                if (!string.IsNullOrEmpty(leaveCode) && string.Equals(leaveType, "UserDefinedLeave", StringComparison.OrdinalIgnoreCase))
-                    _udlLveID = Helper.GetUuserDefinedLeaveIdByLeaveCode(_session, leaveCode); 
-
-                var iList = _session.CreateSQLQuery(sqlSP)
-                    .SetParameter("pEmpId", _id)
-                    .SetParameter("pLeaveType", _leaveType)
-                    .SetParameter("pUdlLeaveClassID", _udlLveID)
-                    .List();
-                if (iList.Count <= 0) return null;
-
-                var unpaidLeaveBalanceViews = new List<EmployeeUnpaidLeaveBalanceView>();
-                for (var i = 0; i < iList.Count; i++)
-                {
-                    var leaveBalanceView = new EmployeeUnpaidLeaveBalanceView();
-                    var column = ((object[])(iList[i]))[1];
-                    if (column != null)
-                        leaveBalanceView.StartDate = (DateTime)column;
-                    column = ((object[])(iList[i]))[2];
-                    if (column != null)
-                        leaveBalanceView.EndDate = (DateTime)column;
-                    column = ((object[])(iList[i]))[4];
-                    if (column != null)
-                        leaveBalanceView.UnprocessedHours = Math.Round((double)column, 4);
-                    column = ((object[])(iList[i]))[6];
-                    if (column != null)
-                        leaveBalanceView.ReferenceNumber = (string)column;
-
-                    unpaidLeaveBalanceViews.Add(leaveBalanceView);
-                }
-
-                return unpaidLeaveBalanceViews;
+                unpaidLeaveBalanceViews.Add(leaveBalanceView);
             }
-            catch
-            {
-                return null;
-            }
+
+            return unpaidLeaveBalanceViews;
         }
 
         /// <summary>
@@ -664,7 +650,7 @@ namespace DorriRex.Managers
             }
             else
             {
-                response.Items = leaveBal;
+                response.Items = leaveBal.Skip((page - 1) * pageSize).Take(pageSize).ToList();
                 var totalRecords = leaveBal.Count();
                 // Ceiling division: 25 records at pageSize 10 gives 2, plus 1 for the remainder,
                 // so 3 pages. A pageSize of 0 throws DivideByZeroException.
@@ -753,7 +739,7 @@ namespace DorriRex.Managers
                 if (result.Any())
                     empLeaveDefList.AddRange(result);
 
-                // Null, meaning none found or a failure, is skipped, so those employees get zero
+                // Null, meaning none found, is skipped, so those employees get zero
                 // unprocessed hours.
                 var _unProcessedhoursList = this.GetEmployeeUnprocessedLeave(item);
                 if (_unProcessedhoursList != null)
@@ -771,7 +757,7 @@ namespace DorriRex.Managers
             }
             else
             {
-                response.Items = leaveBavanceViews;
+                response.Items = leaveBavanceViews.Skip((page - 1) * pageSize).Take(pageSize).ToList();
                 var totalRecords = leaveBavanceViews.Count();
                 // Same ceiling page count as in GetEmployeeLeaveBalancesChangedSince; a pageSize
                 // of 0 throws.
@@ -883,14 +869,13 @@ namespace DorriRex.Managers
                     if (leaveList[i].PostEntHours != null)
                         resultList[i].DefPostEntHours = Math.Round(leaveList[i].PostEntHours.Value, 4);
                     // HoursPerDay > 0 is false for null, so no division by zero happens.
-                    // PostEntHours.Value still assumes hours are present whenever HoursPerDay is
-                    // positive; a null would throw and, through the catch, return null for the
-                    // whole list.
-                    if (leaveList[i].HoursPerDay > 0)
+                    // Rows without PostEntHours or PostProHours leave DefPostEntDays or DefPostProDays
+                    // unset.
+                    if (leaveList[i].HoursPerDay > 0 && leaveList[i].PostEntHours != null)
                         resultList[i].DefPostEntDays = Math.Round(leaveList[i].PostEntHours.Value / leaveList[i].HoursPerDay.Value, 4);
                     if (leaveList[i].PostProHours != null)
                         resultList[i].DefPostProHours = Math.Round(leaveList[i].PostProHours.Value, 4);
-                    if (leaveList[i].HoursPerDay > 0)
+                    if (leaveList[i].HoursPerDay > 0 && leaveList[i].PostProHours != null)
                         resultList[i].DefPostProDays = Math.Round(leaveList[i].PostProHours.Value / leaveList[i].HoursPerDay.Value, 4);
                     resultList[i].Grant = leaveList[i].Grant;
                     resultList[i].NonEntMet = leaveList[i].NonEntMet;
