@@ -111,7 +111,7 @@ namespace DorriRex.Managers {
                     return _session.Query<LeaveApplication>().ToList();
                 }
                 if (filterBy == Enums.GetLeaveApplicationFilters.Outstanding) {
-                    return _session.Query<LeaveApplication>().Where(x => x.Processed == true).ToList();
+                    return _session.Query<LeaveApplication>().Where(x => x.Processed == false).ToList();
                 }
             }
             else {
@@ -127,7 +127,7 @@ namespace DorriRex.Managers {
                     return _session.Query<LeaveApplication>().Where(x => x.EmployeeID == empId).ToList();
                 }
                 if (filterBy == Enums.GetLeaveApplicationFilters.Outstanding) {
-                    return _session.Query<LeaveApplication>().Where(x => x.Processed == true).Where(x => x.EmployeeID == empId).ToList();
+                    return _session.Query<LeaveApplication>().Where(x => x.Processed == false).Where(x => x.EmployeeID == empId).ToList();
                 }
             }
             // A filter value not handled above also gives null.
