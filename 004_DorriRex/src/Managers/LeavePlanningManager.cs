@@ -139,7 +139,7 @@ namespace DorriRex.Managers
 
                 if (filterBy == Enums.GetLeavePlanningFilters.Outstanding)
                 {
-                    return _session.Query<LeavePlanning>().Where(x => x.Processed == true).ToList();
+                    return _session.Query<LeavePlanning>().Where(x => x.Processed == false).ToList();
                 }
             }
             else
@@ -164,7 +164,7 @@ namespace DorriRex.Managers
 
                 if (filterBy == Enums.GetLeavePlanningFilters.Outstanding)
                 {
-                    return _session.Query<LeavePlanning>().Where(x => x.Processed == true).Where(x => x.EmployeeID == id).ToList();
+                    return _session.Query<LeavePlanning>().Where(x => x.Processed == false).Where(x => x.EmployeeID == id).ToList();
                 }
             }
 
@@ -360,9 +360,9 @@ namespace DorriRex.Managers
                     leavePlanning.LeaveHoursTaken = (double)leavePlanningRequest.HoursTaken.Value;
                 }
 
-                // LeaveDaysTaken is never set earlier on this new entity, so this inner copy of
-                // DaysTaken only runs if the entity starts with a value.
-                if (leavePlanning.LeaveDaysTaken.HasValue)
+                // LeaveDaysTaken is never set earlier on this new entity, so DaysTaken is copied
+                // whenever the request supplies it.
+                if (!leavePlanning.LeaveDaysTaken.HasValue)
                 {
                     if (leavePlanningRequest.DaysTaken.HasValue)
                     {
