@@ -69,7 +69,7 @@ namespace DorriRex.Managers
             else if (minAdviceNumber > 0)
                 sqlStatement += " and A.iAdviceNo >= " + minAdviceNumber.ToString() + " ";
 
-            sqlStatement += " ORDER BY iEmployeeID ASC";
+            sqlStatement += " ORDER BY iEmployeeID ASC, A.iAdviceNo ASC";
 
             return _payrollSession.CreateSQLQuery(sqlStatement)
                 .AddEntity(typeof(PayAdviceSummaryWithZalsaZoIdView))
