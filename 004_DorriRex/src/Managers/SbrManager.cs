@@ -100,12 +100,13 @@ namespace DorriRex.Managers
             }
             catch (Exception)
             {
-                // Failures are rolled back and swallowed; callers get no signal that the delete
-                // did not happen.
+                // Failures are rolled back and the original exception is passed on to the caller.
                 if (transaction.IsActive)
                 {
                     transaction.Rollback();
                 }
+
+                throw;
             }
         }
     }

@@ -108,7 +108,7 @@ namespace EvlaVo.Managers
 
         /// <summary>
         /// The header and the connection are deleted in one transaction. A failure rolls back both
-        /// and is not rethrown, so the caller gets no error.
+        /// and the exception is passed on to the caller.
         /// </summary>
         public void DeleteSbrConnection(SbrHeader sbrHeader, SbrConnection sbrConnection)
         {
@@ -129,6 +129,8 @@ namespace EvlaVo.Managers
                 {
                     transaction.Rollback();
                 }
+
+                throw;
             }
         }
     }
