@@ -82,9 +82,10 @@ namespace DorriRex.Managers
                     $" values " +
                     $"(199, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, :pmSeverity, :pmDetails, :pmAddInfo, 'MCS')";
 
-                // :pmAddInfo appears in the SQL but is never given a value.
+                // :pmAddInfo is written as an empty string.
                 _payrollSession.CreateSQLQuery(sqlQuery)
                     .SetParameter("pmSeverity", severity)
+                    .SetParameter("pmAddInfo", string.Empty)
                     .SetParameter("pmDetails", message).UniqueResult();
         }
     }
