@@ -15,7 +15,7 @@ namespace DorriRex.Mappings
       // Types ending in View use id plus the name without its 4-character suffix, unless listed
       // below. Table names for these come from TableNameConvention, so a renamed view needs both
       // conventions kept in step.
-      if (instance.EntityType.Name.EndsWith("View")) {
+      if (instance.EntityType.Name.EndsWith("View") && !String.Equals(instance.EntityType.Name, "AuditView")) {
         if (String.Equals(instance.EntityType.Name, "EmployeeBasicView")) {
           idColumnName = "idEmployee";
         } else if (String.Equals(instance.EntityType.Name, "PayAdvicePDFIdsView")) {
