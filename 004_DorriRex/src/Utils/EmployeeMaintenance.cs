@@ -18,10 +18,10 @@ namespace DorriRex.Utils
         public static ChangeEmployeeView GetEmployeeChanges(ISession session, DateTime fromDate, DateTime toDate)
         {
             ChangeEmployeeView result = null;
-            // The query result is discarded and null is always returned, so callers must handle a
-            // null view.
+            // The first matching view is returned, or null when no changed employees are found, so
+            // callers must handle a null view.
             var emps = session.CreateSQLQuery(
-                "select  E.cEmpCode 'Employee Code'," +
+                "select  E.cEmpCode 'EmpCode'," +
         "\t\tE.cSurname 'Surname'," +
         "\t\tE.cFirstName 'FirstName'," +
         "\t\tT.cTitle 'Title'," +
@@ -45,7 +45,7 @@ namespace DorriRex.Utils
         "\t\tE.cPostalAdd1 'PostalStreet'," +
         "\t\tE.cPostalAdd2 'PostalSuburbCity'," +
         "\t\tPOS.cStateDescription 'PostalState'," +
-        "\t\tE.cPostalPostalCode 'PostalPoscode'," +
+        "\t\tE.cPostalPostalCode 'PostalPostcode'," +
         "\t\tPOC.cCountryName 'PostalCountry'," +
         "\t\tE.cTelephone1 'Telephone1'," +
         "\t\tE.cTelephone2 'Telephone2'," +
@@ -54,25 +54,7 @@ namespace DorriRex.Utils
         "\t\tPF.cCode 'PayFrequency'," +
         "\t\tL.cLocation 'Location'," +
         "\t\tPP.cPayPoint 'PayPoint'," +
-        "\t\tET.cEmploymentType 'EmploymentType'," +
-        "\t\tCA.cCostCode 'DefaultCostAccount'," +
         "\t\tPM.cPayMethod 'PaymentMethod'," +
-        "\t\tcase E.iGenerateAutopay" +
-        "\t\t\twhen 0 then 'Yes'" +
-        "\t\t\twhen 1 then 'No'" +
-        "\t\t\twhen 2 then 'Suspend'" +
-        "\t\t\twhen 3 then 'Workplanner'" +
-        "\t\tend as 'AutoPay'," +
-        "\t\tE.bTerminated as 'EmployeeTerminated'," +
-        "\t\tcase" +
-        "\t\t\twhen E.dTerminationDate < 5 then ''" +
-        "\t\t\telse E.dTerminationDate" +
-        "\t\tend as 'TerminationDate'," +
-        "\t\tTR.cTerminationReason as 'Termination Reason'," +
-        "\t\tCH.cCode as 'ContractHoursCode'," +
-        "\t\tCH.fHoursPerDay," +
-        "\t\tCH.fDaysPerWeek," +
-        "\t\tCH.fHoursPerDay * CH.fDaysPerWeek 'ContractHoursPerWeek'," +
         "\t\tWC.cCode 'WorkersCompCode'" +
 "    from _iptblEmployee E" +
 "    left Join _iptblTitle T ON E.iTitleID = T.idTitle" +
@@ -99,7 +81,8 @@ namespace DorriRex.Utils
                                 "                         and A.cTableName = '_iptblEmployee');")
             .SetResultTransformer(new AliasToBeanResultTransformer(typeof(ChangeEmployeeView)))
             .List();
-            // Still null here regardless of how many rows the query found.
+            result = emps.Cast<ChangeEmployeeView>().FirstOrDefault();
+            // Null here only when the query found no rows.
             return result;
         }
     }
