@@ -173,7 +173,7 @@ namespace DorriRex.Utils
                     else if (iFieldType == 4)//Boolean type
                     {
                         // Any non-zero stored bit is written as 'True'.
-                        strUdf = strCol + "=' + ISNULL((case " + strCol + " when 0 then 'False' else 'True' end), '')";
+                        strUdf = strCol + "=' + ISNULL((case when " + strCol + " = 0 then 'False' when " + strCol + " is not null then 'True' end), '')";
                     }
                     else if (iFieldType == 3)//Date type
                     {
