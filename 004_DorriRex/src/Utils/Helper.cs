@@ -620,9 +620,8 @@ namespace DorriRex.Utils
             if (listForComputed.Count <= 0)
                 return hours;
 
-            // Unboxing a NULL hours value, which happens when there are no contract hours, throws
-            // here.
-            hours = (int)listForComputed[0];
+            // A NULL hours value, which happens when there are no contract hours, gives 0.
+            hours = listForComputed[0] != null ? (int)listForComputed[0] : 0;
             return hours;
         }
         /// <summary>
@@ -914,10 +913,9 @@ namespace DorriRex.Utils
             if (emailAddress.Substring(1, 1) == "\\")
             {
                 // Deletes the employee's matching email rows, then returns the smallest remaining
-                // email id, or 0. The scalar is registered as "id" while the SQL aliases the
-                // column EmailId.
-                var listForComputed = session.CreateSQLQuery(@"declare @EmployeeID int; select @EmployeeID = idEmployee from _iptblEmployee where cEmpCode = :pEmpCode; delete from _iptblEmployeeEmail where iEmployeeID = @EmployeeID and (''+ cEmail = @pEmail or @pEmail = ''); declare @EmailID int; select @EmailID = min(idEmail) from _iptblEmployeeEmail where iEmployeeID = @EmployeeID select isnull(@EmailID,0) as EmailId")
-                    .AddScalar("id", NHibernateUtil.Int32).SetParameter("pEmpCode", empCode).SetParameter("pEmail", emailAddress).List();
+                // email id, or 0. The scalar is registered as "EmailId", matching the SQL alias.
+                var listForComputed = session.CreateSQLQuery(@"declare @EmployeeID int; select @EmployeeID = idEmployee from _iptblEmployee where cEmpCode = :pEmpCode; delete from _iptblEmployeeEmail where iEmployeeID = @EmployeeID and (''+ cEmail = :pEmail or :pEmail = ''); declare @EmailID int; select @EmailID = min(idEmail) from _iptblEmployeeEmail where iEmployeeID = @EmployeeID select isnull(@EmailID,0) as EmailId")
+                    .AddScalar("EmailId", NHibernateUtil.Int32).SetParameter("pEmpCode", empCode).SetParameter("pEmail", emailAddress).List();
                 if (listForComputed.Count <= 0)
                     return result;
                 // The result is 0 when the employee has no emails left.
@@ -1073,13 +1071,13 @@ namespace DorriRex.Utils
             string result = string.Empty;
             // Known fields become <Name>value</Name> elements. Unknown fields are reported on
             // status and left out. For example "A=1;X=2", with only A defined, gives "<A>1</A>"
-            // plus an error for X. Values are not escaped, so characters such as < or & pass into
-            // the XML text as they are.
+            // plus an error for X. Values are escaped, so characters such as < or & become XML
+            // entities in the text.
             foreach (var field in arrFldVal)
             {
                 if (payrollUserDefinedFields.Contains(field.Key))
                 {
-                    result += string.Format("<{0}>{1}</{0}>", field.Key, field.Value);
+                    result += string.Format("<{0}>{1}</{0}>", field.Key, System.Security.SecurityElement.Escape(field.Value));
                 }
                 else
                 {
@@ -1200,7 +1198,7 @@ namespace DorriRex.Utils
 				 where (@Type = '')  or (@Type ='SuperCategory' and (@Code = cCode or @Code = '')) 
 				 union  
 				select 'EmployeeContribution' as [Type], 1 as [id], cCode as [Code], cDescription as [Description] from _iptblAdditionsDeductions 
-				 where (bEmployeeContribution = 1) and ((@Type = '') or (@Type = cCode and (@Code = 'EmployeeContribution' or @Code = ''))) 
+				 where (bEmployeeContribution = 1) and ((@Type = '') or (@Type = 'EmployeeContribution' and (@Code = cCode or @Code = ''))) 
 				 union  
 				select 'EmployerContribution' as [Type], 1 as [id], cCode as [Code], cDescription as [Description] from _iptblSuperScheme 
 				 where (@Type = '') or (@Type ='EmployerContribution' and (@Code = cCode or @Code = '')) 
@@ -1290,8 +1288,8 @@ namespace DorriRex.Utils
             try
             {
                 // The year filter is on the calendar year of dPeriodEnd. The subquery's
-                // document-type test refers to the outer row A, so the MAX is taken over every
-                // document type for that employee and period.
+                // document-type test applies to its own rows, so the MAX is taken over payment
+                // summaries only for that employee and period.
                 string sqlStatement = @" DECLARE @financialYear INT; SET @financialYear = :pFinancialYear; DECLARE @dbToken VARCHAR(50); SET @dbToken = :pDbToken; SELECT COUNT(*) AS [count] FROM _etblAttachments A " +
                                         " WHERE YEAR(A.dPeriodEnd) = @financialYear " +
                                         " AND A.cPayrollLinkToken = @dbToken " +
@@ -1302,7 +1300,7 @@ namespace DorriRex.Utils
                                                             " WHERE cEmpCode = A.cEmpCode " +
                                                             " AND dPeriodEnd = A.dPeriodEnd " +
                                                             " AND cPayrollLinkToken = A.cPayrollLinkToken " +
-                                                            " AND A.cDocumentType = 'Payment Summary')\t";
+                                                            " AND cDocumentType = 'Payment Summary')\t";
 
                 var rc = session.CreateSQLQuery(sqlStatement).SetParameter("pFinancialYear", financialYear)
                     .SetParameter("pDbToken", dbToken).List<int>();
@@ -1481,7 +1479,7 @@ namespace DorriRex.Utils
 
             if (listForComputed.Count > 0)
             {
-                return (List<string>)listForComputed;
+                return listForComputed.Cast<object[]>().SelectMany(r => r.Select(v => v == null ? null : v.ToString())).ToList();
             }
 
             return null;
