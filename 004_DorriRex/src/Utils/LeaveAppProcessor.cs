@@ -128,7 +128,7 @@ namespace DorriRex.Utils
                     {
                         // The library returns dates as yyyyMMdd integers. If it leaves a date at
                         // 0, ParseExact throws a FormatException. The general catch below then
-                        // ends the loop and returns only the entries built so far.
+                        // ends the loop and rethrows it as an ApplicationException.
                         var el = new EmployeeLeaveForecastView()
                         {
                             EmpCode = empCode,
@@ -189,9 +189,9 @@ namespace DorriRex.Utils
             }
             catch (Exception e)
             {
-                // Any other exception is only written to the console. The caller then gets the
-                // partial list with no sign that it failed.
-                Console.WriteLine(e.Message);
+                // Any other exception is rethrown as an ApplicationException, so the caller never
+                // gets a partial list.
+                HandleError(e);
             }
 
             return empLveList;
@@ -298,7 +298,7 @@ namespace DorriRex.Utils
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message);
+                HandleError(e);
             }
 
             return empLveList;
@@ -578,7 +578,7 @@ namespace DorriRex.Utils
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message);
+                HandleError(e);
             }
 
             // The loop iterates over a copy, because removing from a list while enumerating it
@@ -707,7 +707,7 @@ namespace DorriRex.Utils
 
                         
                         // emplvView[i] relies on exactly one Add per iteration. If an exception
-                        // stops the loop, the list holds only the entries before the failure.
+                        // stops the loop, it is rethrown and no list is returned.
                         emplvView.Add(new EmployeesLeaveBalanceView());
                         emplvView[i].EmpCode = empLeaveDefList[i].EmpCode;
                         emplvView[i].idEmployeeLeave = empLeaveDefList[i].idEmployeeLeave;
@@ -729,8 +729,8 @@ namespace DorriRex.Utils
                         emplvView[i].FirstEntPeriod = empLeaveDefList[i].FirstEntPeriod;
                         emplvView[i].HoursPerDay = hrsPerDay[i];
                         // PostEntHours and PostProHours on the definition must be set, because
-                        // .Value throws on null. That would land in the general catch and return
-                        // the partial list.
+                        // .Value throws on null. That would land in the general catch and be
+                        // rethrown as an ApplicationException.
                         emplvView[i].DefPostEntHours = Math.Round(empLeaveDefList[i].PostEntHours.Value, 4);
                         emplvView[i].DefPostEntDays = (hrsPerDay[i] > 0) == true ? Math.Round(empLeaveDefList[i].PostEntHours.Value / hrsPerDay[i], 4) : 0;
                         emplvView[i].DefPostProHours = Math.Round(empLeaveDefList[i].PostProHours.Value, 4);
@@ -769,7 +769,7 @@ namespace DorriRex.Utils
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message);
+                HandleError(e);
             }
 
             return emplvView;
