@@ -918,7 +918,7 @@ namespace DorriRex.Utils
 		                select * 
 		                from inserted i 
 		                full outer join deleted d on d.idEmployeeSuperFund = i.idEmployeeSuperFund
-		                where (i.iEmployeeID in (select iEmployeeID from _iptblEmployeesChanged))
+		                where (isnull(i.iEmployeeID, d.iEmployeeID) in (select iEmployeeID from _iptblEmployeesChanged))
 		                and (isnull(i.iFundID,0) <> isnull(d.iFundID,0) or
 			                isnull(i.cMembershipNumber,'''') <> isnull(d.cMembershipNumber,'''') or
 			                isnull(i.dDateJoined,0) <> isnull(d.dDateJoined,0))
