@@ -194,9 +194,9 @@ namespace EllaLor
 
         private void Sigc_StateChangedEvent(object sender, SignalRClientLib.StateChangedEventArgs e)
         {
-            // Invoked directly without a null check, so it throws if nothing has subscribed to
+            // Routed through OnLogMessage, which does nothing if nothing has subscribed to
             // LogMesssage.
-            LogMesssage(e.Message, "SignalRConnect");
+            OnLogMessage(e.Message, "SignalRConnect");
         }
 
         /// <summary>
