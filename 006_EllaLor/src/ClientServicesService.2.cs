@@ -303,6 +303,7 @@ namespace EllaLor {
                                     if (pageSize > 100) {
                                         msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                                         msg.Response = "PayAdvicePDF supports a page size up to 10 at a time";
+                                        responseDictionary.Add(ErrorBadRequest, msg.Response);
                                     } else if (msg.RequestParams.ContainsKey("periodEndFromDate")) {
                                         DateTime.TryParse(msg.RequestParams["periodEndFromDate"], out DateTime periodEndFromDateVar);
                                         var periodEndFromDate = periodEndFromDateVar;
@@ -320,9 +321,11 @@ namespace EllaLor {
                                         var getPayAvice = payAdviceController.GetPayAdviceSummary(periodEndFromDate, periodEndToDate, empCode, page, pageSize);
                                         msg.Response = JsonConvert.SerializeObject(getPayAvice);
                                     }
-                                    // OK is set after both inner branches. When periodEndFromDate
-                                    // is missing, no summary is produced.
-                                    msg.ResponseStatusCode = HttpStatusCode.OK;
+                                    // OK is set after both inner branches unless the size was
+                                    // refused. When periodEndFromDate is missing, no summary is produced.
+                                    if (pageSize <= 100) {
+                                        msg.ResponseStatusCode = HttpStatusCode.OK;
+                                    }
                                 }
 
                                 if (msg.RequestType == Enums.ESignalRRequestType.GetPayAdvicePayFrequency.ToString()) {
@@ -347,13 +350,14 @@ namespace EllaLor {
                                     if (pageSize > 100) {
                                         msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                                         msg.Response = "PayAdvicePDF supports a page size up to 10 at a time";
+                                        responseDictionary.Add(ErrorBadRequest, msg.Response);
+                                    } else {
+                                        // This summary runs and sets OK only when the size check
+                                        // above did not match.
+                                        var getPayAvice = payAdviceController.GetPayAdviceSummary(changedSince, payFrequency, page, pageSize);
+                                        msg.Response = JsonConvert.SerializeObject(getPayAvice);
+                                        msg.ResponseStatusCode = HttpStatusCode.OK;
                                     }
-
-                                    // This summary runs and sets OK whether or not the size check
-                                    // above matched.
-                                    var getPayAvice = payAdviceController.GetPayAdviceSummary(changedSince, payFrequency, page, pageSize);
-                                    msg.Response = JsonConvert.SerializeObject(getPayAvice);
-                                    msg.ResponseStatusCode = HttpStatusCode.OK;
                                 }
 
                                 if (msg.RequestType == Enums.ESignalRRequestType.GetPayAdvice.ToString()) {
