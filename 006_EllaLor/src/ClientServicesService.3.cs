@@ -128,9 +128,9 @@ namespace EllaLor
             if (_config.DbListArray.Where(x => x.DbType == DbTypeEnum.SqlDatabase).ToList().Count > 0)
             {
                 // Only the first SQL database with an API key, user name and password is checked.
-                // If none has all three, FirstOrDefault yields null and GetValbedorDBContext is
-                // handed that null.
+                // If none has all three, the check is skipped.
                 var dblt = _config.DbListArray.Where(x => x.DbType == DbTypeEnum.SqlDatabase && x.ApiConnection.ApiKey != null && x.ApiConnection.UserName != null && x.ApiConnection.Password != null).FirstOrDefault();
+                if (dblt == null) return;
                 var systemSettingsController = new SystemSettingsController(GetValbedorDBContext(dblt));
                 // The payroll schema must already hold the country columns on both the employee
                 // table and the staged employee table. Either one missing stops the service.
