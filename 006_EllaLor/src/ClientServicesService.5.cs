@@ -326,10 +326,11 @@ namespace EllaLor
                                             EChangeStatus.Failed.ToString())
                                         {
                                             LogMessageToDBAndConfig(dblt, MessageEnum.Error, "Stopped processing due to errors.");
-                                            // A Failed status with an error message stops the
-                                            // whole loop before its status is posted, so the
+                                            // A Failed status with an error message is posted
+                                            // back and then stops the whole loop, so the
                                             // remaining rows stay in Received status for a later
                                             // run.
+                                            wac.PostMifDataStatusUpdate(statusUpdateView);
                                             break;
                                         }
 
