@@ -275,10 +275,9 @@ namespace EllaLor
             if (response == null)
             {
                 _config.LogMessage(ApplicationSource, ClientServicesConfigLib.MessageEnum.Error, "Error when connecting to the Hub.");
-                // This reschedules the interval timer while the callback is still running, so the
-                // pause set at the start of the tick no longer holds. The finally block in
-                // IntervalTimer_Elapsed rearms it again afterwards.
-                RearmIntervalTimer();
+                // The interval timer stays paused while the callback is still running. The finally
+                // block in IntervalTimer_Elapsed rearms it afterwards.
+                PauseIntervalTimer();
                 return;
             }
 
@@ -300,6 +299,10 @@ namespace EllaLor
 
                 foreach (ClientServicesConfigLib.DbListTable dblt in _config.DbListArray)
                 {
+                    if (string.IsNullOrEmpty(dblt.ApiConnection.ApiKey) || string.IsNullOrEmpty(dblt.ApiConnection.UserName) || string.IsNullOrEmpty(dblt.ApiConnection.Password))
+                    {
+                        continue;
+                    }
                     try
                     {
                         _signalRClient.AttachConnectionToApiKey(dblt.ApiConnection.ApiKey, dblt.ApiConnection.UserName, dblt.ApiConnection.Password, dblt.ApiConnection.ProxyUrl, dblt.ApiConnection.ProxyUsername, dblt.ApiConnection.ProxyPassword);
