@@ -719,9 +719,8 @@ namespace EllaLor
             catch (Exception exception)
             {
                 McsLogMessage(wedbContext.WePayrollDbFullName, MessageEnum.Error, "Error for getting change employees FenteVik: " + exception.Message);
-                // After an exception the code set so far is returned, which is Success when the
-                // failure happens before any request has failed.
-                return mcSaExitcode;
+                // After an exception the run is reported as Failed.
+                return mcSaExitcode = McsSaExitCode.Failed;
             }
             finally { weController.Dispose(); weController = null; wedbContext = null; }
         }
