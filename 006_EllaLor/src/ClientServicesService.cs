@@ -237,6 +237,7 @@ namespace EllaLor
         {
             return _signalRClient == null
                 || _signalRClient.sigc == null
+                || _signalRClient.sigc.hubConnection == null
                 || string.IsNullOrEmpty(_signalRClient.sigc.hubConnection.ConnectionId)
                 || _signalRClient.sigc.hubConnection.LastError != null;
         }

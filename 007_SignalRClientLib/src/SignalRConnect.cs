@@ -118,7 +118,17 @@ namespace SignalRClientLib
 				hubConnection.DeadlockErrorTimeout = TimeSpan.FromSeconds(240);
 				ServicePointManager.DefaultConnectionLimit = 5000;
 				ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls;
-				hubConnection.Start().Wait();
+				try
+				{
+					hubConnection.Start().Wait();
+				}
+				catch
+				{
+					hubConnection.Dispose();
+					hubConnection = null;
+					signalRHub = null;
+					throw;
+				}
 				hubConnection.Error += HubConnection_Error;
 				hubConnection.StateChanged += HubConnection_StateChanged;
 				hubConnection.Reconnected += HubConnection_Reconnected;
@@ -185,7 +195,14 @@ namespace SignalRClientLib
 
         public void CloseConnectionToApiKey(string ApiKey)
         {
+            // Nothing to close after a failed start or an earlier close.
+            if (hubConnection == null)
+            {
+                return;
+            }
             hubConnection.Stop();
+            hubConnection.Dispose();
+            hubConnection = null;
         }
 
         public void SendMessageNoResponse(SignalRCore.SignalRMessage message)
