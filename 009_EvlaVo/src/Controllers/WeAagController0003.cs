@@ -38,7 +38,7 @@ namespace EvlaVo.Controllers
             var errors = new List<string>();
             var employeeIds = new List<int>();
 
-            var sbrController = new WeSbrController(_ctx);
+            using var sbrController = new WeSbrController(_ctx);
             var sbrHeader = sbrController.GetSbrHeaderById(sbrHeaderId);
             var payevntController = new WePayEvnt0003Controller(sbrController.fenteVikDbContext);
             try
@@ -133,8 +133,8 @@ namespace EvlaVo.Controllers
 
         public void SavePayEvntExportMsgToPayEvent(int sbrHeaderId, string msg)
         {
-            var payevntController = new WePayEvnt0003Controller(_ctx);
-            var sbrController = new WeSbrController(_ctx);
+            using var payevntController = new WePayEvnt0003Controller(_ctx);
+            using var sbrController = new WeSbrController(_ctx);
             var sbrHeader = sbrController.GetSbrHeaderById(sbrHeaderId);
             if (sbrHeader == null)
             {
@@ -148,9 +148,9 @@ namespace EvlaVo.Controllers
 
         public void SaveResponseToPayEvent(int sbrHeaderId, BatchLodgeQueryResult batchLodgeQueryResult)
         {
-            var payevntController = new WePayEvnt0003Controller(_ctx);
-            var payevntEmpController = new WePayEvnt0003EmpController(_ctx);
-            var sbrController = new WeSbrController(_ctx);
+            using var payevntController = new WePayEvnt0003Controller(_ctx);
+            using var payevntEmpController = new WePayEvnt0003EmpController(_ctx);
+            using var sbrController = new WeSbrController(_ctx);
             var sbrHeader = sbrController.GetSbrHeaderById(sbrHeaderId);
             if (sbrHeader == null)
             {
@@ -159,13 +159,13 @@ namespace EvlaVo.Controllers
             var payevntId = sbrHeader.SbrDocumentId;
 
             //Top level message for ATO status
-            if (batchLodgeQueryResult.Status == AagPayloadStatus.Accepted_with_error)
+            if (batchLodgeQueryResult.Status == AagPayloadStatus.Accepted)
             {
                 payevntController.SaveWePayEvnt0003Message(payevntId, "Message accepted");
                 return;
             }
             // Statuses outside this set leave the pay event and employee records untouched.
-            if (batchLodgeQueryResult.Status != AagPayloadStatus.Accepted &&
+            if (batchLodgeQueryResult.Status != AagPayloadStatus.Accepted_with_error &&
             batchLodgeQueryResult.Status != AagPayloadStatus.Progressing &&
             batchLodgeQueryResult.Status != AagPayloadStatus.Stopped &&
             batchLodgeQueryResult.Status != AagPayloadStatus.Cancelled &&

@@ -41,7 +41,7 @@ namespace EvlaVo.Controllers
             var childXmls = new List<string>();
             var payEvntEmpIDs = new List<int>();
 
-            WeSbrController weSbrController = new WeSbrController(_ctx);
+            using WeSbrController weSbrController = new WeSbrController(_ctx);
             var model = weSbrController.GetSbrHeaderById(sbrHeaderId);
             // The pay event controller opens its own session from the same context, so it is
             // disposed in the finally block even when reading fails.
@@ -173,8 +173,8 @@ namespace EvlaVo.Controllers
         /// </summary>
         public void SavePayEvntExportMsgToPayEvent(int sbrHeaderId, string msg)
         {
-            var weEvnt0004Controller = new WePayEvnt0004Controller(_ctx);
-            var weSbrController = new WeSbrController(_ctx);
+            using var weEvnt0004Controller = new WePayEvnt0004Controller(_ctx);
+            using var weSbrController = new WeSbrController(_ctx);
             var model = weSbrController.GetSbrHeaderById(sbrHeaderId);
             if (model == null) throw new ArgumentException("The pay event was not found.");
 
@@ -184,10 +184,10 @@ namespace EvlaVo.Controllers
 
         public void SaveResponseToPayEvent(int sbrHeaderId, BatchLodgeQueryResult batchLodgeQueryResult)
         {
-            var weEvnt0004Ctlr      = new WePayEvnt0004Controller(_ctx);
-            var weEvnt0004EmpCtlr   = new WePayEvnt0004EmpController(_ctx);
+            using var weEvnt0004Ctlr      = new WePayEvnt0004Controller(_ctx);
+            using var weEvnt0004EmpCtlr   = new WePayEvnt0004EmpController(_ctx);
 
-            var weSbrController     = new WeSbrController(_ctx);
+            using var weSbrController     = new WeSbrController(_ctx);
             var model               = weSbrController.GetSbrHeaderById(sbrHeaderId);
             if (model == null) throw new ArgumentException("The pay event was not found.");
             int docId = model.SbrDocumentId;

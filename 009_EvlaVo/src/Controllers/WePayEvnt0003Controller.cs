@@ -12,7 +12,7 @@ namespace EvlaVo.Controllers
     /// Reads a pay event and its employees and serialises them to parent and child XML for
     /// lodgement.
     /// </summary>
-    public class WePayEvnt0003Controller
+    public class WePayEvnt0003Controller : IDisposable
     {
         public readonly FenteVikDbContext FenteVikDbContext;
         public ISessionFactory fenteVikContext;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using NHibernate;
 using WeHelper = EvlaVo.Utils.WeHelper;
@@ -10,7 +11,7 @@ namespace EvlaVo.Controllers
     /// Reads and updates employee rows of a pay event through its own session; call Dispose when
     /// done.
     /// </summary>
-    public class WePayEvnt0003EmpController
+    public class WePayEvnt0003EmpController : IDisposable
     {
         public readonly FenteVikDbContext FenteVikDbContext;
         public ISessionFactory FenteVikContext;

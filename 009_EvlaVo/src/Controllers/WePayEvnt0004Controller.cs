@@ -17,7 +17,7 @@ namespace EvlaVo.Controllers
     /// opens its own session factory and session. It does not implement IDisposable, so it must be
     /// disposed explicitly.
     /// </summary>
-    public class WePayEvnt0004Controller
+    public class WePayEvnt0004Controller : IDisposable
     {
         #region Private Members
 

@@ -1,6 +1,7 @@
 using EvlaVo.Managers;
 using EvlaVo.Utils;
 using NHibernate;
+using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using WebApiViewModels.SbrViewModels;
@@ -11,7 +12,7 @@ namespace EvlaVo.Controllers
     /// Reads the employee records of a pay event and saves each one's submission message. Owns its
     /// own session factory and session, which Dispose closes. It does not implement IDisposable.
     /// </summary>
-    public class WePayEvnt0004EmpController
+    public class WePayEvnt0004EmpController : IDisposable
     {
         #region Private Members
 
