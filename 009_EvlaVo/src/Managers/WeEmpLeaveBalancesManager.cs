@@ -321,8 +321,8 @@ namespace EvlaVo.Managers
                 if (accRates.ToList().Count > 1 && longRow != null)
                 {
                     // DailyAccrualHoursRate is selected as 0 in the long query, so this condition
-                    // is false unless the value was set elsewhere.
-                    if(longRow.DailyAccrualHoursRate !=0)
+                    // is true unless the value was set elsewhere.
+                    if(longRow.DailyAccrualHoursRate == 0)
                         longRow.DailyAccrualHoursRate = WeLeaveTypeHelper.GetDailyAccrualRate(accRates);
                 }
                     
