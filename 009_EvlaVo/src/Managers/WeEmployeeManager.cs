@@ -47,7 +47,7 @@ namespace EvlaVo.Managers
             // the employee's only non-default phone, or the first of several.
             var results = _session.CreateSQLQuery(@"SELECT  * FROM (                                                        
             SELECT (SELECT COUNT(*) FROM Employee emp WHERE E.Id>=emp.Id            
-                and (emp.EmployeeNo = :pEmpNo OR :pEmpNo = '\')  
+                and (emp.EmployeeNo = :pEmpNo OR :pEmpNo = '')  
                 AND ((:pTerm = 1 AND emp.TerminateDate >= :pFromDate) OR emp.TerminateDate IS NULL)             
                 ) AS RowNum,           
                E.Id,                                                                
@@ -226,7 +226,7 @@ E.TFNDeclarationDate,
             // TerminateDate IS NULL branch.
             var results = _session.CreateSQLQuery(@"SELECT  * FROM (                                                        
             SELECT (SELECT COUNT(*) FROM Employee emp WHERE E.Id>=emp.Id            
-                and (emp.EmployeeNo = :pEmpNo OR :pEmpNo = '\')  
+                and (emp.EmployeeNo = :pEmpNo OR :pEmpNo = '')  
                 AND ((:pTerm = 1 AND emp.TerminateDate >= :pFromDate) OR emp.TerminateDate IS NULL)             
                 ) AS RowNum,           
                E.Id,                                                                
