@@ -124,10 +124,10 @@ namespace EvlaVo.Managers
             }
 
             // A positive summed rate for the award leave counts as accruing; with no rate rows,
-            // First() throws.
+            // the sum counts as zero.
             var count = Convert.ToDecimal(_session
                 .CreateSQLQuery(@"select sum(rate) from awardLeaveHours  group by awardleaveid having awardleaveid=:awardId")
-                .SetParameter("awardId", awardLeaveId).List().First());
+                .SetParameter("awardId", awardLeaveId).List().FirstOrNull());
             if (count > 0)
             {
                 return true;
