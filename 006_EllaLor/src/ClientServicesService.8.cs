@@ -406,7 +406,7 @@ namespace EllaLor
                     var connect = GetWebApiConnect(dblt);
 
 
-                    List<LookupView> lookupViewList = weLookUpsController.GetLoopups().ToList();
+                    List<LookupView> lookupViewList = weLookUpsController.GetLoopups()?.ToList() ?? new List<LookupView>();
                     if (lookupViewList.Any())
                     {
                         if (dblt.ExtraLogging)

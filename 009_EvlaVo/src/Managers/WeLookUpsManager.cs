@@ -190,7 +190,7 @@ namespace EvlaVo.Managers
         public bool LookupListExists()
         {
             var lookupList = GetLookupList();
-            return lookupList.Any(l => l.Type == "Gender" || l.Type == "Title" || l.Type == "State" || l.Type == "MaritalStatus" || l.Type == "LeaveReason" || l.Type == "EmploymentType" || l.Type == "Country");
+            return lookupList != null && lookupList.Any(l => l.Type == "Gender" || l.Type == "Title" || l.Type == "State" || l.Type == "MaritalStatus" || l.Type == "LeaveReason" || l.Type == "EmploymentType" || l.Type == "Country");
         }
 
 
