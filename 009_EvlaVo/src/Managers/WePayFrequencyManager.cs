@@ -210,7 +210,7 @@ namespace EvlaVo.Managers
 
                                         if (currDay <= peDay2)
                                         {
-                                            result = new DateTime(currYear, currMonth, peDay2);
+                                            result = new DateTime(currYear, currMonth, Math.Min(peDay2, DateTime.DaysInMonth(currYear, currMonth)));
                                         }
                                         else
                                         {
