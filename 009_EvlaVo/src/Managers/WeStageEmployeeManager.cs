@@ -93,7 +93,7 @@ namespace EvlaVo.Managers
         public PagedObject<WeEmployeeView> GetStagedEmployee(int page = 1, int pageSize = 10)
         {
             var recordTotalCount = WeHelper.GetTotalRecStagedEmployee(_session);
-            var strQuery = @"SELECT * FROM ( SELECT (SELECT COUNT(*) FROM StagedEmployee WHERE SE.Id>=Id) AS RowNum, SE.* FROM StagedEmployee AS SE WHERE SE.SourceID = " + ((int)EWeSourceID.Api).ToString() + @" ORDER BY SE.Id) AS SEView"
+            var strQuery = @"SELECT * FROM ( SELECT (SELECT COUNT(*) FROM StagedEmployee WHERE SE.Id>=Id AND SourceID = " + ((int)EWeSourceID.Api).ToString() + @") AS RowNum, SE.* FROM StagedEmployee AS SE WHERE SE.SourceID = " + ((int)EWeSourceID.Api).ToString() + @" ORDER BY SE.Id) AS SEView"
                + " WHERE (SEView.RowNum  > CINT((:pPage-1)*:pPageSize) AND SEView.RowNum <= CINT(:pPage*:pPageSize))";
             var result = _session.CreateSQLQuery(strQuery)
                 .AddEntity(typeof(WeEmployeeView))
