@@ -78,7 +78,7 @@ namespace EvlaVo.Utils
             WeLslAccrualRateView lslAccEligibleRate = lslAccrualRates.FirstOrDefault(l => (l.DaysEmployed > 0) && (l.DaysEmployed < 999999));
             DateTime? lslEligibilityDate;
 
-            // A null tier gives a null eligibility date, which makes the cast below throw.
+            // A null tier gives a null eligibility date, which falls through to the eligible tier.
             if (lslAccEligibleRate?.EntitlementCalcDate != 0)
                 lslEligibilityDate =
                     lslAccEligibleRate?.AwardDate?.AddDays((long)lslAccEligibleRate.DaysEmployed);
@@ -88,12 +88,12 @@ namespace EvlaVo.Utils
 
             // While the eligibility date is still in the future the pre-eligibility tier rate
             // applies.
-            if (DateTime.Compare((DateTime)lslEligibilityDate, DateTime.UtcNow) > 0)
+            if (lslEligibilityDate.HasValue && DateTime.Compare(lslEligibilityDate.Value, DateTime.UtcNow) > 0)
             {
                 return CalculateRate(lslAccEligibleRate);
             }
 
-            // If no 999999 tier exists, CalculateRate receives null and throws.
+            // If no 999999 tier exists, CalculateRate receives null and the rate is 0.
             return CalculateRate(lslAccrualRates.FirstOrDefault(l => l.DaysEmployed == 999999));
         }
 
@@ -103,7 +103,7 @@ namespace EvlaVo.Utils
         public static double CalculateRate(WeLslAccrualRateView lslRate)
         {
             var rate = 0.0;
-            switch (lslRate.CalculationType)
+            switch (lslRate?.CalculationType)
             {
                 case (int)EWeLslAccrualCalculationType.None:
                     rate = 0;
