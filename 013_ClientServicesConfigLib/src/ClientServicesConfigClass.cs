@@ -539,6 +539,7 @@ namespace ClientServicesConfigLib
             }
 
            apiUrl = DbListArray
+                           .Where(a => a.ApiConnection.ApiKey == apiKey)
                            .Select(a => a.ApiConnection.Url)
                            .FirstOrDefault();
 
