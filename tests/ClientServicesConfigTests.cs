@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using ClientServicesConfigLib;
@@ -78,6 +79,30 @@ namespace Tests
             Assert.Equal(DbTypeEnum.WePortal, access.DbType);
             Assert.Equal(60, access.IntervalCheckAuditWebhookSeconds);
             Assert.NotEqual(DbTypeEnum.Payroll, access.DbType);
+        }
+
+        [Fact]
+        public void AHostedConfigIsPostedToTheSavedDatabasesOwnWebApi()
+        {
+            var folder = TestEnvironment.UseFreshConfigFolder();
+            using (var first = new TestWebApi(TestWebApi.Reply(200)))
+            using (var second = new TestWebApi(TestWebApi.Reply(200)))
+            {
+                foreach (var database in new[] { Tuple.Create("Payroll A", first), Tuple.Create("Payroll B", second) })
+                {
+                    var url = database.Item2.Url;
+                    new ClientServicesConfigClass().AddToDbList(database.Item1, DbTypeEnum.Valbedor, "WebAPI", "", "127.0.0.1", database.Item1, "sa", "dbsecret",
+                        "", "", "", "", null, Guid.NewGuid().ToString(), "apiuser", "apisecret", url, url, "", "", "",
+                        60, 600, 60, 60, 600, false, new ZalsaZoConfiguration("", "", "", "", "", "", "", "", "", "", 3600, 3600), new SbrConfiguration());
+                    // Hosted from here on: saving the second database posts its connection.
+                    var file = Path.Combine(folder, "ClientServicesConfig.xml");
+                    File.WriteAllText(file, File.ReadAllText(file).Replace("<IsHosted>False</IsHosted>", "<IsHosted>True</IsHosted>"));
+                }
+
+                Assert.Empty(first.Requests);
+                Assert.Equal("/api/ClientServerConnection", second.Requests.Single().PathAndQuery);
+                Assert.Contains("Payroll B", second.Requests.Single().Body);
+            }
         }
     }
 }

@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Resources;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using DorriRex.Controllers;
 using DorriRex.Entities;
+using DorriRex.Managers;
 using DorriRex.Mappings;
 using DorriRex.Utils;
 using FluentNHibernate.Automapping;
@@ -299,6 +301,32 @@ namespace Tests
             Assert.Equal(3, Helper.ConvertChangeType("NewStarter"));
             Assert.Equal(4, Helper.ConvertLeaveAppStatus("cancelled"));
             Assert.Equal(-1, Helper.ConvertLeaveAppStatus("Rejected"));
+        }
+
+        [Theory]
+        [InlineData(WebApiViewModels.LanneLia.messageStatus.VALIDATION_FAILED_ALL, WebApiViewModels.Utils.SbrEnums.SbrHeaderStatus.Failure)]
+        [InlineData(WebApiViewModels.LanneLia.messageStatus.VALIDATION_FAILED_BUSINESS, WebApiViewModels.Utils.SbrEnums.SbrHeaderStatus.Failure)]
+        [InlineData(WebApiViewModels.LanneLia.messageStatus.VALIDATION_OK, WebApiViewModels.Utils.SbrEnums.SbrHeaderStatus.Lodged)]
+        public void LanneLiaReplyStatus_MarksAFailedValidationAsAFailure(WebApiViewModels.LanneLia.messageStatus status, WebApiViewModels.Utils.SbrEnums.SbrHeaderStatus expected)
+        {
+            var map = typeof(LanneLiaController).GetMethod("MapLanneLiaStatusToSageSbrHeaderStatus", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.Equal(expected, map.Invoke(new LanneLiaController(new DorriRex.ValbedorDbContext()), new object[] { status }));
+        }
+
+        [Fact]
+        public void LeaveBalances_KeepEveryRowWhenOneLacksEntitlementOrProRataHours()
+        {
+            var update = typeof(EmployeeManager).GetMethod("UpdateEmployeesLeaveBalances", BindingFlags.NonPublic | BindingFlags.Static);
+            var rows = new List<EmployeeLeaveView>
+            {
+                new EmployeeLeaveView { EmpCode = "E001", LeaveType = "Annual", HoursPerDay = 7.5, PostProHours = 15 },
+                new EmployeeLeaveView { EmpCode = "E002", LeaveType = "Annual", HoursPerDay = 7.5, PostEntHours = 15 },
+            };
+
+            var balances = (List<EmployeesLeaveBalanceView>)update.Invoke(null, new object[] { rows, new List<EmployeeManager.EmployeeUnprocessedLeaveView>(), null });
+
+            Assert.Equal(new double?[] { null, 2 }, balances.Select(b => b.DefPostEntDays));
+            Assert.Equal(new double?[] { 2, null }, balances.Select(b => b.DefPostProDays));
         }
     }
 }

@@ -119,6 +119,10 @@ namespace Tests
 
             tiers[0].EmploymentDate = DateTime.UtcNow.AddDays(-3651);
             Assert.Equal(12, WeLeaveTypeHelper.GetDailyAccrualRate(tiers).Value, 10);
+
+            // Without a pre-eligibility tier the eligible tier applies; without that either, 0.
+            Assert.Equal(12, WeLeaveTypeHelper.GetDailyAccrualRate(new List<WeLslAccrualRateView> { tiers[1] }).Value, 10);
+            Assert.Equal(0, WeLeaveTypeHelper.GetDailyAccrualRate(new List<WeLslAccrualRateView>()).Value);
         }
     }
 }
