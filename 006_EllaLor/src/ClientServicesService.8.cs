@@ -134,8 +134,8 @@ namespace EllaLor
                 if (dblt.DbType == DbTypeEnum.Valbedor)
                 {
                     var valbedorDbContext = GetValbedorDBContext(dblt);
-                    // A new session factory is built on every call, so this is costly when many
-                    // messages are logged in a loop.
+                    // The session factory is the one Helper caches for this database, shared with
+                    // the controllers and released when the service stops.
                     ISessionFactory valbedorSessionFactory = Helper.CreatePayrollSession(valbedorDbContext);
                     ISession session = null;
                     try

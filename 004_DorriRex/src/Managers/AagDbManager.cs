@@ -18,7 +18,8 @@ namespace DorriRex.Managers
     public AagDbManager(ValbedorDbContext valbedorDbContext)
     {
       ValbedorDbContext = valbedorDbContext;
-      // A new session factory is built for every manager instance.
+      // The session factory is the one Helper caches for the common database, shared by every
+      // manager, so Dispose leaves it open.
       ValbedorContext = Helper.CreateCommonSession(ValbedorDbContext);
       Session = ValbedorContext.OpenSession();
     }
