@@ -156,7 +156,7 @@ namespace EllaLor
                                 session.Transaction.Rollback();
                             }
                             session.Close();
-                            ((IDisposable)session).Dispose();
+                            session.Dispose();
                         }       
                     }
                     
@@ -188,12 +188,10 @@ namespace EllaLor
 
         private static FenteVikDbContext GetFenteVikDbContect(DbListTable dblt)
         {
-            var weDbContext = new FenteVikDbContext
+            return new FenteVikDbContext
             {
                 WePayrollDbFullName = dblt.DbString
             };
-
-            return weDbContext;
         }
 
         public void WeGetEmployeeServices(SignalRMessage msg, DbListTable dblt)

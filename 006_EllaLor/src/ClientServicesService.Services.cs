@@ -40,19 +40,19 @@ namespace EllaLor
                 // The SqlDateTime minimum year stands for "not supplied". int.TryParse writes 0
                 // into financialYear when the text is present but not a number, so a bad value
                 // gives year 0, not this default.
-                int financialYear = (int)SqlDateTime.MinValue.Value.Year;
+                int financialYear = SqlDateTime.MinValue.Value.Year;
                 if (msg.RequestParams.ContainsKey("financialYear"))
                 {
                     int.TryParse(msg.RequestParams["financialYear"], out financialYear);
                 }
 
-                int financialYearFrom = (int)SqlDateTime.MinValue.Value.Year;
+                int financialYearFrom = SqlDateTime.MinValue.Value.Year;
                 if (msg.RequestParams.ContainsKey("financialYearFrom"))
                 {
                     int.TryParse(msg.RequestParams["financialYearFrom"], out financialYearFrom);
                 }
 
-                int financialYearTo = (int)SqlDateTime.MinValue.Value.Year;
+                int financialYearTo = SqlDateTime.MinValue.Value.Year;
                 if (msg.RequestParams.ContainsKey("financialYearTo"))
                 {
                     int.TryParse(msg.RequestParams["financialYearTo"], out financialYearTo);

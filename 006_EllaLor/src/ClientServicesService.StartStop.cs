@@ -579,7 +579,7 @@ namespace EllaLor
 
         private ValbedorDbContext GetValbedorDBContext(DbListTable dblt)
         {
-            ValbedorDbContext valbedorDbContext = new ValbedorDbContext
+            return new ValbedorDbContext
             {
                 CommonServerName = dblt.CommonDbServerName,
                 CommonDatabaseName = dblt.CommonDbName,
@@ -591,7 +591,6 @@ namespace EllaLor
                 PayrollPassword = dblt.DbPassword,
                 ApiKey = dblt.ApiConnection.ApiKey
             };
-            return valbedorDbContext;
         }
 
         private void GetChangeEmployeeToStagedTables(DbListTable dblt)

@@ -284,8 +284,7 @@ namespace EllaLor
 
             // The hub returns the URL as a JSON string, so the surrounding double quotes are
             // stripped before it is used as an address.
-            string hubURL = Convert.ToString(response);
-            hubURL = hubURL.Replace("\"", string.Empty);
+            string hubURL = response.Replace("\"", string.Empty);
 
             // Tear the old connection down properly rather than discarding it.
             DisposeSignalRClient();

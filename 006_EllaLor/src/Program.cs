@@ -173,7 +173,7 @@ namespace EllaLor
                                     if (cmdParamErrors.Length > 0)
                                     {
                                         LogMessage(p.Object.DbName, MessageEnum.ErrorMessage, "Invalid command line parameter combination:\r\n" + cmdParamErrors);
-                                        System.Environment.Exit((int)1);
+                                        System.Environment.Exit((int)McsExitCodes.InvalidParamsError);
                                     }
 
                                     ////** SBR transmit **////
@@ -189,7 +189,7 @@ namespace EllaLor
                                     if (p.Object.UserId == "" || p.Object.Password == "")
                                     {
                                         LogMessage(p.Object.DbName, MessageEnum.ErrorMessage, "Invalid command line parameter combination: the LanneLia gateway requires login details.");
-                                        System.Environment.Exit((int)1);
+                                        System.Environment.Exit((int)McsExitCodes.InvalidParamsError);
                                     }
                                     LanneLiaWorkFlow scGateway = new LanneLiaWorkFlow(p.Object);
                                     scGateway.progLogs += delegate(string log)
@@ -212,24 +212,24 @@ namespace EllaLor
                             else
                             {
                                 LogMessage(p.Object.DbName, MessageEnum.ErrorMessage, "Invalid command line parameters");
-                                System.Environment.Exit((int)1);
+                                System.Environment.Exit((int)McsExitCodes.InvalidParamsError);
                             }
                         }
                         else
                         {
                             LogMessage(p.Object.DbName, MessageEnum.ErrorMessage, "Invalid command line parameters");
-                            System.Environment.Exit((int)1);
+                            System.Environment.Exit((int)McsExitCodes.InvalidParamsError);
                         }
                     }
                     catch (UnauthorizedAccessException e)
                     {
                         LogMessage("", MessageEnum.ErrorMessage, e.ToString());
-                        System.Environment.Exit((int)4);
+                        System.Environment.Exit((int)McsExitCodes.UnauthorisedError);
                     }
                     catch (Exception e)
                     {
                         LogMessage("", MessageEnum.ErrorMessage, e.ToString());
-                        System.Environment.Exit((int)10);
+                        System.Environment.Exit((int)McsExitCodes.UnknownError);
                     }
                 }
                 else if (args[0].Trim().ToLower() == "/sageapi")
@@ -317,7 +317,7 @@ namespace EllaLor
                                     case "GetLeaveApplication": msxc = mcsStandalone.GetLeaveApplications(dbTable); break;
                                     default:
                                         mcsStandalone.McsLogMessage("MCS Call not found", MessageEnum.ErrorMessage, "MCS option not found: " + p.Object.Option);
-                                        System.Environment.Exit((int)1);
+                                        System.Environment.Exit(1);
                                         break;
                                 }
                                 if (msxc == EvlaVo.McsSaExitCode.OK)
@@ -332,39 +332,39 @@ namespace EllaLor
                             }
 
                             mcsStandalone.McsLogMessage("MCS Call not found", MessageEnum.ErrorMessage, "MCS option not found: " + p.Object.Option);
-                            System.Environment.Exit((int)1);
+                            System.Environment.Exit(1);
                         }
                         else
                         {
                             mcsStandalone.McsLogMessage("MCS Call not found", MessageEnum.ErrorMessage, "MCS option not found: " + p.Object.Option);
-                            System.Environment.Exit((int)1);
+                            System.Environment.Exit(1);
                         }
                     }
                     catch (UnauthorizedAccessException e)
                     {
                         mcsStandalone.McsLogMessage("MCS unauthorized", MessageEnum.ErrorMessage, "Unauthorized " + GetMostInnerException(e).Message + "\n" + e.Message);
-                        System.Environment.Exit((int)4);
+                        System.Environment.Exit((int)EvlaVo.McsSaExitCode.Unauthorized);
                     }
                     catch (System.Net.Http.UnsupportedMediaTypeException e)
                     {
                         mcsStandalone.McsLogMessage("MCS web error", MessageEnum.ErrorMessage, "HTTP Error" + GetMostInnerException(e).Message + "\n" + e.Message);
-                        System.Environment.Exit((int)3);
+                        System.Environment.Exit((int)EvlaVo.McsSaExitCode.CommunicationFailure);
                     }
                     catch (FluentNHibernate.Cfg.FluentConfigurationException e)
                     {
                         mcsStandalone.McsLogMessage("MCS DB error", MessageEnum.ErrorMessage, "DB " + GetMostInnerException(e).Message + "\n" + e.Message);
-                        System.Environment.Exit((int)2);
+                        System.Environment.Exit(2);
                     }
                     catch (Exception e)
                     {
                         mcsStandalone.McsLogMessage("MCS unknown", MessageEnum.ErrorMessage, "Unknown " + GetMostInnerException(e).Message + "\n" + e.Message);
-                        System.Environment.Exit((int)10);
+                        System.Environment.Exit((int)EvlaVo.McsSaExitCode.Failed);
                     }
                 }
                 else
                 {
                     LogMessage("Invalid Command line params", MessageEnum.ErrorMessage, "Invalid command line parameters.");
-                    System.Environment.Exit((int)1);
+                    System.Environment.Exit(1);
                 }
             }
             else

@@ -48,7 +48,7 @@ namespace SoldaLia
                 }
                 else
                 {
-                    logs = config.MessagesList.Select(ml => ml).ToList();
+                    logs = config.MessagesList.ToList();
                 }
 
                 LogGridView.DataSource = logs;

@@ -40,8 +40,7 @@ namespace SbrConnectLib
 
             if (expiryClaim != null && long.TryParse(expiryClaim.Value, out var expirationUnixTime))
             {
-                var expiryDate = DateTimeOffset.FromUnixTimeSeconds(expirationUnixTime).UtcDateTime;
-                return expiryDate;
+                return DateTimeOffset.FromUnixTimeSeconds(expirationUnixTime).UtcDateTime;
             }
 
             return null; // Expiry claim not found

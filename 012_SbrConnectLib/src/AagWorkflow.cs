@@ -48,7 +48,7 @@ namespace SbrConnectLib
             // The header's numeric status decides the action. Unsent headers are lodged, and
             // headers awaiting a response or finalisation are queried. Any other status yields
             // Unknown, which ProcessRequest rejects.
-            switch ((SbrEnums.SbrHeaderStatus)Enum.ToObject(typeof(SbrEnums.SbrHeaderStatus), sbrheaderrec.Status))
+            switch ((SbrEnums.SbrHeaderStatus)sbrheaderrec.Status)
             {
                 case SbrEnums.SbrHeaderStatus.NotSent:
                     if (sbrheaderrec.ServiceType == "PAYEVNT0003U" || sbrheaderrec.ServiceType == "PAYEVNT0004U")

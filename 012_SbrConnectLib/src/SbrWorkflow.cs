@@ -664,11 +664,8 @@ using Event = WebApiViewModels.SbrViewModels.Event;
             }
 
             // When there are no items, both parts are empty and the result is "".
-            string errString = (errorCount > 0 ? string.Format($"{errorCount} error(s) in Pay Event. ") : "")
-                + (employeeErrorCount > 0 ? string.Format($"{employeeErrorCount} error(s) in Employees") : "");
-
-
-            return errString;
+            return (errorCount > 0 ? $"{errorCount} error(s) in Pay Event. " : "")
+                + (employeeErrorCount > 0 ? $"{employeeErrorCount} error(s) in Employees" : "");
 
         }
         /// <summary>
@@ -775,10 +772,7 @@ using Event = WebApiViewModels.SbrViewModels.Event;
                 // replacement, or it would show up as a leading " > PAYEVNTEMP > ".
                 fullError = fullError.Replace("/tns:PAYEVNTEMP/tns:", "");
 
-                fullError = AddSpacesToSentence(fullError.Replace("/tns:", " > "), true);
-
-
-                return fullError;
+                return AddSpacesToSentence(fullError.Replace("/tns:", " > "), true);
             }
 
             return "";
