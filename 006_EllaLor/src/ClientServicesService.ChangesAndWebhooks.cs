@@ -32,7 +32,7 @@ namespace EllaLor
                     LogMessageToDBAndConfig(dblt, MessageEnum.information,
                         string.Concat("PutChangeEmployeeToWebApi Server: ", dblt.DbServerName, " DB: ", dblt.DbName), false);
 
-                    using (var m = new StagedEmployeeController(GetValbedorDBContext(dblt), 5))
+                    using (var m = new StagedEmployeeController(GetValbedorDBContext(dblt), Constants.WebApiSource))
                     {
                         var changeEmployeeStatusUpdates = m.GetChangeEmployeeStatusUpdateList(GetStagedEmployeeFilters.Changed, 0);
                         // The list is materialised once, so Any, Count and foreach do not each

@@ -305,13 +305,11 @@ namespace EllaLor {
                                         msg.Response = "PayAdvicePDF supports a page size up to 10 at a time";
                                         responseDictionary.Add(ErrorBadRequest, msg.Response);
                                     } else if (msg.RequestParams.ContainsKey("periodEndFromDate")) {
-                                        DateTime.TryParse(msg.RequestParams["periodEndFromDate"], out DateTime periodEndFromDateVar);
-                                        var periodEndFromDate = periodEndFromDateVar;
+                                        DateTime.TryParse(msg.RequestParams["periodEndFromDate"], out DateTime periodEndFromDate);
 
                                         DateTime periodEndToDate;
                                         if (msg.RequestParams.ContainsKey("periodEndToDate")) {
-                                            DateTime.TryParse(msg.RequestParams["periodEndToDate"], out DateTime periodEndToDateVar);
-                                            periodEndToDate = periodEndToDateVar;
+                                            DateTime.TryParse(msg.RequestParams["periodEndToDate"], out periodEndToDate);
                                         } else {
                                             // If no end date is given, the range is the single
                                             // period ending on the from-date.
@@ -370,13 +368,11 @@ namespace EllaLor {
                                     // or missing code fails this check and returns NotFound.
                                     if (employeeController.IsEmployeeExist(empCode)) {
                                         if (msg.RequestParams.ContainsKey("periodEndFromDate")) {
-                                            DateTime.TryParse(msg.RequestParams["periodEndFromDate"], out DateTime periodEndFromDateVar);
-                                            var periodEndFromDate = periodEndFromDateVar;
+                                            DateTime.TryParse(msg.RequestParams["periodEndFromDate"], out DateTime periodEndFromDate);
 
                                             DateTime periodEndToDate;
                                             if (msg.RequestParams.ContainsKey("periodEndToDate")) {
-                                                DateTime.TryParse(msg.RequestParams["periodEndToDate"], out DateTime periodEndToDateVar);
-                                                periodEndToDate = periodEndToDateVar;
+                                                DateTime.TryParse(msg.RequestParams["periodEndToDate"], out periodEndToDate);
                                             } else {
                                                 periodEndToDate = periodEndFromDate;
                                             }
@@ -401,9 +397,7 @@ namespace EllaLor {
                                     // bad date is treated as missing.
                                     var payPeriodEndDate = DateTime.Parse("1970-01-01");
                                     if (msg.RequestParams.ContainsKey("periodEndDate")) {
-                                        var date1 = DateTime.Parse("1970-01-01");
-                                        DateTime.TryParse(msg.RequestParams["periodEndDate"], out date1);
-                                        payPeriodEndDate = date1;
+                                        DateTime.TryParse(msg.RequestParams["periodEndDate"], out payPeriodEndDate);
                                     }
 
                                     int? pdfPayslipAdviceNumber = null;

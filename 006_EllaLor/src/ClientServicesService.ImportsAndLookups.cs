@@ -21,6 +21,7 @@ using WebAPIConnectLib.Clients;
 using WebUtils.Utils;
 using System.Net.Http;
 using EChangeStatus = WebApiViewModels.Utils.EmployeeEnums.EChangeStatus;
+using DorriRex;
 
 namespace EllaLor
 {
@@ -30,7 +31,7 @@ namespace EllaLor
         {
             if (dblt.DbType == DbTypeEnum.Valbedor)
             {
-                LeaveApplicationController cont = new LeaveApplicationController(GetValbedorDBContext(dblt), 5, false);
+                LeaveApplicationController cont = new LeaveApplicationController(GetValbedorDBContext(dblt), Constants.WebApiSource, false);
                 try
                 {
                     List<LeaveApplicationView> leaveApplicationList = new List<LeaveApplicationView>();
@@ -405,7 +406,7 @@ namespace EllaLor
                     LogMessageToDBAndConfig(dblt, MessageEnum.Info, $"PostServiceInfosToWebApi Server: {dblt.DbServerName} DB: {dblt.DbName}", false);
                     List<ServiceInfoView> serviceInfoViewList = new List<ServiceInfoView>();
 
-                    StagedEmployeeController sec = new StagedEmployeeController(GetValbedorDBContext(dblt), 5);
+                    StagedEmployeeController sec = new StagedEmployeeController(GetValbedorDBContext(dblt), Constants.WebApiSource);
                         
                     // The method already returned early for non-Valbedor types, so the else branch
                     // is never reached here.
@@ -480,7 +481,7 @@ namespace EllaLor
                 LogMessageToDBAndConfig(dblt, MessageEnum.Info,
                     $"PostLookupsToWebApi Server: {dblt.DbServerName} DB: {dblt.DbName}", false);
 
-                StagedEmployeeController sec = new StagedEmployeeController(GetValbedorDBContext(dblt), 5);
+                StagedEmployeeController sec = new StagedEmployeeController(GetValbedorDBContext(dblt), Constants.WebApiSource);
                 try
                 {
                     var lookupsList = sec.GetLookups().ToList();

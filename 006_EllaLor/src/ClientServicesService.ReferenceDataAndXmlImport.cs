@@ -13,6 +13,7 @@ using WebApiViewModels.ViewModels;
 using WebUtils.Utils;
 using SignalRCore;
 using static WebApiViewModels.Utils.EmployeeEnums;
+using DorriRex;
 
 namespace EllaLor
 {
@@ -229,7 +230,7 @@ namespace EllaLor
                     var webApi = GetWebApiConnect(dblt);
                     LogMessageToDBAndConfig(dblt, MessageEnum.Info,
                         "PostUserDefinedFieldToWebApi Server: " + dblt.DbServerName + " DB: " + dblt.DbName);
-                    using var valbedorController = new StagedEmployeeController(GetValbedorDBContext(dblt), 5);
+                    using var valbedorController = new StagedEmployeeController(GetValbedorDBContext(dblt), Constants.WebApiSource);
                     var userDefinedFieldView = valbedorController.GetUserDefinedField().ToList();
                     if (userDefinedFieldView.Any())
                     {
@@ -279,7 +280,7 @@ namespace EllaLor
                     var webApi = GetWebApiConnect(dblt);
                     LogMessageToDBAndConfig(dblt, MessageEnum.Info,
                         "PostPayFrequencyToWebApi Server: " + dblt.DbServerName + " DB: " + dblt.DbName);
-                    using var valbedorController = new StagedEmployeeController(GetValbedorDBContext(dblt), 5);
+                    using var valbedorController = new StagedEmployeeController(GetValbedorDBContext(dblt), Constants.WebApiSource);
                     var payFrequencyView = valbedorController.GetPayFrequency().ToList();
                     if (payFrequencyView.Any())
                     {

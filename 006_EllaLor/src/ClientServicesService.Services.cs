@@ -137,19 +137,15 @@ namespace EllaLor
                 DateTime dateStart = DateTime.Parse("1970-01-01");
                 if (msg.RequestParams.ContainsKey("startDate"))
                 {
-                    DateTime tempDate = DateTime.Parse("1970-01-01");
                     // The key is "startDate", while the employee code here comes from the "id" key
                     // rather than ParamEmpCode.
-                    DateTime.TryParse(msg.RequestParams["startDate"], out tempDate);
-                    dateStart = tempDate;
+                    DateTime.TryParse(msg.RequestParams["startDate"], out dateStart);
                 }
 
                 DateTime dateEnd = DateTime.Parse("1970-01-01");
                 if (msg.RequestParams.ContainsKey("endDate"))
                 {
-                    DateTime tempDate = DateTime.Parse("1970-01-01");
-                    DateTime.TryParse(msg.RequestParams["endDate"], out tempDate);
-                    dateEnd = tempDate;
+                    DateTime.TryParse(msg.RequestParams["endDate"], out dateEnd);
                 }
 
                 // Called with empty strings or default dates when keys are absent. The controller
@@ -365,7 +361,7 @@ namespace EllaLor
 
             // Unlike the try/finally handlers, this one has no catch. Exceptions from the lookup
             // propagate to the caller after the using block disposes the controller.
-            using (var leaveApplicationController = new LeaveApplicationController(mdbContext, 5, false))
+            using (var leaveApplicationController = new LeaveApplicationController(mdbContext, Constants.WebApiSource, false))
             {
                 string referenceNumber = string.Empty;
                 if (msg.RequestParams.ContainsKey("referenceNumber"))
@@ -529,10 +525,7 @@ namespace EllaLor
                 string[] empCodes = null;
                 // The codes come from RequestParamsList, the array-valued parameters, not from
                 // RequestParams.
-                if (msg.RequestParamsList.TryGetValue("empCodes", out string[] value))
-                {
-                    empCodes = msg.RequestParamsList["empCodes"];
-                }
+                msg.RequestParamsList.TryGetValue("empCodes", out empCodes);
 
                 int page = 1;
                 if (msg.RequestParams.ContainsKey("page"))
@@ -561,7 +554,7 @@ namespace EllaLor
                     }
                     else
                     {
-                        string empCodesString = string.Join(",", empCodes.ToArray());
+                        string empCodesString = string.Join(",", empCodes);
 
                         msg.ResponseStatusCode = HttpStatusCode.NotFound;
                         msg.InternalError = "Employee leave balances not found for employee codes: " + empCodesString + ".";

@@ -648,7 +648,7 @@ namespace EllaLor
                             {
                                 // A new controller is created and disposed for each request, so
                                 // one request's session never carries over to the next.
-                                StagedEmployeeController sec = new StagedEmployeeController(valbedorDbContext, 5);
+                                StagedEmployeeController sec = new StagedEmployeeController(valbedorDbContext, Constants.WebApiSource);
                                 try
                                 {
                                     where = "6";

@@ -155,7 +155,7 @@ namespace SbrConnectLib
         public async Task<BatchLodgeQueryResult> DoQueryResult(string requestID, string aagToken)
         {
             // requestID is appended without URL encoding.
-            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, RequestUri + "batch-lodge?requestId=" + requestID);
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, RequestUri + UriSuffixBatchLodge + "?requestId=" + requestID);
             request.Headers.Add("authorizationtoken", aagToken);
             request.Headers.Add("x-rkn-loglevel", "Verbose");
             request.Headers.Add("x-rkn-correlation-id", "1");
@@ -203,7 +203,7 @@ namespace SbrConnectLib
 
             var jsonPayloadString = JsonConvert.SerializeObject(aagAuthTokenRequest).Replace("\r\n", "");
 
-            var request = new HttpRequestMessage(HttpMethod.Post, RequestUri + "user-auth/onboard?req=conskey");
+            var request = new HttpRequestMessage(HttpMethod.Post, RequestUri + UriSuffixAuth + "?req=conskey");
             // The refresh authenticates with the current token, so it must still be valid when
             // sent; this is why refreshing starts 15 minutes before expiry.
             request.Headers.Add("Authorization", currentToken);

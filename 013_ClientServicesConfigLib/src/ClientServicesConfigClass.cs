@@ -654,7 +654,7 @@ namespace ClientServicesConfigLib
                             File.Copy(SrcFilename, FolderName + ClientServicesLogFilename, true);
                         }
 
-                        rkGalnomex.SetValue("MCSConfigXmlLocation", FolderName);
+                        rkGalnomex.SetValue(MCSConfigXmlLocation, FolderName);
                     }
                     else
                     {
@@ -663,7 +663,7 @@ namespace ClientServicesConfigLib
                 }
                 else
                 {
-                    rkGalnomex.DeleteValue("MCSConfigXmlLocation");
+                    rkGalnomex.DeleteValue(MCSConfigXmlLocation);
                 }
             }
         }
@@ -680,7 +680,7 @@ namespace ClientServicesConfigLib
                 return ClientServicesLogFolderDefault;
             }
 
-            var galnomexLogFolderValue = rkGalnomex.GetValue("MCSConfigXmlLocation");
+            var galnomexLogFolderValue = rkGalnomex.GetValue(MCSConfigXmlLocation);
             if (galnomexLogFolderValue == null)
             {
                 return ClientServicesLogFolderDefault;

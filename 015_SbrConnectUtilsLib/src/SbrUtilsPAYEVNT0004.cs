@@ -10,9 +10,8 @@ namespace SbrConnectUtilsLib
 {
     /// <summary>
     /// Builds the PAYEVNT0004 and PAYEVNTEMP0004 XML models from the stored pay event views. The
-    /// 0004 views hold only their row ids and the 0004 models no members yet (the first commit
-    /// has neither the views' SQL nor anything that fills the models), so the models come out as
-    /// their root elements; each field the views and models gain is mapped here.
+    /// 0004 views hold only their row ids and the 0004 models have no members, so the models come
+    /// out as their root elements.
     /// </summary>
     public static class SbrUtilsPAYEVNT0004
     {
