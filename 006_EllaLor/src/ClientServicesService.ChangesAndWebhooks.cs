@@ -492,9 +492,9 @@ namespace EllaLor
         }
         private void GetChangeLeaveToStagedTables(DbListTable dblt)
         {
-            // exMessage records the last step reached, so the catch block's log shows where the
+            // step records the last step reached, so the catch block's log shows where the
             // failure happened.
-            var exMessage = "1";
+            var step = "1";
             try
             {
                 if (dblt.DbType == DbTypeEnum.Valbedor)
@@ -504,11 +504,11 @@ namespace EllaLor
                         string.Concat("GetChangeLeaveToStagedTables Server: ", dblt.DbServerName, " DB: ", dblt.DbName), false);
 
                     var valbedorDbContext = GetValbedorDBContext(dblt);
-                    exMessage = "2";
+                    step = "2";
                     using (var m = new LeavePlanningController(valbedorDbContext))
                     {
-                        exMessage = "3";
-                        exMessage = "5";
+                        step = "3";
+                        step = "5";
 
                         var leavePlanningViews = wac.GetLeavePlanningByStatus(EmployeeEnums.EChangeStatus.New.ToString()).ToList();
                         if (leavePlanningViews.Any())
@@ -518,20 +518,20 @@ namespace EllaLor
                                     "Returned " + leavePlanningViews.Count().ToString() + " rows", true);
                             foreach (var leavePlanningView in leavePlanningViews)
                             {
-                                exMessage = "6";
+                                step = "6";
                                 // Each request is posted on its own, so the first status returned
                                 // belongs to this leave request.
                                 var leavePlanningViewList = new List<LeavePlanningView>() { leavePlanningView };
-                                exMessage = "7";
+                                step = "7";
                                 var stsViews = m.PostLeavePlanningRequests(leavePlanningViewList);
-                                exMessage = "8";
+                                step = "8";
                                 var stsViewsList = stsViews as IList<LeavePlanningStatusUpdateView> ??
                                                    stsViews.ToList();
-                                exMessage = "9";
+                                step = "9";
                                 if (stsViewsList.Any())
                                 {
                                     var lpsUpdate = stsViewsList[0];
-                                    exMessage = "10";
+                                    step = "10";
                                     if (!string.IsNullOrEmpty(lpsUpdate.ErrorMessage))
                                         LogMessageToDBAndConfig(dblt, MessageEnum.error,
                                             "Staging table stsview response: " + lpsUpdate.ChangeStatus + ". ErrorMessage: " + lpsUpdate.ErrorMessage, true);
@@ -548,11 +548,11 @@ namespace EllaLor
                                             LogMessageToDBAndConfig(dblt, MessageEnum.error,
                                                 "Stopped processing due to errors.", true);
                                     }
-                                    exMessage = "10.5";
+                                    step = "10.5";
                                     // The status is sent back to the API whether or not staging
                                     // reported an error, so the API sees the outcome either way.
                                     var postLeavePlanningStatusUpdate = wac.PostLeavePlanningStatusUpdate(lpsUpdate);
-                                    exMessage = "11";
+                                    step = "11";
                                     if (postLeavePlanningStatusUpdate.IsSuccessStatusCode())
                                     {
                                         LogMessageToDBAndConfig(dblt, MessageEnum.information,
@@ -594,7 +594,7 @@ namespace EllaLor
                 // An exception abandons the remaining leave requests for this run. The step marker
                 // shows which call failed.
                 LogMessageToDBAndConfig(dblt, MessageEnum.error,
-                    "GetChangeLeaveToStagedTables: " + exMessage + ". " + GetInnerExceptionMessages(ex), true);
+                    "GetChangeLeaveToStagedTables: " + step + ". " + GetInnerExceptionMessages(ex), true);
             }
         }
     }

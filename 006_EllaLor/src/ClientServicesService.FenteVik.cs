@@ -37,7 +37,7 @@ namespace EllaLor
         private static readonly ConcurrentDictionary<string, bool> _webhookEligibleDbs = new ConcurrentDictionary<string, bool>();
         private static readonly ConcurrentDictionary<string, List<WebhookTargetInfo>> _webhookTargets = new ConcurrentDictionary<string, List<WebhookTargetInfo>>();
         private static readonly object ConfigFileLock = new object();
-        // Graceful Stop drain: wait for in-flight async batches up to this timeout before exiting.
+        // OnStop waits up to this long for a running interval timer callback to finish.
         private static readonly TimeSpan StopDrainTimeout = new TimeSpan(0, 0, 45);
         private static readonly TimeSpan StopDrainSlice = new TimeSpan(0, 0, 5);
 
@@ -67,8 +67,8 @@ namespace EllaLor
                 }
 
                 // Directory.CreateDirectory returns the existing folder without error when it is
-                // already there, so this is safe to run on every export. The folder is a sibling
-                // named upLoadCSV next to the config folder's parent path.
+                // already there, so this is safe to run on every export. The folder is upLoadCSV
+                // inside the config folder, whose name ends in a backslash.
                 var directoryInfo = Directory.CreateDirectory(string.Format("{0}\\upLoadCSV",
                                                                              Path.GetDirectoryName(_config.ClientServicesConfigFolderName)));
                 var localFilePath = string.Format("{0}\\{1}", directoryInfo.FullName, fileName);
@@ -501,11 +501,11 @@ namespace EllaLor
                     }
                     else
                     {
-                        var employee = msg.RequestType == ESignalRRequestType.GetEmployeesDetailedView.ToString()
+                        var employees = msg.RequestType == ESignalRRequestType.GetEmployeesDetailedView.ToString()
                                                 ? weEmployeeController.WeGetEmployeeDetails(includeTerminated, terminatedSince, pageNo, pageSize)
                                                 : (object)weEmployeeController.WeGetEmployeeBasics(includeTerminated, terminatedSince, pageNo, pageSize);
                         msg.ResponseStatusCode = HttpStatusCode.OK;
-                        msg.Response = JsonConvert.SerializeObject(employee);
+                        msg.Response = JsonConvert.SerializeObject(employees);
                     }
 
                 }
@@ -550,11 +550,11 @@ namespace EllaLor
                             changedSince = parsedChangedSince;
                     }
 
-                    var employee = msg.RequestType == ESignalRRequestType.GetEmployeesDetailedViewChangedSince.ToString()
+                    var employees = msg.RequestType == ESignalRRequestType.GetEmployeesDetailedViewChangedSince.ToString()
                                                         ? weEmployeeController.WeGetEmployeeDetailsChangedSince(includeTerminated, changedSince, pageNo, pageSize)
                                                         : (object)weEmployeeController.WeGetEmployeeBasicsChangedSince(includeTerminated, changedSince, pageNo, pageSize);
                     msg.ResponseStatusCode = HttpStatusCode.OK;
-                    msg.Response = JsonConvert.SerializeObject(employee);
+                    msg.Response = JsonConvert.SerializeObject(employees);
 
                 }
             }

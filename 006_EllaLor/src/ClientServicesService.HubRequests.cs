@@ -130,15 +130,15 @@ namespace EllaLor {
                                     // GetEmployee returns the full record and GetEmployees returns
                                     // the basic one. The cast to object lets the two result types
                                     // share one variable.
-                                    var request = msg.RequestType == Enums.ESignalRRequestType.GetEmployee.ToString()
+                                    var employee = msg.RequestType == Enums.ESignalRRequestType.GetEmployee.ToString()
                                         ? (object)employeeController.GetEmployee(empCode, applyUserDefinedStructure)
                                         : employeeController.GetEmployeeBasic(empCode, applyUserDefinedStructure);
 
                                     // A null result for a known code is reported as BadRequest,
                                     // not NotFound.
-                                    if (request != null) {
+                                    if (employee != null) {
                                         msg.ResponseStatusCode = HttpStatusCode.OK;
-                                        msg.Response = JsonConvert.SerializeObject(request);
+                                        msg.Response = JsonConvert.SerializeObject(employee);
                                     } else {
                                         msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                                         msg.InternalError = "Employee details not found for employee " + empCode;
@@ -147,11 +147,11 @@ namespace EllaLor {
                                 } else {
                                     // With no code, the request returns a paged list. Only the
                                     // detailed list takes onlyAnnualisedSalary.
-                                    var request = msg.RequestType == Enums.ESignalRRequestType.GetEmployee.ToString()
+                                    var employees = msg.RequestType == Enums.ESignalRRequestType.GetEmployee.ToString()
                                         ? (object)employeeController.GetEmployees(includeTerminated, terminatedSince, page, pageSize, onlyAnnualisedSalary, applyUserDefinedStructure)
                                         : employeeController.GetEmployeesBasic(includeTerminated, terminatedSince, page, pageSize, applyUserDefinedStructure);
                                     msg.ResponseStatusCode = HttpStatusCode.OK;
-                                    msg.Response = JsonConvert.SerializeObject(request);
+                                    msg.Response = JsonConvert.SerializeObject(employees);
                                 }
                             }
                         } else if (dbListTable.DbType == DbTypeEnum.Valbedor && (
@@ -255,11 +255,11 @@ namespace EllaLor {
                                     // filters. GetEmployeesChangedSince and GetEmployeeStatus-like
                                     // types fall to the basic view, which ignores terminatedSince,
                                     // onlyAnnualisedSalary and isEss.
-                                    var request = msg.RequestType == Enums.ESignalRRequestType.GetEmployeeDetails.ToString()
+                                    var employees = msg.RequestType == Enums.ESignalRRequestType.GetEmployeeDetails.ToString()
                                         ? (object)employeeController.GetEmployeesChangedSince(changedSince, includeTerminated, page, pageSize, terminatedSince, onlyAnnualisedSalary, isEss, applyUserDefinedStructure)
                                         : employeeController.GetEmployeesBasicChangedSince(changedSince, includeTerminated, page, pageSize, applyUserDefinedStructure);
                                     msg.ResponseStatusCode = HttpStatusCode.OK;
-                                    msg.Response = JsonConvert.SerializeObject(request);
+                                    msg.Response = JsonConvert.SerializeObject(employees);
                                 }
                             }
                         } else if (dbListTable.DbType == DbTypeEnum.Valbedor && (

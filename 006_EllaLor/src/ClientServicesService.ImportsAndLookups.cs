@@ -98,31 +98,31 @@ namespace EllaLor
                             {
                                 // Only the first status view is used, because the request list
                                 // held exactly one application.
-                                var lastView = viewList[0];
-                                if (!string.IsNullOrEmpty(lastView.ErrorMessage))
+                                var statusView = viewList[0];
+                                if (!string.IsNullOrEmpty(statusView.ErrorMessage))
                                 {
                                     LogMessageToDBAndConfig(dblt, MessageEnum.Error,
-                                        $"Leave application table stsview response: {lastView.ChangeStatus}. ErrorMessage: {lastView.ErrorMessage}");
+                                        $"Leave application table stsview response: {statusView.ChangeStatus}. ErrorMessage: {statusView.ErrorMessage}");
                                 }
                                 else
                                 {
                                     if (dblt.ExtraLogging)
                                     {
                                         LogMessageToDBAndConfig(dblt, MessageEnum.Info,
-                                            $"Leave application table stsview response: {lastView.ChangeStatus}");
+                                            $"Leave application table stsview response: {statusView.ChangeStatus}");
                                     }
                                 }
 
                                 // Unlike the MifData loop, this branch only logs; processing
                                 // continues and the failed status is still posted back.
-                                if (!string.IsNullOrEmpty(lastView.ErrorMessage)
-                                    && lastView.ChangeStatus ==EChangeStatus.Failed.ToString())
+                                if (!string.IsNullOrEmpty(statusView.ErrorMessage)
+                                    && statusView.ChangeStatus ==EChangeStatus.Failed.ToString())
                                 {
                                     LogMessageToDBAndConfig(dblt, MessageEnum.Error, "Stopped processing due to errors.");
                                 }
 
                                 // Send responses back to Web API
-                                WebApiResponse wr = wac.PostLeaveApplicationStatusUpdate(lastView);
+                                WebApiResponse wr = wac.PostLeaveApplicationStatusUpdate(statusView);
                                 if (wr.IsSuccessStatusCode())
                                 {
                                     LogMessageToDBAndConfig(dblt, MessageEnum.Info, $"Posted Status Update for LeaveApplicationId {leaveApplication.LeaveApplicationId}");
@@ -408,8 +408,8 @@ namespace EllaLor
 
                     StagedEmployeeController sec = new StagedEmployeeController(GetValbedorDBContext(dblt), Constants.WebApiSource);
                         
-                    // The method already returned early for non-Valbedor types, so the else branch
-                    // is never reached here.
+                    // The enclosing check already limits this to Valbedor, so the else branch is
+                    // never reached.
                     if (dblt.DbType == DbTypeEnum.Valbedor)
                     {
                         serviceInfoViewList.Add(new ServiceInfoView()

@@ -123,8 +123,8 @@ namespace EllaLor
 
         private Dictionary<string, string> GetEmployeeWorkDaysServices(SignalRMessage msg, DbListTable dblt)
         {
-            var wdc = new WorkDaysController(GetValbedorDBContext(dblt));
-            var recipes = new Dictionary<string, string>();
+            var nzStudentLoanController = new WorkDaysController(GetValbedorDBContext(dblt));
+            var errors = new Dictionary<string, string>();
 
             try
             {
@@ -150,7 +150,7 @@ namespace EllaLor
 
                 // Called with empty strings or default dates when keys are absent. The controller
                 // decides what those mean.
-                var workDays = wdc.GetEmployeeWorkDays(empCode, dateStart, dateEnd);
+                var workDays = nzStudentLoanController.GetEmployeeWorkDays(empCode, dateStart, dateEnd);
 
                 if (workDays != null)
                 {
@@ -163,7 +163,7 @@ namespace EllaLor
                     msg.InternalError = "Employee work days not found for employee code: " + empCode;
                     // Each handler adds at most one entry, so Dictionary.Add never sees a
                     // duplicate key here.
-                    recipes.Add(ErrorBadRequest, "Employee work days not found for employee code: " + empCode);
+                    errors.Add(ErrorBadRequest, "Employee work days not found for employee code: " + empCode);
                 }
             }
             catch (Exception exc)
@@ -178,16 +178,16 @@ namespace EllaLor
             }
             finally
             {
-                wdc.Dispose();
-                wdc = null;
+                nzStudentLoanController.Dispose();
+                nzStudentLoanController = null;
             }
-            return recipes;
+            return errors;
         }
 
         private Dictionary<string, string> GetNzStudentLoanServices(SignalRMessage msg, DbListTable dblt)
         {
-            var wdc = new NzStudentLoanController(GetValbedorDBContext(dblt));
-            var recipes = new Dictionary<string, string>();
+            var nzStudentLoanController = new NzStudentLoanController(GetValbedorDBContext(dblt));
+            var errors = new Dictionary<string, string>();
 
             try
             {
@@ -197,7 +197,7 @@ namespace EllaLor
                     empCode = msg.RequestParams[ParamEmpCode];
                 }
 
-                NzStudentLoanView nzStudentLoanView = wdc.GetNzStudentLoan(empCode);
+                NzStudentLoanView nzStudentLoanView = nzStudentLoanController.GetNzStudentLoan(empCode);
 
                 if (nzStudentLoanView != null)
                 {
@@ -208,7 +208,7 @@ namespace EllaLor
                 {
                     msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                     msg.InternalError = "Get New Zealand student loan services not found for employee code: " + empCode;
-                    recipes.Add(ErrorBadRequest, "Get New Zealand student loan services not found for employee code: " + empCode);
+                    errors.Add(ErrorBadRequest, "Get New Zealand student loan services not found for employee code: " + empCode);
                 }
             }
             catch (Exception exc)
@@ -223,16 +223,16 @@ namespace EllaLor
             }
             finally
             {
-                wdc.Dispose();
-                wdc = null;
+                nzStudentLoanController.Dispose();
+                nzStudentLoanController = null;
             }
-            return recipes;
+            return errors;
         }
 
         private Dictionary<string, string> GetEmployeeCodeChanges(SignalRMessage msg, DbListTable dblt)
         {
             var employeeCodesChange = new EmployeeCodeController(GetValbedorDBContext(dblt));
-            var recipes = new Dictionary<string, string>();
+            var errors = new Dictionary<string, string>();
 
             try
             {
@@ -269,7 +269,7 @@ namespace EllaLor
                     msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                     msg.InternalError = "Get Employee Code Changes not found from date: " + changedSinceDate.ToString();
 
-                    recipes.Add(ErrorBadRequest, msg.InternalError);
+                    errors.Add(ErrorBadRequest, msg.InternalError);
                 }
             }
             catch (Exception exc)
@@ -287,13 +287,13 @@ namespace EllaLor
                 employeeCodesChange.Dispose();
                 employeeCodesChange = null;
             }
-            return recipes;
+            return errors;
         }
 
         private Dictionary<string, string> GetEmployeesDeletedSince(SignalRMessage msg, DbListTable dblt)
         {
             var empController = new EmployeeController(GetValbedorDBContext(dblt));
-            var recipes = new Dictionary<string, string>();
+            var errors = new Dictionary<string, string>();
 
             try
             {
@@ -333,7 +333,7 @@ namespace EllaLor
                     msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                     msg.InternalError = "Get Employees Deleted Since not found from date: " + changedSinceDate.ToString();
 
-                    recipes.Add(ErrorBadRequest, msg.InternalError);
+                    errors.Add(ErrorBadRequest, msg.InternalError);
                 }
             }
             catch (Exception exc)
@@ -351,13 +351,13 @@ namespace EllaLor
                 empController.Dispose();
                 empController = null;
             }
-            return recipes;
+            return errors;
         }
 
         private Dictionary<string, string> GetLeaveApplicationByRefNum(SignalRMessage msg, DbListTable dblt)
         {
             var mdbContext = GetValbedorDBContext(dblt);
-            var recipes = new Dictionary<string, string>();
+            var errors = new Dictionary<string, string>();
 
             // Unlike the try/finally handlers, this one has no catch. Exceptions from the lookup
             // propagate to the caller after the using block disposes the controller.
@@ -384,17 +384,17 @@ namespace EllaLor
                     {
                         msg.ResponseStatusCode = HttpStatusCode.NotFound;
                         msg.InternalError = "Leave application not found for reference number: " + referenceNumber;
-                        recipes.Add(ErrorNotFound, "Leave application not found for reference number: " + referenceNumber);
+                        errors.Add(ErrorNotFound, "Leave application not found for reference number: " + referenceNumber);
                     }
                 }
             }
-            return recipes;
+            return errors;
         }
 
         private Dictionary<string, string> GetEmployeeLeaveBalancesServices(SignalRMessage msg, DbListTable dblt)
         {
             var mdbContext = GetValbedorDBContext(dblt);
-            var recipes = new Dictionary<string, string>();
+            var errors = new Dictionary<string, string>();
 
             using (var empController = new EmployeeController(mdbContext))
             {
@@ -452,7 +452,7 @@ namespace EllaLor
                     {
                         msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                         msg.InternalError = MsgEmpLeaveBalancesNotFound + empCode;
-                        recipes.Add(ErrorBadRequest, MsgEmpLeaveBalancesNotFound + empCode);
+                        errors.Add(ErrorBadRequest, MsgEmpLeaveBalancesNotFound + empCode);
                     }
                 }
                 else
@@ -464,13 +464,13 @@ namespace EllaLor
                     msg.Response = JsonConvert.SerializeObject(empLeaveRead);
                 }
             }
-            return recipes;
+            return errors;
         }
 
         private Dictionary<string, string> GetEmployeeLeaveBalancesChangedSince(SignalRMessage msg, DbListTable dblt)
         {
             var mdbContext = GetValbedorDBContext(dblt);
-            var recipes = new Dictionary<string, string>();
+            var errors = new Dictionary<string, string>();
 
             using (var empController = new EmployeeController(mdbContext))
             {
@@ -502,23 +502,23 @@ namespace EllaLor
                     {
                         msg.ResponseStatusCode = HttpStatusCode.NotFound;
                         msg.InternalError = MsgEmpLeaveBalancesNotFound + empCode;
-                        recipes.Add(ErrorNotFound, MsgEmpLeaveBalancesNotFound + empCode);
+                        errors.Add(ErrorNotFound, MsgEmpLeaveBalancesNotFound + empCode);
                     }
                 }
                 else
                 {
                     msg.ResponseStatusCode = HttpStatusCode.NotFound;
                     msg.InternalError = MsgEmpLeaveBalancesNotFound + empCode;
-                    recipes.Add(ErrorNotFound, MsgEmpLeaveBalancesNotFound + empCode);
+                    errors.Add(ErrorNotFound, MsgEmpLeaveBalancesNotFound + empCode);
                 }
             }
-            return recipes;
+            return errors;
         }
 
         private Dictionary<string, string> GetEmployeesLeaveBalances(SignalRMessage msg, DbListTable dblt)
         {
             var mdbContext = GetValbedorDBContext(dblt);
-            var recipes = new Dictionary<string, string>();
+            var errors = new Dictionary<string, string>();
 
             using (var empController = new EmployeeController(mdbContext))
             {
@@ -558,24 +558,24 @@ namespace EllaLor
 
                         msg.ResponseStatusCode = HttpStatusCode.NotFound;
                         msg.InternalError = "Employee leave balances not found for employee codes: " + empCodesString + ".";
-                        recipes.Add(ErrorNotFound, "Employee leave balances not found for employee codes: " + empCodesString + ".");
+                        errors.Add(ErrorNotFound, "Employee leave balances not found for employee codes: " + empCodesString + ".");
                     }
                 }
                 else
                 {
                     msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                     msg.InternalError = "Empty employee codes given for employee leave balances.";
-                    recipes.Add("Information: Empty employee codes",
+                    errors.Add("Information: Empty employee codes",
                         "Empty employee codes given for employee leave balances.");
                 }
             }
-            return recipes;
+            return errors;
         }
 
         private Dictionary<string, string> GetEmployeeLeaveForecastsServices(SignalRMessage msg, DbListTable dblt)
         {
             var mdbContext = GetValbedorDBContext(dblt);
-            var recipes = new Dictionary<string, string>();
+            var errors = new Dictionary<string, string>();
 
             var empController = new EmployeeController(mdbContext);
             try
@@ -610,13 +610,13 @@ namespace EllaLor
                 {
                     msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                     msg.InternalError = MsgEmployeeNotFound + empCode;
-                    recipes.Add(ErrorBadRequest, MsgEmployeeNotFound + empCode);
+                    errors.Add(ErrorBadRequest, MsgEmployeeNotFound + empCode);
                 }
                 else
                 {
                     msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                     msg.InternalError = MsgEmpLeaveForecastNotFound + empCode;
-                    recipes.Add(ErrorBadRequest, MsgEmpLeaveForecastNotFound + empCode);
+                    errors.Add(ErrorBadRequest, MsgEmpLeaveForecastNotFound + empCode);
                 }
             }
             catch (Exception exc)
@@ -634,13 +634,13 @@ namespace EllaLor
                 empController.Dispose();
                 empController = null;
             }
-            return recipes;
+            return errors;
         }
 
         private Dictionary<string, string> GetEmployeeLeaveForecastsListServices(SignalRMessage msg, DbListTable dblt)
         {
             var mdbContext = GetValbedorDBContext(dblt);
-            var recipes = new Dictionary<string, string>();
+            var errors = new Dictionary<string, string>();
 
             var empController = new EmployeeController(mdbContext);
             try
@@ -717,13 +717,13 @@ namespace EllaLor
                 {
                     msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                     msg.InternalError = MsgEmployeeNotFound + empCode;
-                    recipes.Add(ErrorBadRequest, MsgEmployeeNotFound + empCode);
+                    errors.Add(ErrorBadRequest, MsgEmployeeNotFound + empCode);
                 }
                 else
                 {
                     msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                     msg.InternalError = MsgEmpLeaveForecastNotFound + empCode;
-                    recipes.Add(ErrorBadRequest, MsgEmpLeaveForecastNotFound + empCode);
+                    errors.Add(ErrorBadRequest, MsgEmpLeaveForecastNotFound + empCode);
                 }
             }
             catch (Exception exc)
@@ -741,13 +741,13 @@ namespace EllaLor
                 empController.Dispose();
                 empController = null;
             }
-            return recipes;
+            return errors;
         }
 
         private Dictionary<string, string> GetEmployeeUnpaidLeaveBalancesServices(SignalRMessage msg, DbListTable dblt)
         {
             var mdbContext = GetValbedorDBContext(dblt);
-            var recipes = new Dictionary<string, string>();
+            var errors = new Dictionary<string, string>();
 
             var empController = new EmployeeController(mdbContext);
             // Starts as an empty list rather than null, so a skipped lookup still serialises as
@@ -762,7 +762,7 @@ namespace EllaLor
                     empCode = msg.RequestParams["id"];
                 }
 
-                List<EmployeeLeaveValidationRequestApiView> byDates = new List<EmployeeLeaveValidationRequestApiView>();
+                List<EmployeeLeaveValidationRequestApiView> validationRequests = new List<EmployeeLeaveValidationRequestApiView>();
                 int numberOfByDates = 0;
 
                 if (msg.RequestParams.ContainsKey("numberOfByDates"))
@@ -796,7 +796,7 @@ namespace EllaLor
                                     }
                                 }
 
-                                byDates.Add(empLV);
+                                validationRequests.Add(empLV);
                             }
                         }
                     }
@@ -816,11 +816,11 @@ namespace EllaLor
 
                 // Every index adds an entry, even with no ReferenceNumber or EndDate, so the
                 // counts always match when numberOfByDates is zero or more. A negative count
-                // leaves byDates empty (0 != -1), skips the lookup and returns the initial empty
-                // list with OK.
-                if (byDates.Count == numberOfByDates)
+                // leaves validationRequests empty (0 != -1), skips the lookup and returns the
+                // initial empty list with OK.
+                if (validationRequests.Count == numberOfByDates)
                 {
-                    empULBalanceView = empController.GetEmployeeUnpaidLeaveBalances(empCode, byDates, leaveType, leaveCode);
+                    empULBalanceView = empController.GetEmployeeUnpaidLeaveBalances(empCode, validationRequests, leaveType, leaveCode);
                 }
 
                 if (empULBalanceView != null)
@@ -832,7 +832,7 @@ namespace EllaLor
                 {
                     msg.ResponseStatusCode = HttpStatusCode.BadRequest;
                     msg.InternalError = "Request of unpaid leave balance for employee code: " + empCode;
-                    recipes.Add(ErrorBadRequest, "There is an issue with request employee unpaid leave balance for employee code: " + empCode);
+                    errors.Add(ErrorBadRequest, "There is an issue with request employee unpaid leave balance for employee code: " + empCode);
                 }
 
             }
@@ -851,7 +851,7 @@ namespace EllaLor
                 empController.Dispose();
                 empController = null;
             }
-            return recipes;
+            return errors;
         }
     }
 }

@@ -116,7 +116,8 @@ namespace EllaLor
             _stopRequested = false;
             _callbackIdleEvent.Set();
             var timeSpan = new TimeSpan(0, 0, 35);
-            // The interval timer first fires 35 seconds after start, then every 35 seconds.
+            // The interval timer first fires 35 seconds after start; each tick then rearms it at
+            // mainDelay.
             _intervalTimer = new Timer(IntervalTimer_Elapsed, null, timeSpan, timeSpan);
 
             // The webhook timer first fires after 45 seconds and then repeats at webhookDelay.
@@ -152,8 +153,8 @@ namespace EllaLor
                 // Every SQL database with full API credentials is configured, not only the first
                 // one. The first failure stops the service, although the loop keeps going when a
                 // debugger is attached.
-                var TrueTrueTrue_dbs = _config.DbListArray.Where(x => x.DbType == DbTypeEnum.SqlDatabase && x.ApiConnection.ApiKey != null && x.ApiConnection.UserName != null && x.ApiConnection.Password != null).ToList();
-                foreach (var dblt in TrueTrueTrue_dbs)
+                var sqlDbsWithApiCredentials = _config.DbListArray.Where(x => x.DbType == DbTypeEnum.SqlDatabase && x.ApiConnection.ApiKey != null && x.ApiConnection.UserName != null && x.ApiConnection.Password != null).ToList();
+                foreach (var dblt in sqlDbsWithApiCredentials)
                 {
                     var systemSettingsController = new SystemSettingsController(GetValbedorDBContext(dblt));
                     string message;

@@ -217,7 +217,6 @@ namespace EllaLor
                 string csvFile = di.FullName + @"\" + tempFileDate;
                 string remoteFile = remotePath + tempFileDate;
 
-                var pdfDownloadZipIdFromZalsaZoRemotePath = remotePath;
 
                 string formatCSV = "{0},{1},{2},{3},{4},{5}";
 
@@ -238,7 +237,7 @@ namespace EllaLor
                         // The remote PDF name is prefixed with EmpCode, and the same prefixed name
                         // goes into the CSV Filename column, so the index and the uploaded files
                         // match.
-                        var uploadPdfResult = sftp.uploadFile(pdfFile, pdfDownloadZipIdFromZalsaZoRemotePath + payslip.EmpCode + "_" + payslip.FileName);
+                        var uploadPdfResult = sftp.uploadFile(pdfFile, remotePath + payslip.EmpCode + "_" + payslip.FileName);
 
                         if (uploadPdfResult.IsSuccess)
                         {

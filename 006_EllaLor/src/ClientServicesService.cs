@@ -57,7 +57,7 @@ namespace EllaLor
             InitializeComponent();     
         }
 
-        private int getFirstValidWebApiDBid()
+        private int getFirstValidWebApiDbIndex()
         {
             int ret = -1;         
             for (int dbctr = 0; dbctr < _config.DbListArray.Count; dbctr++)
@@ -247,8 +247,8 @@ namespace EllaLor
             // The hub address is fetched using the first database whose web API settings are
             // complete. If none qualify, the index is -1 and no SignalR work is attempted on this
             // tick.
-            int dbid = getFirstValidWebApiDBid();
-            if (dbid == -1)
+            int dbIndex = getFirstValidWebApiDbIndex();
+            if (dbIndex == -1)
             {
                 // No database is configured for the web API, so there is nothing to connect.
                 return;
@@ -265,7 +265,7 @@ namespace EllaLor
                     _signalRClient.sigc.hubConnection.LastError.ToString());
             }
 
-            ClientServicesConfigLib.DbListTable dbListTable = _config.DbListArray[dbid];
+            ClientServicesConfigLib.DbListTable dbListTable = _config.DbListArray[dbIndex];
             HttpHelper _httpHelper = new HttpHelper();
             var response = _httpHelper.Request(
                 HttpMethod.Get,

@@ -307,9 +307,9 @@ namespace EllaLor
         }
         private List<PayAdvicePDFView> GetWePaySlipsList(int batchId)
         {
-            using (var lkup = new WePayslipController(_fenteVikDbContext))
+            using (var payslipController = new WePayslipController(_fenteVikDbContext))
             {
-                return lkup.GetPayAdvicesFromBatchId(batchId);
+                return payslipController.GetPayAdvicesFromBatchId(batchId);
 
             }
         }
@@ -467,14 +467,14 @@ namespace EllaLor
                         if (listofweLeaveApps.Any())
                         {
                             // Get any error messages
-                            var response = listofweLeaveApps[0];
+                            var statusUpdate = listofweLeaveApps[0];
                             // An error from payroll stops processing of the remaining
                             // applications, and no status is reported back for this one, so it
                             // stays New on the portal.
-                            if (!string.IsNullOrEmpty(response.ErrorMessage))
+                            if (!string.IsNullOrEmpty(statusUpdate.ErrorMessage))
                             {
                                 McsLogMessage(wedbContext.WePayrollDbFullName, MessageEnum.Error,
-                                                        "Leave application table stsview response: " + response.ChangeStatus + ". ErrorMessage: " + response.ErrorMessage);
+                                                        "Leave application table stsview response: " + statusUpdate.ChangeStatus + ". ErrorMessage: " + statusUpdate.ErrorMessage);
                                 return McsSaExitCode.Failed;
                             }
 
@@ -483,10 +483,10 @@ namespace EllaLor
 
                             // ErrorMessage was already shown empty above and is not changed in
                             // between, so this block does not run.
-                            if (!string.IsNullOrEmpty(response.ErrorMessage))
+                            if (!string.IsNullOrEmpty(statusUpdate.ErrorMessage))
                             {
                                 // If leave application or leave balances failed we can not send the leaveApp due to yearly, xx limit together
-                                if (response.ChangeStatus == EChangeStatus.Error.ToString())
+                                if (statusUpdate.ChangeStatus == EChangeStatus.Error.ToString())
                                 {
                                     McsLogMessage(wedbContext.WePayrollDbFullName, MessageEnum.Error,
                                         "Stopped processing due to errors.");
@@ -494,8 +494,8 @@ namespace EllaLor
                                 }
                             }
 
-                            // Send the application leave response
-                            var leaveAppResponse = api.PostLeaveApplicationStatusUpdate(response);
+                            // Send the application leave status update
+                            var leaveAppResponse = api.PostLeaveApplicationStatusUpdate(statusUpdate);
                             if (!leaveAppResponse.IsSuccessStatusCode())
                             {
                                 if (leaveAppResponse.StatusCode() == HttpStatusCode.Unauthorized)
@@ -588,9 +588,9 @@ namespace EllaLor
 
         private List<LeaveReasonView> GetWeLeaveReasons()
         {
-            using (var lkup = new WeLeaveReasonController(_fenteVikDbContext))
+            using (var leaveReasonController = new WeLeaveReasonController(_fenteVikDbContext))
             {
-                return lkup.GetLeaveReasons();
+                return leaveReasonController.GetLeaveReasons();
             }
         }
         #endregion

@@ -310,8 +310,8 @@ namespace EllaLor
                                     case "SendLookups": msxc = mcsStandalone.McsPostLookupsToWebApi(dbTable); break;
                                     case "SendLeaveBalances": msxc = mcsStandalone.PostWeEmpLeaveBalancesToWebApi(dbTable); break;
                                     case "SendPayAdvices":
-                                        int iPaySlipId = Convert.ToInt32(p.Object.BatchId);
-                                        msxc = mcsStandalone.McsPostPaySlipsToWebApi(dbTable, iPaySlipId); break;
+                                        int paySlipBatchId = Convert.ToInt32(p.Object.BatchId);
+                                        msxc = mcsStandalone.McsPostPaySlipsToWebApi(dbTable, paySlipBatchId); break;
                                     case "SendEmployees": msxc = mcsStandalone.PostWeEmpDetailsToWebApi(dbTable); break;
                                     case "GetEmployees": msxc = mcsStandalone.GetWeEmpDetailsFromWebApi(dbTable); break;
                                     case "GetLeaveApplication": msxc = mcsStandalone.GetLeaveApplications(dbTable); break;

@@ -135,7 +135,7 @@ namespace SbrConnectLib
 
                 // True when a new token was obtained and must be persisted; false when the stored
                 // one is reused as is.
-                var hasBeenSaved = true;
+                var needsSaving = true;
 
                 if (token.Length == 0)
                 {
@@ -149,10 +149,10 @@ namespace SbrConnectLib
                 }
                 else
                 {
-                    hasBeenSaved = false;
+                    needsSaving = false;
                 }
 
-                if (hasBeenSaved)
+                if (needsSaving)
                 {
                     if (lanneLiaParams.DbType == DbTypeEnum.Payroll.ToString())
                     {

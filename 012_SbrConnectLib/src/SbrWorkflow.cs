@@ -228,7 +228,7 @@ using Event = WebApiViewModels.SbrViewModels.Event;
                                                     // are not duplicated.
                                                     sbr.progLogs += logReader;
 
-                                                    var idPayrollCmp = OutstandingHeader.SbrDocumentId;
+                                                    var payEvntId = OutstandingHeader.SbrDocumentId;
 
                                                     logReader("Sending message to ATO");
 
@@ -239,7 +239,7 @@ using Event = WebApiViewModels.SbrViewModels.Event;
                                                     // with "Error in sending".
                                                     retrieveBmsInfoFromDB(SbrType, ref serviceParams);
 
-                                                    sbr.InitialiseWorkingDirectory(serviceParams.workingDirectory, idPayrollCmp.ToString());
+                                                    sbr.InitialiseWorkingDirectory(serviceParams.workingDirectory, payEvntId.ToString());
 
                                                     sbr.InitialiseAusKey(serviceParams.AusKeyXml,
                                                         serviceParams.AusKeyId,
@@ -256,7 +256,7 @@ using Event = WebApiViewModels.SbrViewModels.Event;
                                                         serviceParams.RetryCount
                                                     );
 
-                                                    sbr.CreatePayloads(idPayrollCmp.ToString(), "PAYEVNT", allPayloads,
+                                                    sbr.CreatePayloads(payEvntId.ToString(), "PAYEVNT", allPayloads,
                                                                                                    "PAYEVNTEMP", attachmentPayloads);
 
                                                     int res = sbr.SendPayload();
@@ -275,11 +275,11 @@ using Event = WebApiViewModels.SbrViewModels.Event;
                                                     else if (res == 17)
                                                     {
                                                         newSbrConnection.ConnectionStatus = (int)SbrConnectionStatusEnum.InError;
-                                                        newSbrConnection.Response = GetBasicResponseFromResponseText(sbr.ResponseString, idPayrollCmp);
+                                                        newSbrConnection.Response = GetBasicResponseFromResponseText(sbr.ResponseString, payEvntId);
                                                         // The Valbedor context is passed and the FenteVik
                                                         // context is null, so employee locations are
                                                         // resolved through the Valbedor employee controller.
-                                                        newSbrConnection.DetailedResponse = GetErrorJSONFromResponseText(sbr.ResponseString, valbedorSbrController.ValbedorDbContext, null, idPayrollCmp);
+                                                        newSbrConnection.DetailedResponse = GetErrorJSONFromResponseText(sbr.ResponseString, valbedorSbrController.ValbedorDbContext, null, payEvntId);
                                                         logReader("Error: " + newSbrConnection.Response);
                                                     }
                                                     else
@@ -474,13 +474,13 @@ using Event = WebApiViewModels.SbrViewModels.Event;
 
                                                     // Indexing [0] is reached only when a payload was
                                                     // built, which requires at least one link.
-                                                    var idPayrollCmp = SbrDocLinks[0].SbrDocumentId;
+                                                    var payEvntId = SbrDocLinks[0].SbrDocumentId;
 
                                                     logReader("Sending message to ATO");
 
                                                     retrieveBmsInfoFromDB(SbrType, ref serviceParams);
 
-                                                    sbr.InitialiseWorkingDirectory(serviceParams.workingDirectory, idPayrollCmp.ToString());
+                                                    sbr.InitialiseWorkingDirectory(serviceParams.workingDirectory, payEvntId.ToString());
 
                                                     sbr.InitialiseAusKey(serviceParams.AusKeyXml,
                                                         serviceParams.AusKeyId,
@@ -497,7 +497,7 @@ using Event = WebApiViewModels.SbrViewModels.Event;
                                                         serviceParams.RetryCount
                                                     );
 
-                                                    sbr.CreatePayloads(idPayrollCmp.ToString(), "PAYEVNT", allPayloads,
+                                                    sbr.CreatePayloads(payEvntId.ToString(), "PAYEVNT", allPayloads,
                                                         "PAYEVNTEMP", attachmentPayloads);
 
                                                     int res = sbr.SendPayload();
@@ -510,11 +510,11 @@ using Event = WebApiViewModels.SbrViewModels.Event;
                                                     else if (res == 17)
                                                     {
                                                         newSbrConnection.ConnectionStatus = (int)SbrConnectionStatusEnum.InError;
-                                                        newSbrConnection.Response = GetBasicResponseFromResponseText(sbr.ResponseString, idPayrollCmp);
+                                                        newSbrConnection.Response = GetBasicResponseFromResponseText(sbr.ResponseString, payEvntId);
                                                         // The FenteVik context is passed and the Valbedor
                                                         // context is null, so employee lookups use the
                                                         // FenteVik employee controller.
-                                                        newSbrConnection.DetailedResponse = GetErrorJSONFromResponseText(sbr.ResponseString, null, fenteVikSbrController.fenteVikDbContext, idPayrollCmp);
+                                                        newSbrConnection.DetailedResponse = GetErrorJSONFromResponseText(sbr.ResponseString, null, fenteVikSbrController.fenteVikDbContext, payEvntId);
                                                         logReader("Error: " + newSbrConnection.Response);
                                                     }
                                                     else

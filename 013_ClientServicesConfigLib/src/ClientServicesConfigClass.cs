@@ -18,7 +18,7 @@ namespace ClientServicesConfigLib
         private const string ClientServicesLogFolderDefault = @"C:\Galnomex\ConnectedClient\";  // This is the hardcoded path which is reduces customer intervention.
         private readonly DataTable _dbList = new DataTable();
 
-        private const string ClientServicesLogFilename = "ClientServicesConfig.xml";
+        private const string ClientServicesConfigFilename = "ClientServicesConfig.xml";
 
         private const string HardCodedKey = "hardcodedkey";
 
@@ -38,7 +38,7 @@ namespace ClientServicesConfigLib
             set { SetClientServicesLogFolder(value); }
         }
 
-        public string ClientServicesConfigFileName { get { return ClientServicesConfigFolderName + ClientServicesLogFilename; } }
+        public string ClientServicesConfigFileName { get { return ClientServicesConfigFolderName + ClientServicesConfigFilename; } }
 
         /// <summary>
         /// Constructor.  
@@ -550,8 +550,8 @@ namespace ClientServicesConfigLib
             {
                 var wec = new WebApiConnect();
                 wec.OnLogError += Wac_OnLogError;
-                var postError = wec.PostMCSClientConfigtoAuthDB(configDatabaseToSave, apiUrl);
-                var postMessage = WebApiConnect.DescribeConfigSaveFailure(postError, apiUrl);
+                var postResponse = wec.PostMCSClientConfigtoAuthDB(configDatabaseToSave, apiUrl);
+                var postMessage = WebApiConnect.DescribeConfigSaveFailure(postResponse, apiUrl);
                 if (postMessage != null)
                 {
                     MessageBox.Show(
@@ -623,7 +623,7 @@ namespace ClientServicesConfigLib
                 {
                     throw new Exception("Folder doesn't exist, or cannot be accessed: " + FolderName);
                 }
-                var SrcFilename = existingPath + ClientServicesLogFilename;
+                var SrcFilename = existingPath + ClientServicesConfigFilename;
 
                 //update the registry so new users appy correctly
                 var rkGalnomex = rkLocalMachine.OpenSubKey(@"Galnomex", true);
@@ -651,7 +651,7 @@ namespace ClientServicesConfigLib
                     {
                         if (File.Exists(SrcFilename))
                         {//copy the current file to the new destination
-                            File.Copy(SrcFilename, FolderName + ClientServicesLogFilename, true);
+                            File.Copy(SrcFilename, FolderName + ClientServicesConfigFilename, true);
                         }
 
                         rkGalnomex.SetValue(MCSConfigXmlLocation, FolderName);
