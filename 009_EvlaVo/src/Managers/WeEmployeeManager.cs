@@ -527,10 +527,8 @@ E.TFNDeclarationDate,
 
                 // No terminated filter is applied here; the id list already decided which
                 // employees are included.
-                var query = _session.CreateSQLQuery(sqlCommand)
-                    .AddEntity(typeof(WeEmployeeDetailView)).List<WeEmployeeDetailView>();
-
-                recs.AddRange(query);
+                recs.AddRange(_session.CreateSQLQuery(sqlCommand)
+                    .AddEntity(typeof(WeEmployeeDetailView)).List<WeEmployeeDetailView>());
                 // The LEFT JOINs can return several rows for one employee, for example several
                 // positions, emails or default departments. GroupBy keeps the first row for each
                 // Id in the order first seen, so the EmployeeNo order is kept.
@@ -794,10 +792,8 @@ E.TFNDeclarationDate,
 
                 // Id membership alone selects the rows here; the terminated filter was applied
                 // when the ids were collected.
-                var query = _session.CreateSQLQuery(sqlCommand)
-                    .AddEntity(typeof(WeEmployeeDetailView)).List<WeEmployeeDetailView>();
-
-                recs.AddRange(query);
+                recs.AddRange(_session.CreateSQLQuery(sqlCommand)
+                    .AddEntity(typeof(WeEmployeeDetailView)).List<WeEmployeeDetailView>());
                 // Keeps the first row per Id, because the position, email and department joins can
                 // repeat an employee.
                 recs = recs.GroupBy(e => e.Id)
@@ -983,18 +979,13 @@ order by 1")
             var eids = new List<long>();
             foreach (var item in results)
             {
-                int id;
-                var row = item;
                 // The cast requires each returned id to be a boxed int; any other type throws
                 // InvalidCastException.
-                id = (int)row;
-                eids.Add(Convert.ToInt64(id));
+                eids.Add(Convert.ToInt64((int)item));
             }
 
             // Distinct keeps the first occurrence, so the id order from the SQL is preserved.
-            var distinctEIds = eids.Distinct();
-            // Distinct's result is not an array, so this normally falls through to ToArray.
-            return distinctEIds as long[] ?? distinctEIds.ToArray();
+            return eids.Distinct().ToArray();
         }
 
         /// <summary>

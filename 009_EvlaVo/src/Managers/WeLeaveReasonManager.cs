@@ -125,22 +125,19 @@ namespace EvlaVo.Managers
 
             // A positive summed rate for the award leave counts as accruing; with no rate rows,
             // the sum counts as zero.
-            var count = Convert.ToDecimal(_session
+            var rateSum = Convert.ToDecimal(_session
                 .CreateSQLQuery(@"select sum(rate) from awardLeaveHours  group by awardleaveid having awardleaveid=:awardId")
                 .SetParameter("awardId", awardLeaveId).List().FirstOrNull());
-            if (count > 0)
+            if (rateSum > 0)
             {
                 return true;
             }
 
             // Otherwise the leave accrues only when the make-up-hours flag is set; a missing row
             // gives false.
-            var hours = Convert.ToBoolean(_session.CreateSQLQuery(@"select MakeUpHoursAddToThisLeave from awardleave where id=:id")
+            return Convert.ToBoolean(_session.CreateSQLQuery(@"select MakeUpHoursAddToThisLeave from awardleave where id=:id")
                 .SetParameter("id", awardLeaveId)
                 .List().FirstOrNull());
-
-
-            return hours;
 
         }
 

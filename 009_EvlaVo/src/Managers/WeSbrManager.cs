@@ -29,26 +29,22 @@ namespace EvlaVo.Managers
             // && binds tighter than ||. Status 0 and 5 are always returned, and status 7 only once
             // its StatusDate is older than the cutoff. The service type filter applies to all
             // three.
-            var sbrHeaders = _session.Query<SbrHeader>().Where(x => x.Status == 0 || x.Status == 5 || x.Status == 7 && x.StatusDate < retryIfBeforeTime).Where(x => x.ServiceType == serviceType).ToList();
-            return sbrHeaders;
+            return _session.Query<SbrHeader>().Where(x => x.Status == 0 || x.Status == 5 || x.Status == 7 && x.StatusDate < retryIfBeforeTime).Where(x => x.ServiceType == serviceType).ToList();
         }
 
         public SbrHeader GetSbrHeaderById(int id)
         {
-            var sbrHeader = _session.Get<SbrHeader>(id);
-            return sbrHeader;
+            return _session.Get<SbrHeader>(id);
         }
 
         public List<SbrConnection> GetSbrConnections(int idSbrHeader)
         {
-            var sbrConnections = _session.Query<SbrConnection>().Where(x => x.SbrHeaderId == idSbrHeader).ToList();
-            return sbrConnections;
+            return _session.Query<SbrConnection>().Where(x => x.SbrHeaderId == idSbrHeader).ToList();
         }
 
         public List<SbrDocumentLink> GetSbrDocumentLinks(int idSbrHeader)
         {
-            var sbrDocumentLinks = _session.Query<SbrDocumentLink>().Where(x => x.SbrHeaderId == idSbrHeader).ToList();
-            return sbrDocumentLinks;
+            return _session.Query<SbrDocumentLink>().Where(x => x.SbrHeaderId == idSbrHeader).ToList();
         }
 
         /// <summary>

@@ -110,12 +110,11 @@ namespace EvlaVo.Managers
             var strQuery = " SELECT *" 
                 + " FROM StagedEmployee WHERE ApiChangeEmployeeId=:pApiChangeEmployeeId " 
                 + " AND SourceID = " + ((int)EWeSourceID.Api).ToString();
-            var result = _session.CreateSQLQuery(strQuery)
+            return _session.CreateSQLQuery(strQuery)
                 .AddEntity(typeof(WeEmployeeView))
                 .SetParameter("pApiChangeEmployeeId", ApiChangeEmployeeId)
                 .List<WeEmployeeView>()
                 .FirstOrDefault();
-            return result;
         }
 
         public void ProcessWeStagedEmployee(ISession session, WeChangeEmployeeView changeEmp
@@ -261,7 +260,7 @@ namespace EvlaVo.Managers
             if (changedEmp.FifthTaxKey != null)
                 stagedEmp.FifthTaxKey = changedEmp.FifthTaxKey;
             if (changedEmp.TaxAdjustment != null)
-                stagedEmp.TaxAdjustment = changedEmp.TaxAdjustment == null ? (double?)null : (double)changedEmp.TaxAdjustment;
+                stagedEmp.TaxAdjustment = changedEmp.TaxAdjustment;
             if (changedEmp.TaxFileNo != null)
                 stagedEmp.TaxFileNo = changedEmp.TaxFileNo;
             if (changedEmp.CanProvideTFNToSuperFund != null)
@@ -287,7 +286,7 @@ namespace EvlaVo.Managers
             if (changedEmp.NormalDayHoursUseAward != null)
                 stagedEmp.NormalDayHoursUseAward = (changedEmp.NormalDayHoursUseAward == false ? 0 : 1);
             if (changedEmp.StandardPayHours != null)
-                stagedEmp.StandardPayHours = changedEmp.StandardPayHours == null ? (double?)null : (double)((float)changedEmp.StandardPayHours/24);
+                stagedEmp.StandardPayHours = (double)(changedEmp.StandardPayHours / 24);
 
             if (changedEmp.IsStandardPays != null)
                 stagedEmp.IsStandardPays = (changedEmp.IsStandardPays == false ? 0 : 1);
@@ -310,9 +309,9 @@ namespace EvlaVo.Managers
             if (changedEmp.DefaultPayRateKey != null)
                 stagedEmp.DefaultPayRateKey = changedEmp.DefaultPayRateKey;
 
-            stagedEmp.APIRejectedTimeStamp = (DateTime?)null;
+            stagedEmp.APIRejectedTimeStamp = null;
             stagedEmp.APIRejectedReasonMessage = null;
-            stagedEmp.APIImplementedTimeStamp = (DateTime?)null;
+            stagedEmp.APIImplementedTimeStamp = null;
             stagedEmp.APIPickedUpTimestamp = DateTime.Now;
 
             if (changedEmp.ChangeType != null)
@@ -400,9 +399,9 @@ namespace EvlaVo.Managers
             if (changedAllow.AllowanceKey != null)
                 stagedAllow.AllowanceKey = changedAllow.AllowanceKey;
             if (changedAllow.Active != null)
-                stagedAllow.Active = EWeBankActive((bool)changedAllow.Active);
+                stagedAllow.Active = EWeBankActive(changedAllow.Active);
             if (changedAllow.PayAlways != null)
-                stagedAllow.PayAlways = EWeallowancePayAlwasy((bool)changedAllow.PayAlways);
+                stagedAllow.PayAlways = EWeallowancePayAlwasy(changedAllow.PayAlways);
             if (changedAllow.Amount != null)
                 stagedAllow.Amount = changedAllow.Amount;
             if (changedAllow.OverrideDefault != null)
@@ -427,9 +426,9 @@ namespace EvlaVo.Managers
             if (changedSuper.Contribution != null)
                 stagedSuper.Contribution = changedSuper.Contribution;
             if (changedSuper.IncludeAsRESC != null)
-                stagedSuper.IncludeAsRESC = (bool)changedSuper.IncludeAsRESC;
+                stagedSuper.IncludeAsRESC = changedSuper.IncludeAsRESC;
             if (changedSuper.PercentFlag != null)
-                stagedSuper.PercentFlag = (bool)changedSuper.PercentFlag;
+                stagedSuper.PercentFlag = changedSuper.PercentFlag;
             if (changedSuper.JoinDate != null)
                 stagedSuper.JoinDate = changedSuper.JoinDate;
         }

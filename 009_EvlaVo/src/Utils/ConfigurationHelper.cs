@@ -22,8 +22,7 @@ namespace EvlaVo.Utils
 
         public static string GetConnectionString(string dbFileName)
         {
-            string strCon = $@"Provider=Microsoft.Jet.OLEDB.4.0;Persist Security Info=False;Jet OLEDB:Database Password={GetDecryptedDbPassword()};Data Source={dbFileName}";
-            return strCon;
+            return $@"Provider=Microsoft.Jet.OLEDB.4.0;Persist Security Info=False;Jet OLEDB:Database Password={GetDecryptedDbPassword()};Data Source={dbFileName}";
 
         }
 

@@ -75,22 +75,22 @@ namespace EvlaVo.Utils
         /// </summary>
         public static double? GetDailyAccrualRate(IList<WeLslAccrualRateView> lslAccrualRates)
         {
-            WeLslAccrualRateView lslAccEligibleRate = lslAccrualRates.FirstOrDefault(l => (l.DaysEmployed > 0) && (l.DaysEmployed < 999999));
+            WeLslAccrualRateView lslPreEligibilityRate = lslAccrualRates.FirstOrDefault(l => (l.DaysEmployed > 0) && (l.DaysEmployed < 999999));
             DateTime? lslEligibilityDate;
 
             // A null tier gives a null eligibility date, which falls through to the eligible tier.
-            if (lslAccEligibleRate?.EntitlementCalcDate != 0)
+            if (lslPreEligibilityRate?.EntitlementCalcDate != 0)
                 lslEligibilityDate =
-                    lslAccEligibleRate?.AwardDate?.AddDays((long)lslAccEligibleRate.DaysEmployed);
+                    lslPreEligibilityRate?.AwardDate?.AddDays(lslPreEligibilityRate.DaysEmployed);
             else
                 lslEligibilityDate =
-                    lslAccEligibleRate?.EmploymentDate?.AddDays((long)lslAccEligibleRate.DaysEmployed);
+                    lslPreEligibilityRate?.EmploymentDate?.AddDays(lslPreEligibilityRate.DaysEmployed);
 
             // While the eligibility date is still in the future the pre-eligibility tier rate
             // applies.
             if (lslEligibilityDate.HasValue && DateTime.Compare(lslEligibilityDate.Value, DateTime.UtcNow) > 0)
             {
-                return CalculateRate(lslAccEligibleRate);
+                return CalculateRate(lslPreEligibilityRate);
             }
 
             // If no 999999 tier exists, CalculateRate receives null and the rate is 0.
@@ -110,14 +110,14 @@ namespace EvlaVo.Utils
                     break;
                 case (int)EWeLslAccrualCalculationType.Accrual:
                     // Example: an annual accrual of 3.65 gives 0.01 per day.
-                    rate = (double)lslRate.Rate / 365;
+                    rate = lslRate.Rate / 365;
                     break;
                 case (int)EWeLslAccrualCalculationType.DailyRate:
-                    rate = (double)lslRate.Rate;
+                    rate = lslRate.Rate;
                     break;
                 case (int)EWeLslAccrualCalculationType.AnnualSalary:
                     // Rate times 12 spread over 365 days; a Rate of 365 gives 12 per day.
-                    rate = (((double)lslRate.Rate * 12) / 365);
+                    rate = lslRate.Rate * 12 / 365;
                     break;
                 default:
                     rate = 0;
