@@ -35,7 +35,7 @@ namespace EvlaVo.Controllers
         public string GetPayEvnt0003BySbrHeaderId(int sbrHeaderId, bool isUpdate, string bmsName, string bmsVersion, string bmsVendor,string productId, string softwareSubscriptionId)
         {
             string payevntXml = "";
-            var errors = new List<string>();
+            var childXmls = new List<string>();
             var employeeIds = new List<int>();
 
             using var sbrController = new WeSbrController(_ctx);
@@ -43,9 +43,9 @@ namespace EvlaVo.Controllers
             var payevntController = new WePayEvnt0003Controller(sbrController.fenteVikDbContext);
             try
             {
-                // The controller is disposed even if reading throws. errors and employeeIds are
+                // The controller is disposed even if reading throws. childXmls and employeeIds are
                 // then passed into the payload along with the XML.
-                payevntController.ReadPayEvntFromPayEventId(sbrHeader.SbrDocumentId, isUpdate, out payevntXml,out errors, out employeeIds);
+                payevntController.ReadPayEvntFromPayEventId(sbrHeader.SbrDocumentId, isUpdate, out payevntXml,out childXmls, out employeeIds);
             }
             finally
             {
@@ -56,10 +56,10 @@ namespace EvlaVo.Controllers
             var reportingYear = 2018;
             var updateMode = isUpdate ? "Update" : "Submit";
 
-            string abnFake = "ABN";
-            string tenDigitNumberFake = "40071007326";
+            string keyIdentifierType = "ABN";
+            string keyIdentifierValue = "40071007326";
 
-            return AagPayloadHelper.CreateLodgePayload(payevntXml,errors, sbrHeader.SbrDocumentId, employeeIds, reportingYear, updateMode, bmsName, bmsVendor, bmsVersion,productId, softwareSubscriptionId, abnFake, tenDigitNumberFake
+            return AagPayloadHelper.CreateLodgePayload(payevntXml,childXmls, sbrHeader.SbrDocumentId, employeeIds, reportingYear, updateMode, bmsName, bmsVendor, bmsVersion,productId, softwareSubscriptionId, keyIdentifierType, keyIdentifierValue
 );
              }
 

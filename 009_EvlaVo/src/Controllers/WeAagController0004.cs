@@ -196,7 +196,7 @@ namespace EvlaVo.Controllers
             // messages are left as they were.
             if (batchLodgeQueryResult.Status == AagEnums.AagPayloadStatus.Accepted)
                 {
-                // Clear the pay event message in MEPayEvnt0004 and indicate the event has been accepted
+                // Set the pay event message to say the event has been accepted
                 weEvnt0004Ctlr.SaveWePayEvnt0004Message(docId, "Message accepted");
                     return;
                 }

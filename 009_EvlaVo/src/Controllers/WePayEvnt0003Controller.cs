@@ -107,7 +107,7 @@ namespace EvlaVo.Controllers
                         = weEvnt0003EmpAllowanceItemCtlr.GetWePayEvnt0003EmpAllowanceItemList(employee.idPayEvntEmp);
 
                     // Create the XML for each employee
-                    WebApiViewModels.SbrViewModels.Ato.PayEvntEmp.PAYEVNTEMP0003 PAYEVTEMP0004 = SbrConnectUtilsLib.SbrUtils.GeneratePayEvntEmpPayloadDb(
+                    WebApiViewModels.SbrViewModels.Ato.PayEvntEmp.PAYEVNTEMP0003 payEvntEmp = SbrConnectUtilsLib.SbrUtils.GeneratePayEvntEmpPayloadDb(
                                                                         employee,
                                                                         etpRecords,
                                                                         allowanceRecords,
@@ -115,7 +115,7 @@ namespace EvlaVo.Controllers
 
                     // Convert the employee object to an XML string
                     childXmls.Add(SbrConnectUtilsLib.SbrUtils.SerializeToString(typeof(WebApiViewModels.SbrViewModels.Ato.PayEvntEmp.PAYEVNTEMP0003),
-                                        PAYEVTEMP0004, WebApiViewModels.SbrViewModels.Ato.PayEvntEmp.PAYEVNTEMP0003NameSpaces.GetNameSpaces()));
+                                        payEvntEmp, WebApiViewModels.SbrViewModels.Ato.PayEvntEmp.PAYEVNTEMP0003NameSpaces.GetNameSpaces()));
                 }
             }
             finally
@@ -169,7 +169,7 @@ namespace EvlaVo.Controllers
                         = weEvnt0003EmpAllowanceItemCtlr.GetWePayEvnt0003EmpAllowanceItemList(employee.idPayEvntEmp);
 
                     // Create the XML for each employee
-                    WebApiViewModels.SbrViewModels.Ato.PayEvntEmp.PAYEVNTEMP0003 PAYEVTEMP0004 = SbrConnectUtilsLib.SbrUtils.GeneratePayEvntEmpPayloadDb(
+                    WebApiViewModels.SbrViewModels.Ato.PayEvntEmp.PAYEVNTEMP0003 payEvntEmp = SbrConnectUtilsLib.SbrUtils.GeneratePayEvntEmpPayloadDb(
                                                                         employee,
                                                                         etpRecords,
                                                                         allowanceRecords,
@@ -177,7 +177,7 @@ namespace EvlaVo.Controllers
 
                     // Convert the employee object to an XML string
                     childXmls.Add(SbrConnectUtilsLib.SbrUtils.SerializeToString(typeof(WebApiViewModels.SbrViewModels.Ato.PayEvntEmp.PAYEVNTEMP0003),
-                                        PAYEVTEMP0004, WebApiViewModels.SbrViewModels.Ato.PayEvntEmp.PAYEVNTEMP0003NameSpaces.GetNameSpaces()));
+                                        payEvntEmp, WebApiViewModels.SbrViewModels.Ato.PayEvntEmp.PAYEVNTEMP0003NameSpaces.GetNameSpaces()));
                 }
             }
             finally

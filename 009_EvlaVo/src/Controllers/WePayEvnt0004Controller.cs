@@ -14,8 +14,7 @@ namespace EvlaVo.Controllers
 {
     /// <summary>
     /// Builds the parent pay-event XML, plus one XML for each employee, from stored records. It
-    /// opens its own session factory and session. It does not implement IDisposable, so it must be
-    /// disposed explicitly.
+    /// opens its own session factory and session, which Dispose releases.
     /// </summary>
     public class WePayEvnt0004Controller : IDisposable
     {

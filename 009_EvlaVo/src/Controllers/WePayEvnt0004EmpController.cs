@@ -10,7 +10,7 @@ namespace EvlaVo.Controllers
 {
     /// <summary>
     /// Reads the employee records of a pay event and saves each one's submission message. Owns its
-    /// own session factory and session, which Dispose closes. It does not implement IDisposable.
+    /// own session factory and session, which Dispose closes.
     /// </summary>
     public class WePayEvnt0004EmpController : IDisposable
     {

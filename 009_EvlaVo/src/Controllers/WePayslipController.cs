@@ -8,8 +8,8 @@ using WebApiViewModels.PayrollViewModels;
 namespace EvlaVo.Controllers
 {
     /// <summary>
-    /// Lists pay advice views for a pay batch. Unlike the pay-event controllers, it implements
-    /// IDisposable, so it can sit in a using block that closes its own session and session factory.
+    /// Lists pay advice views for a pay batch. It implements IDisposable, so it can sit in a using
+    /// block that closes its own session and session factory.
     /// </summary>
     public class WePayslipController : IDisposable
     {

@@ -22,16 +22,16 @@ namespace EvlaVo.Managers
         public PayEvnt0002EmpAllowanceItemView GetWePayEvntEmpAllowanceItemDetails(int idPayEvntEmpAllowanceItem)
         {
             string sql = @"SELECT Id as idPayEvntEmpAllowanceItem, EmpPayEvntEmpID as PayEvntEmpID, AllowanceType, OtherAllowanceType, PayeeAllowanceAmount from EmpPayEvntEmpAllowanceItem WHERE Id = :pIdPayEvntEmpAllowanceItem";            
-            IList<PayEvnt0002EmpAllowanceItemView> wePayEvntatdailyktriList = _session.CreateSQLQuery(sql)
+            IList<PayEvnt0002EmpAllowanceItemView> allowanceItems = _session.CreateSQLQuery(sql)
                  .AddEntity(typeof(PayEvnt0002EmpAllowanceItemView))
                  .SetParameter<int>("pIdPayEvntEmpAllowanceItem", idPayEvntEmpAllowanceItem)
                  .List<PayEvnt0002EmpAllowanceItemView>();
-            if (!wePayEvntatdailyktriList.Any())
+            if (!allowanceItems.Any())
             {
                 return null;
             }
 
-            return wePayEvntatdailyktriList.First();
+            return allowanceItems.First();
 
         }
 
@@ -43,12 +43,12 @@ namespace EvlaVo.Managers
         public List<PayEvnt0002EmpAllowanceItemView> GetWePayEvnt0002EmpAllowanceItemList(int idPayEvntEmp)
         {
             string sql = @"SELECT Id as idPayEvntEmpAllowanceItem, EmpPayEvntEmpID as PayEvntEmpID, AllowanceType, OtherAllowanceType, PayeeAllowanceAmount from EmpPayEvntEmpAllowanceItem WHERE EmpPayEvntEmpID = :pIdPayEvntEmp";
-            IList<PayEvnt0002EmpAllowanceItemView> wePayEvntatdailyktriList = _session.CreateSQLQuery(sql)
+            IList<PayEvnt0002EmpAllowanceItemView> allowanceItems = _session.CreateSQLQuery(sql)
                  .AddEntity(typeof(PayEvnt0002EmpAllowanceItemView))
                  .SetParameter<int>("pIdPayEvntEmp", idPayEvntEmp)
                  .List<PayEvnt0002EmpAllowanceItemView>();
 
-            return wePayEvntatdailyktriList.ToList();
+            return allowanceItems.ToList();
 
         }
 

@@ -20,16 +20,16 @@ namespace EvlaVo.Managers
             // PeriodID has no column in EmpPayEvntEmp, so a constant 0 fills it for the entity
             // mapping. "order by 1" sorts by Id, so First is the lowest Id among the matches.
             string sql = @"SELECT Id as idPayEvntEmp, EmpPayEvntID as PayEvntID, EmployeeID, 0 as PeriodID, PayeeTFN, ContractorABN, PayeePayrollID, PayeeFamilyName, PayeeFirstName, PayeeOtherName, PayeeDayofBirth, PayeeMonthofBirth, PayeeYearofBirth, PayeeAddressLine1, PayeeAddressLine2, PayeeSuburbOrTown, PayeeStateOrTerritory, PayeePostcode, PayeeCountryCode, PayeeEmailAddress, PayeePhoneNumber, PayeeCommencementDate, PayeeCessationDate, PeriodStartDate, PeriodEndDate, FinalEventIndicator, InbPayeeGrossPayments, InbPayeeCdepPaymentAmount, InbPayeeTotalInbPaygwAmount, InbPayeeExemptForeignIncomeAmount, PayeeVoluntaryAgreementGrossPayment, PayeeTotalVoluntaryAgreementPaygwAmount, PsiPayeeLabourHireGrossPayment, PsiPayeeTotalLabourHirePaygwAmount, PayeeOtherSpecifiedGrossPayments, PayeeTotalOtherSpecifiedPaymentsPaygwAmount, PayeeJpdaForeignEmploymentIncomeGrossAmount, PayeeJpdaForeignEmploymentIncomeForeignTaxPaid, PayeeTotalFeiJpdaPaygwAmount, PayeeWorkingHolidayMakerGrossPayment, PayeeWorkingHolidayMakerPaygwAmount, PayeeGrossPaymentsForeignEmployment, PayeeForeignEmploymentIncomeForeignTaxPaid, PayeeTotalFeiPaygwAmount, PayeeLumpSumPaymentAType, PayeeLumpSumPaymentA, PayeeLumpSumPaymentB, PayeeLumpSumPaymentD, PayeeLumpSumPaymentE, SuperGuaranteeAmount, OteAmount, ReportableEmployerSuperContribution, PayeeRfbTaxableAmount, PayeeRfbExemptAmount, TfndPayeeEmploymentTypeCode, TfndPayeeResidencyStatus, TfndPayeeTaxFreeThresholdClaimed, PayeeHelpIndicator, PayeeTradeSupportLoanIndicator, PayeeStudentLoanIndicator, PayeeSeniorAustralianTaxOffsetClaimed, PayeeTaxOffsetVariationAmount, PayeeDeclarerIdentifier, PayeeDeclarationDate, PayeeDeclarationAcceptanceIndicator, ErrorMessage from EmpPayEvntEmp WHERE EmpPayEvntID = :pIdPayEvnt order by 1";            
-            IList<PayEvnt0002EmpView> wePayEvntatdailyktriList = _session.CreateSQLQuery(sql)
+            IList<PayEvnt0002EmpView> payEvntEmps = _session.CreateSQLQuery(sql)
                  .AddEntity(typeof(PayEvnt0002EmpView))
                  .SetParameter<int>("pIdPayEvnt", idPayEvntEmp)
                  .List<PayEvnt0002EmpView>();
-            if (!wePayEvntatdailyktriList.Any())
+            if (!payEvntEmps.Any())
             {
                 return null;
             }
 
-            return wePayEvntatdailyktriList.First();
+            return payEvntEmps.First();
 
         }
 
@@ -40,12 +40,12 @@ namespace EvlaVo.Managers
         public List<PayEvnt0002EmpView> GetWePayEvnt0002EmpList(int idPayEvnt)
         {
             string sql = @"SELECT Id as idPayEvntEmp, EmpPayEvntID as PayEvntID, EmployeeID, 0 as PeriodID, PayeeTFN, ContractorABN, PayeePayrollID, PayeeFamilyName, PayeeFirstName, PayeeOtherName, PayeeDayofBirth, PayeeMonthofBirth, PayeeYearofBirth, PayeeAddressLine1, PayeeAddressLine2, PayeeSuburbOrTown, PayeeStateOrTerritory, PayeePostcode, PayeeCountryCode, PayeeEmailAddress, PayeePhoneNumber, PayeeCommencementDate, PayeeCessationDate, PeriodStartDate, PeriodEndDate, FinalEventIndicator, InbPayeeGrossPayments, InbPayeeCdepPaymentAmount, InbPayeeTotalInbPaygwAmount, InbPayeeExemptForeignIncomeAmount, PayeeVoluntaryAgreementGrossPayment, PayeeTotalVoluntaryAgreementPaygwAmount, PsiPayeeLabourHireGrossPayment, PsiPayeeTotalLabourHirePaygwAmount, PayeeOtherSpecifiedGrossPayments, PayeeTotalOtherSpecifiedPaymentsPaygwAmount, PayeeJpdaForeignEmploymentIncomeGrossAmount, PayeeJpdaForeignEmploymentIncomeForeignTaxPaid, PayeeTotalFeiJpdaPaygwAmount, PayeeWorkingHolidayMakerGrossPayment, PayeeWorkingHolidayMakerPaygwAmount, PayeeGrossPaymentsForeignEmployment, PayeeForeignEmploymentIncomeForeignTaxPaid, PayeeTotalFeiPaygwAmount, PayeeLumpSumPaymentAType, PayeeLumpSumPaymentA, PayeeLumpSumPaymentB, PayeeLumpSumPaymentD, PayeeLumpSumPaymentE, SuperGuaranteeAmount, OteAmount, ReportableEmployerSuperContribution, PayeeRfbTaxableAmount, PayeeRfbExemptAmount, TfndPayeeEmploymentTypeCode, TfndPayeeResidencyStatus, TfndPayeeTaxFreeThresholdClaimed, PayeeHelpIndicator, PayeeTradeSupportLoanIndicator, PayeeStudentLoanIndicator, PayeeSeniorAustralianTaxOffsetClaimed, PayeeTaxOffsetVariationAmount, PayeeDeclarerIdentifier, PayeeDeclarationDate, PayeeDeclarationAcceptanceIndicator, ErrorMessage from EmpPayEvntEmp WHERE EmpPayEvntID = :pIdPayEvnt order by 1";
-            IList<PayEvnt0002EmpView> wePayEvntatdailyktriList = _session.CreateSQLQuery(sql)
+            IList<PayEvnt0002EmpView> payEvntEmps = _session.CreateSQLQuery(sql)
                  .AddEntity(typeof(PayEvnt0002EmpView))
                  .SetParameter<int>("pIdPayEvnt", idPayEvnt)
                  .List<PayEvnt0002EmpView>();
 
-            return wePayEvntatdailyktriList.ToList();
+            return payEvntEmps.ToList();
 
         }
 

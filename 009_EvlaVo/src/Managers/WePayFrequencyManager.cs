@@ -252,13 +252,13 @@ namespace EvlaVo.Managers
                 // today. Today before the first end gives a negative count, and the result is the
                 // first end or an earlier cycle.
                 var totalDays = (int)Math.Truncate((DateTime.UtcNow.Date - firstPeriodEnd.Value.Date).TotalDays);
-                var numFrequencyPer365 = totalDays / appLen;
-                var temp2 = totalDays % appLen;
-                if (temp2 > 0)
+                var cycles = totalDays / appLen;
+                var remainderDays = totalDays % appLen;
+                if (remainderDays > 0)
                 {
-                    numFrequencyPer365 += 1;
+                    cycles += 1;
                 }
-                result = firstPeriodEnd.Value.AddDays(numFrequencyPer365 * appLen);
+                result = firstPeriodEnd.Value.AddDays(cycles * appLen);
             }
 
             return result;

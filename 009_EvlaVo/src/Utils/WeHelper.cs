@@ -224,14 +224,14 @@ namespace EvlaVo.Utils
             string query = $@"select Id from LeaveType where Type = :pLeaveReasonCode;";
 
 
-            var sumResult = session
+            var idResult = session
                 .CreateSQLQuery(query).AddScalar("Id", NHibernateUtil.Int64)
                 .SetParameter<string>("pLeaveReasonCode", leaveReason)
                 .List();
 
-            if (sumResult.Count <= 0) return typeId;
+            if (idResult.Count <= 0) return typeId;
 
-            typeId = (long)sumResult[0];
+            typeId = (long)idResult[0];
             return typeId;
         }
 
