@@ -25,9 +25,7 @@ public class AagController0003
     {
         // Underscores become spaces and the text is lower-cased first, so "INVALID_TOKEN" becomes
         // "Invalid Token". A null value throws here.
-        var result = CultureInfo.InvariantCulture.TextInfo.ToTitleCase(value.Replace('_', ' ').ToLower());
-
-        return result;
+        return CultureInfo.InvariantCulture.TextInfo.ToTitleCase(value.Replace('_', ' ').ToLower());
     }
 
     /// <summary>
@@ -166,8 +164,7 @@ public class AagController0003
 
         if (batchLodgeQueryResult.Status == AagEnums.AagPayloadStatus.Pending)
         {
-            string strErr = "Message accepted";
-            pec.SavePayEvnt0003Message(PayEventID, strErr);  
+            pec.SavePayEvnt0003Message(PayEventID, "Message accepted");  
             return;
         }
         else if (batchLodgeQueryResult.Status != AagEnums.AagPayloadStatus.Received & batchLodgeQueryResult.Status != AagEnums.AagPayloadStatus.Expired& batchLodgeQueryResult.Status != AagEnums.AagPayloadStatus.Passed & batchLodgeQueryResult.Status != AagEnums.AagPayloadStatus.Failed& batchLodgeQueryResult.Status != AagEnums.AagPayloadStatus.Error)

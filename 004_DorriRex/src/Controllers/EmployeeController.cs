@@ -87,8 +87,7 @@ namespace DorriRex.Controllers
 
         public PagedObject<EmployeeLeaveView> GetEmployeesLeave(bool includeTerminated = false, DateTime? terminatedSince = null, int page = 1, int pageSize = 1000)
         {
-            var pagedObject = EmployeeManager.GetEmployeesLeave(includeTerminated, terminatedSince, page, pageSize, ValbedorDbContext);
-            return pagedObject;
+            return EmployeeManager.GetEmployeesLeave(includeTerminated, terminatedSince, page, pageSize, ValbedorDbContext);
         }
 
         public List<EmployeeLeaveView> GetEmployeeLeave(string empCode)
@@ -117,14 +116,12 @@ namespace DorriRex.Controllers
         /// </summary>
         public PagedObject<EmployeeLeaveBalanceSummaryChangedSinceView> GetEmployeeLeaveBalancesChangedSince(DateTime changedSince, string payFrequency = "", int page = 1, int pageSize = 100)
         {
-            var pagedObject = EmployeeManager.GetEmployeeLeaveBalancesChangedSince(changedSince, payFrequency, page, pageSize, ValbedorDbContext);
-            return pagedObject;
+            return EmployeeManager.GetEmployeeLeaveBalancesChangedSince(changedSince, payFrequency, page, pageSize, ValbedorDbContext);
         }
 
         public PagedObject<EmployeesLeaveBalanceView> GetEmployeesLeaveBalances(string[] empCodes, int page = 1, int pageSize = 100)
         {
-            var pagedObject = EmployeeManager.GetEmployeesLeaveBalances(empCodes, page, pageSize, ValbedorDbContext);
-            return pagedObject;
+            return EmployeeManager.GetEmployeesLeaveBalances(empCodes, page, pageSize, ValbedorDbContext);
         }
 
         public List<EmployeeLeaveForecastView> GetEmployeeLeaveForecasts(string empCode, DateTime? byDate)
@@ -144,15 +141,13 @@ namespace DorriRex.Controllers
 
         public PagedObject<EmployeeView> GetEmployeesChangedSince(DateTime? changedSince = null, bool? includeTerminated = null, int page = 1, int pageSize = 1000, DateTime? terminatedSince = null, bool? onlyAnnualisedSalary = false, bool? isEss = false, bool applyUserDefinedStructure = false)
         {
-            var pagedObject = EmployeeManager.GetEmployeesChangedSince(changedSince, includeTerminated, terminatedSince, page, pageSize, onlyAnnualisedSalary, isEss, ValbedorDbContext, applyUserDefinedStructure);
-            return pagedObject;
+            return EmployeeManager.GetEmployeesChangedSince(changedSince, includeTerminated, terminatedSince, page, pageSize, onlyAnnualisedSalary, isEss, ValbedorDbContext, applyUserDefinedStructure);
         }
 
         public PagedObject<EmployeeBasicView> GetEmployeesBasicChangedSince(DateTime? changedSince = null, bool? includeTerminated = null, int page = 1, int pageSize = 1000, bool applyUserDefinedStructure = false)
         {
             // Unlike the full-view queries, this call does not receive ValbedorDbContext.
-            var pagedObject = EmployeeManager.GetEmployeesBasicChangedSince(changedSince, includeTerminated, page, pageSize, applyUserDefinedStructure);
-            return pagedObject;
+            return EmployeeManager.GetEmployeesBasicChangedSince(changedSince, includeTerminated, page, pageSize, applyUserDefinedStructure);
         }
 
         public EmployeeView GetEmployee(string empCode, bool applyUserDefinedStructure = false)
@@ -167,21 +162,17 @@ namespace DorriRex.Controllers
 
         public PagedObject<EmployeeBasicView> GetEmployeesBasic(bool? includeTerminated = false, DateTime? fromDate = null, int page = 1, int pageSize = 1000, bool applyUserDefinedStructure = false)
         {
-            var pagedObject = EmployeeManager.GetEmployeesBasic(includeTerminated, fromDate, page, pageSize, applyUserDefinedStructure);
-            return pagedObject;
+            return EmployeeManager.GetEmployeesBasic(includeTerminated, fromDate, page, pageSize, applyUserDefinedStructure);
         }
 
         public PagedObject<EmployeeView> GetEmployees(bool? includeTerminated = false, DateTime? fromDate = null, int page = 1, int pageSize = 1000, bool? onlyAnnualisedSalary = false, bool applyUserDefinedStructure = false)
         {
-            var pagedObject = EmployeeManager.GetEmployees(includeTerminated, fromDate, page, pageSize, onlyAnnualisedSalary, ValbedorDbContext, applyUserDefinedStructure);
-            return pagedObject;
+            return EmployeeManager.GetEmployees(includeTerminated, fromDate, page, pageSize, onlyAnnualisedSalary, ValbedorDbContext, applyUserDefinedStructure);
         }
 
         public PagedObject<EmployeeDetailView> GetEmployeesDetail(int page = 1, int pageSize = 1000)
         {
-            var pagedObject = EmployeeManager.GetEmployeesDetail(page, pageSize);
-
-            return pagedObject;
+            return EmployeeManager.GetEmployeesDetail(page, pageSize);
         }
         public EmployeeDetailView GetEmployeeDetail(string empCode)
         {
@@ -205,8 +196,7 @@ namespace DorriRex.Controllers
 
         public PagedObject<EmployeeTransactionSummaryView> GetEmployeeTransSummary(DateTime periodEndDateFrom, DateTime periodEndDateTo, bool? includeTerminated, string empCode, int page, int pageSize)
         {
-            var pagedObject = EmployeeManager.GetEmployeeTransSummaryList(periodEndDateFrom, periodEndDateTo, includeTerminated, empCode, page, pageSize);
-            return pagedObject;
+            return EmployeeManager.GetEmployeeTransSummaryList(periodEndDateFrom, periodEndDateTo, includeTerminated, empCode, page, pageSize);
         }
 
         public EmployeeCheckView GetEmployeeStatus(string empcode)

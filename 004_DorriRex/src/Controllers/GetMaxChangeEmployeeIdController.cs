@@ -51,8 +51,7 @@ namespace DorriRex.Controllers
             commonSession = commonContext.OpenSession();
 
             stagedEmployeeManager = new StagedEmployeeManager(session, commonSession);
-            int maxApiChangeEmployeeId = stagedEmployeeManager.GetMaxApiChangeEmployeeId();
-            return maxApiChangeEmployeeId;
+            return stagedEmployeeManager.GetMaxApiChangeEmployeeId();
         }
         #region Dispose
         /// <summary>

@@ -44,8 +44,7 @@ namespace DorriRex.Controllers
                     // The result of this call is not used afterwards.
                     var stagedEmployeeManager = new StagedEmployeeManager(session, commonSession);
                     var leavePlanningManager = new LeavePlanningManager(session);
-                    int maxApiLeavePlanningId = leavePlanningManager.GetMaxApiLeavePlanningId();
-                    return maxApiLeavePlanningId;
+                    return leavePlanningManager.GetMaxApiLeavePlanningId();
                 }
             }
         }

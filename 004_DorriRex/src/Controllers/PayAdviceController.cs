@@ -97,8 +97,7 @@ namespace DorriRex.Controllers
             // throw at Count().
             if (decryptPdf && result != null && result.PDFContents.Count() > 0)
             {
-                var decryptedPdfData = DecryptPdf(result.PDFContents);
-                result.PDFContents = decryptedPdfData;
+                result.PDFContents = DecryptPdf(result.PDFContents);
             }
 
             return result;
@@ -116,8 +115,7 @@ namespace DorriRex.Controllers
                 {
                     // Each PDF is decrypted in place, so a single IOException stops the loop after
                     // some items were already replaced.
-                    var decryptedPdfData = DecryptPdf(payAdvice.PDFContents);
-                    payAdvice.PDFContents = decryptedPdfData;
+                    payAdvice.PDFContents = DecryptPdf(payAdvice.PDFContents);
                 }
             }
             return result;

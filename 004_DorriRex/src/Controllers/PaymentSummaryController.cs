@@ -78,8 +78,7 @@ namespace DorriRex.Controllers
             // decrypt.
             if (pdfView != null && pdfView.PDFContents != null && pdfView.PDFContents.Count() > 0)
             {
-                byte[] decryptedPdfData = DecryptPdf(pdfView.PDFContents);
-                pdfView.PDFContents = decryptedPdfData;
+                pdfView.PDFContents = DecryptPdf(pdfView.PDFContents);
             }
             return pdfView;
         }
@@ -93,8 +92,7 @@ namespace DorriRex.Controllers
                 // unchanged.
                 if (pdfView.Items[i] != null && pdfView.Items[i].PDFContents != null && pdfView.Items[i].PDFContents.Count() > 0)
                 {
-                    byte[] decryptedPdfData = DecryptPdf(pdfView.Items[i].PDFContents);
-                    pdfView.Items[i].PDFContents = decryptedPdfData;
+                    pdfView.Items[i].PDFContents = DecryptPdf(pdfView.Items[i].PDFContents);
                 }
             }
             return pdfView;

@@ -243,7 +243,7 @@ namespace DorriRex.Managers {
             }
 
             if (!string.IsNullOrEmpty(leaveApplicationRequest.LeaveType))
-                leaveApplication.LeaveTypeID = (int)EmployeeEnums.LeaveTypeId(leaveApplicationRequest.LeaveType);
+                leaveApplication.LeaveTypeID = EmployeeEnums.LeaveTypeId(leaveApplicationRequest.LeaveType);
             // When no usable leave type is given, it is derived from the leave reason. When a type
             // is given, it must agree with the reason's type.
             if (!leaveApplication.LeaveTypeID.HasValue || leaveApplication.LeaveTypeID < 0) {
@@ -279,7 +279,7 @@ namespace DorriRex.Managers {
                 if (string.IsNullOrEmpty(status.ErrorMessage)) //validation between code and type
                 {
                     if (!string.IsNullOrEmpty(leaveApplicationRequest.LeaveCode)) {
-                        if (leaveApplication.LeaveTypeID != (int)EmployeeEnums.LeaveTypeId(EmployeeEnums.ELeaveType.UserDefinedLeave)) {
+                        if (leaveApplication.LeaveTypeID != EmployeeEnums.LeaveTypeId(EmployeeEnums.ELeaveType.UserDefinedLeave)) {
                             if (!Helper.VerifyEmployeeLeaveTypeAndCode(_session, leaveApplication.EmployeeID, leaveApplication.LeaveTypeID.Value, leaveApplicationRequest.LeaveCode)) {
                                 status.AddError("Invalid combination of LeaveType and LeaveCode");
                                 status.ChangeStatus = EmployeeEnums.EChangeStatus.Rejected.ToString();
@@ -292,7 +292,7 @@ namespace DorriRex.Managers {
             // User defined leave needs a valid reason that maps to a leave class, and a leave code
             // that matches that class for this employee.
             if (leaveApplication.LeaveTypeID.HasValue && leaveApplication.LeaveTypeID >= 0 && string.IsNullOrEmpty(status.ErrorMessage)) {
-                if (leaveApplication.LeaveTypeID == (int)EmployeeEnums.LeaveTypeId(EmployeeEnums.ELeaveType.UserDefinedLeave)) {
+                if (leaveApplication.LeaveTypeID == EmployeeEnums.LeaveTypeId(EmployeeEnums.ELeaveType.UserDefinedLeave)) {
                     if (leaveApplication.LeaveReasonID.HasValue && leaveApplication.LeaveReasonID > 0) {
                         leaveApplication.UDLeaveClassID = Helper.GetUuserDefinedLeaveIdByLeaveReasonId(_session, leaveApplication.LeaveReasonID);
                         if (leaveApplication.UDLeaveClassID < 0) {
@@ -374,7 +374,7 @@ namespace DorriRex.Managers {
                 // whenever they are supplied. With Override, nothing is calculated from the
                 // calendar.
                 if (!leaveApplication.LeaveDaysTaken.HasValue && leaveApplicationRequest.LeaveDays.HasValue) {
-                    leaveApplication.LeaveDaysTaken = (double)(decimal.Round((decimal)leaveApplicationRequest.LeaveDays.Value, 4) + 0.0000m);
+                    leaveApplication.LeaveDaysTaken = (double)(decimal.Round(leaveApplicationRequest.LeaveDays.Value, 4) + 0.0000m);
                 }
 
             }
@@ -389,7 +389,7 @@ namespace DorriRex.Managers {
                         if (leaveApplication.StartDate != null) {
                             if (leaveApplicationRequest.LeaveHours != null) {
                                 leaveApplication.LeaveHoursTaken = (double)(decimal.Round((decimal)leaveApplicationRequest.LeaveHours.Value, 4) + 0.0000m);
-                                leaveApplication.LeaveDaysTaken = (double)(decimal.Round((decimal)leaveApplicationRequest.LeaveDays.Value, 4) + 0.0000m);
+                                leaveApplication.LeaveDaysTaken = (double)(decimal.Round(leaveApplicationRequest.LeaveDays.Value, 4) + 0.0000m);
                             }
                             else {
                                 var startDate = (DateTime)leaveApplication.StartDate;

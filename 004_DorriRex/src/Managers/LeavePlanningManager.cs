@@ -357,7 +357,7 @@ namespace DorriRex.Managers
                 }
                 else
                 {
-                    leavePlanning.LeaveHoursTaken = (double)leavePlanningRequest.HoursTaken.Value;
+                    leavePlanning.LeaveHoursTaken = leavePlanningRequest.HoursTaken.Value;
                 }
 
                 // LeaveDaysTaken is never set earlier on this new entity, so DaysTaken is copied
@@ -366,7 +366,7 @@ namespace DorriRex.Managers
                 {
                     if (leavePlanningRequest.DaysTaken.HasValue)
                     {
-                        leavePlanning.LeaveDaysTaken = (double)leavePlanningRequest.DaysTaken.Value;
+                        leavePlanning.LeaveDaysTaken = leavePlanningRequest.DaysTaken.Value;
                     }
                 }
             }

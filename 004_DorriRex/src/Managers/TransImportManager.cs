@@ -114,7 +114,7 @@ namespace DorriRex.Managers
 
                     //process the new request
                     var transImport = new Entities.TransImport();
-                    ProcessTransImport(_session, transImportRequest as MifDataView,
+                    ProcessTransImport(_session, transImportRequest,
                         transImport, statusUpdate);
 
                     if (string.IsNullOrEmpty(statusUpdate.ErrorMessage))

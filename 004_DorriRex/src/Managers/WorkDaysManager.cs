@@ -48,7 +48,7 @@ namespace DorriRex.Managers
             
             // An employee code with no work pattern produces empId 0, so null is returned instead
             // of a zero-hour result.
-            if ((int?)(object)((object[])(object)workDaysView)[0] == 0)
+            if ((int?)((object[])workDaysView)[0] == 0)
             {
                 return null;
             }
@@ -57,9 +57,9 @@ namespace DorriRex.Managers
             // nullable double.
             return new EmployeeWorkDaysView
             {
-                EmpCode = (string)((object[])(object)workDaysView)[1],
-                Hours = (double?)(decimal?)((object[])(object)workDaysView)[2],
-                Days = (int?)((object[])(object)workDaysView)[3] == null ? (double?)null : (double)((int?)((object[])(object)workDaysView)[3])
+                EmpCode = (string)((object[])workDaysView)[1],
+                Hours = (double?)(decimal?)((object[])workDaysView)[2],
+                Days = (int?)((object[])workDaysView)[3] == null ? (double?)null : (double)((int?)((object[])workDaysView)[3])
             };
         }
     }
