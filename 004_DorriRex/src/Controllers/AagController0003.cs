@@ -80,7 +80,7 @@ public class AagController0003
                 sbrHeader.Response = ToTitleCase(shortError);
                 // The connection row copies the header's title-cased texts and status, so the
                 // header and its log entry stay identical.
-                sbrHeader.Status = 10;
+                sbrHeader.Status = (int)SbrEnums.SbrHeaderStatus.ERROR;
 
                 var conn = new SbrConnection
                 {

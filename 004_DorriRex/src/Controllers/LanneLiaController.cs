@@ -226,8 +226,8 @@ namespace DorriRex.Controllers
                     // The employee ID is whatever follows the first '.'; for "1234.56" it is "56".
                     // With no '.', the whole string is used, and Convert.ToInt32 throws unless it
                     // is numeric.
-                    var empdocumentID = employee.documentID.IndexOf('.') + 1;
-                    var empID = employee.documentID.Substring(empdocumentID);
+                    var empIdStart = employee.documentID.IndexOf('.') + 1;
+                    var empID = employee.documentID.Substring(empIdStart);
 
                     foreach (var e in employee.payrollReportingEmployeeErrors)
                     {
@@ -255,8 +255,8 @@ namespace DorriRex.Controllers
                 errorMsg = "";
                 foreach (var employee in employeeDocErrors)
                 {
-                    var empdocumentID = employee.documentID.IndexOf('.') + 1;
-                    var empID = employee.documentID.Substring(empdocumentID);
+                    var empIdStart = employee.documentID.IndexOf('.') + 1;
+                    var empID = employee.documentID.Substring(empIdStart);
                     errorMsg = "";
 
                     foreach (var e in employee.errors)
@@ -284,8 +284,8 @@ namespace DorriRex.Controllers
                 // up to that colon is dropped.
                 if (errorMsg.StartsWith("cvc-"))
                 {
-                    var indexOfMedatory = errorMsg.IndexOf(':') + 1;
-                    parsedMsg = errorMsg.Substring(indexOfMedatory);
+                    var messageStart = errorMsg.IndexOf(':') + 1;
+                    parsedMsg = errorMsg.Substring(messageStart);
                 }
                 else
                 {

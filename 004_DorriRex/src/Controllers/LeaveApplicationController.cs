@@ -32,14 +32,14 @@ namespace DorriRex.Controllers
         /// </summary>
         public LeaveApplicationController()
         {
-            ImportSource = 5;
+            ImportSource = Constants.WebApiSource;
         }
 
         /// <summary>
         /// Convert.ToInt32 turns an explicit null into 0, not 5; the default of 5 applies only when
         /// the argument is left out.
         /// </summary>
-        public LeaveApplicationController(ValbedorDbContext valbedorDbContext, int? importSource = 5, bool checkReferenceNumberOnSave = false)
+        public LeaveApplicationController(ValbedorDbContext valbedorDbContext, int? importSource = Constants.WebApiSource, bool checkReferenceNumberOnSave = false)
         {
             ValbedorDbContext = valbedorDbContext;
             ImportSource = Convert.ToInt32(importSource);

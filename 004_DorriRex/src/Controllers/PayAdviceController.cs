@@ -238,8 +238,7 @@ namespace DorriRex.Controllers
 
             try
             {
-                //Create a temporary file on the local filesystem
-                //and save the input pdf binary data in it:
+                //Save the input pdf binary data as encrypted_<outputFileName> in the output folder:
                 var memoryTempWriter = new BinaryWriter(new FileStream(encryptedOutputFilePath, FileMode.Create, FileAccess.ReadWrite));
                 memoryTempWriter.Write(inPdfData);
                 memoryTempWriter.Close();

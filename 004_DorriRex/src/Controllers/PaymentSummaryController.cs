@@ -124,15 +124,15 @@ namespace DorriRex.Controllers
                 Writer.Write(inPdfData);
                 Writer.Close();
                 StringBuilder SbFilename = new StringBuilder(TempFilePath);
-                StringBuilder SbOutputFolder = new StringBuilder(TempFilePath + ".pdf");
+                StringBuilder SbOutputFilename = new StringBuilder(TempFilePath + ".pdf");
                 StringBuilder keyValidator = new StringBuilder("<KEY_VALIDATOR>");
                 byte[] outData = new byte[inPdfData.Length];
                 // The native call writes the decrypted copy beside the input with a ".pdf" suffix
                 // and returns 0 on success; on any other code the method throws and leaves both
                 // temp files on disk.
-                if (DecryptFile(SbFilename, SbOutputFolder, keyValidator) == 0) //Decrypt the file.  0 = Success
+                if (DecryptFile(SbFilename, SbOutputFilename, keyValidator) == 0) //Decrypt the file.  0 = Success
                 {
-                    outData = File.ReadAllBytes(SbOutputFolder.ToString());
+                    outData = File.ReadAllBytes(SbOutputFilename.ToString());
                     if (File.Exists(TempFilePath))
                     {
                         try

@@ -9,7 +9,7 @@ namespace DorriRex.Controllers
     using WebApiViewModels.PayrollViewModels;
 
     /// <summary>
-    /// The only controller here that implements IDisposable, so it can be used in a using block.
+    /// Implements IDisposable, so it can be used in a using block.
     /// </summary>
     public class SbrController : IDisposable
     {

@@ -32,10 +32,10 @@ namespace DorriRex.Controllers
         /// </summary>
         public StagedEmployeeController()
         {
-            ImportSource = 5;
+            ImportSource = Constants.WebApiSource;
         }
 
-        public StagedEmployeeController(ValbedorDbContext valbedorDbContext, int? importSource = 5)
+        public StagedEmployeeController(ValbedorDbContext valbedorDbContext, int? importSource = Constants.WebApiSource)
         {
             ValbedorDbContext = valbedorDbContext;
             ValbedorContext = Helper.CreatePayrollSession(ValbedorDbContext);

@@ -32,7 +32,7 @@ namespace DorriRex.Managers
 
             int offset = (page - 1) * pageSize;
             var spQuery = ResourceHelper.SpAPIAddDedsView;
-            var employees = this._session
+            var addDeds = this._session
                 .CreateSQLQuery(spQuery)
                 .AddEntity(typeof(AddDeductView))
                 .SetParameter("offset", offset)
@@ -40,7 +40,7 @@ namespace DorriRex.Managers
                 .List<AddDeductView>()
                 .ToList();
 
-            return PagedListMapper.NHibernateListToPagedObject(employees, page, pageSize, totalCount);
+            return PagedListMapper.NHibernateListToPagedObject(addDeds, page, pageSize, totalCount);
         }
     }
 }

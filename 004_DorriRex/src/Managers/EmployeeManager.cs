@@ -70,7 +70,7 @@ namespace DorriRex.Managers
                 .SetParameter("pOnlyAnnualisedSalary", 0)
                 .List<EmployeeView>();
 
-            // Apply rounding up of days to empLeaves records 
+            // Round leave hours and days to 4 decimal places
             RoundingUpdate(result.Select(x => x.EmployeeLeaves).FirstOrDefault());
 
             var employee = result.Any() ? result[0] : null;
@@ -140,7 +140,7 @@ namespace DorriRex.Managers
                 .SetParameter("pOnlyAnnualisedSalary", param.OnlyAnnualisedSalary)
                 .List<EmployeeView>();
 
-            // Apply rounding up of days to empLeaves records 
+            // Round leave hours and days to 4 decimal places
             foreach (var empLeaves in result.Select(x => x.EmployeeLeaves))
             {
                 RoundingUpdate(empLeaves);
@@ -211,16 +211,11 @@ namespace DorriRex.Managers
             // Appends a filter to the view template, so the template must end where a WHERE clause
             // is valid.
             template += " where E.cEmpCode = :pEmpCode";
-            var result = _session.CreateSQLQuery(template)
+            return _session.CreateSQLQuery(template)
                 .AddEntity(typeof(EmployeeDetailView))
                 .SetParameter(ParamEmpCode, empCode)
                 .List<EmployeeDetailView>()
                 .FirstOrDefault();
-
-            if (result == null)
-                return null;
-
-            return result;
         }
 
         /// <summary>
@@ -337,7 +332,7 @@ namespace DorriRex.Managers
                 .SetParameter("pTerminatedSince", terminatedSince)
                 .List<EmployeeLeaveView>().ToList();
 
-            // Apply rounding up of days to empLeaves records 
+            // Round leave hours and days to 4 decimal places
             RoundingUpdate(result);
 
             // Paging is done in memory after loading all rows.
@@ -393,7 +388,7 @@ namespace DorriRex.Managers
                         .List<EmployeeLeaveView>().ToList();
                 }
 
-                // Apply rounding up of days to empLeaves records 
+                // Round leave hours and days to 4 decimal places
                 RoundingUpdate(result);
 
                 return result;
@@ -542,7 +537,7 @@ namespace DorriRex.Managers
 
             template += " where XEL.cEmpCode = :pEmpCode and XEL.cLeaveType = :pLeaveType";
 
-            // Apply rounding up of days to empLeaves records 
+            // Round leave hours and days to 4 decimal places
             var result = _session.CreateSQLQuery(template)
                 .AddEntity(typeof(EmployeeLeaveView))
                 .SetParameter(ParamEmpCode, empCode)
@@ -572,7 +567,7 @@ namespace DorriRex.Managers
 
             template += " where XEL.cEmpCode = :pEmpCode and XEL.cLeaveType = :pLeaveType and XEL.cLeaveCode = :pLeaveCode";
 
-            // Apply rounding up of days to empLeaves records 
+            // Round leave hours and days to 4 decimal places
             var result = _session.CreateSQLQuery(template)
                 .AddEntity(typeof(EmployeeLeaveView))
                 .SetParameter(ParamEmpCode, empCode)
@@ -725,7 +720,7 @@ namespace DorriRex.Managers
             /// empLeaveDefList combines _iptblEmployeeLeave with _iptblLeaveType And _iptblUserDefinedLeave for particular employee and pass it to get LVLeaveForcast 
             var empLeaveDefList = new List<EmployeeLeaveView>();
 
-            /// empLeaveDefList contains all Units/ perion for all employee leave types including non-user define and user-defined
+            /// unProcessedhoursList holds the unprocessed leave hours per leave type and user-defined leave class
             var unProcessedhoursList = new List<EmployeeUnprocessedLeaveView>();
 
             foreach (var item in empCodes)
@@ -922,7 +917,7 @@ namespace DorriRex.Managers
                     .SetParameter(ParamEmpCode, empCode)
                     .List<EmployeeLeaveBalanceChangesSinceView>().ToList();
 
-                /// empLeaveDefList contains all Units/ perion for all employee leave types including non-user define and user-defined
+                /// unProcessedhoursList holds the unprocessed leave hours per leave type and user-defined leave class
                 var unProcessedhoursList = this.GetEmployeeUnprocessedLeave(empCode, null, null, null, true);
 
                 var fromDate = sysSettingsC.GetLeaveBalanceFromDate();
@@ -935,10 +930,10 @@ namespace DorriRex.Managers
                     {
                         // Each pass overwrites accrualRuleName, so only the name from the last
                         // distinct rule is kept and applied to every leave.
-                        var exportLegs = exportList.Select(l => l.AbsenceAccrualRule).Distinct().ToList();
-                        foreach (var eleg in exportLegs)
+                        var accrualRules = exportList.Select(l => l.AbsenceAccrualRule).Distinct().ToList();
+                        foreach (var accrualRule in accrualRules)
                         {
-                            accrualRuleName = Helper.ExtractLeaveAccrualRuleName(eleg);
+                            accrualRuleName = Helper.ExtractLeaveAccrualRuleName(accrualRule);
                         }
                     }
                     return UpdateEmployeeLeaveBalanceChangedSince(accrualRuleName, unProcessedhoursList, empLeaveDefList,
@@ -1036,7 +1031,7 @@ namespace DorriRex.Managers
         }
 
         /// <summary>
-        /// returns the list employee leave balance changes since {changedSince}, for indicated employee having {empCode}
+        /// returns the leave forecasts at {byDate} for the employee having {empCode}
         /// </summary>
         /// <param name="empCode"></param>
         /// <param name="byDate"></param>
@@ -1048,7 +1043,7 @@ namespace DorriRex.Managers
             // empLeaveDefList combines _iptblEmployeeLeave with _iptblLeaveType and _iptblUserDefinedLeave for particular employee and pass it to get LVLeaveForcast 
             var empLeaveDefList = this.GetEmployeeLeave(empCode);
 
-            /// empLeaveDefList contains all Units/ perion for all employee leave types including non-user define and user-defined
+            /// unProcessedhoursList holds the unprocessed leave hours per leave type and user-defined leave class
             var unProcessedhoursList = this.GetEmployeeUnprocessedLeave(empCode);
 
             return LeaveAppProcessor.Instance.GetLeaveBalanceByDate(empCode, byDate, valbedorDbContext, empLeaveDefList,
@@ -1070,7 +1065,7 @@ namespace DorriRex.Managers
         {
             var empLeaveDefList = this.GetEmployeeLeave(empCode, null, leaveType, leaveCode);
 
-            // empLeaveDefList contains all Units./ period for all employee leave types including non-user define and user-defined
+            // empUnprocessedLve holds the unprocessed leave hours per leave type and user-defined leave class
             var empUnprocessedLve = this.GetEmployeeUnprocessedLeave(empCode, null, leaveType, leaveCode);
 
             // One forecast per date, in input order. A date with no forecast yields a null entry,
@@ -1102,14 +1097,14 @@ namespace DorriRex.Managers
                 {
                     if (res.EndDate != null)
                     {
-                        var byDate = LeaveAppProcessor.Instance.GetLeaveBalanceByDate(empCode, res.EndDate.Value, valbedorDbContext,
+                        var forecast = LeaveAppProcessor.Instance.GetLeaveBalanceByDate(empCode, res.EndDate.Value, valbedorDbContext,
                             empLeaveDefList, null, _session).FirstOrDefault();
 
-                        if (byDate != null)
+                        if (forecast != null)
                         {
-                            res.EntBalanceHours = byDate.CurrentAccrualHours - byDate.PostProHours;
-                            res.ProBalanceHours = byDate.PostProHours;
-                            res.HoursPerDay = byDate.HoursPerDay;
+                            res.EntBalanceHours = forecast.CurrentAccrualHours - forecast.PostProHours;
+                            res.ProBalanceHours = forecast.PostProHours;
+                            res.HoursPerDay = forecast.HoursPerDay;
                             forecastList.Add(res);
                         }
                     }
@@ -1118,17 +1113,17 @@ namespace DorriRex.Managers
 
             foreach (var res in byDates)
             {
-                var byDate = LeaveAppProcessor.Instance.GetLeaveBalanceByDate(empCode, res.EndDate, valbedorDbContext,
+                var forecast = LeaveAppProcessor.Instance.GetLeaveBalanceByDate(empCode, res.EndDate, valbedorDbContext,
                             empLeaveDefList, null, _session).FirstOrDefault();
 
-                if (byDate != null)
+                if (forecast != null)
                 {
                     var eub = new EmployeeUnpaidLeaveBalanceView
                     {
                         EndDate = res.EndDate.HasValue ? res.EndDate.Value : DateTime.MinValue,
-                        HoursPerDay = byDate.HoursPerDay,
-                        EntBalanceHours = byDate.CurrentAccrualHours - byDate.PostProHours,
-                        ProBalanceHours = byDate.PostProHours,
+                        HoursPerDay = forecast.HoursPerDay,
+                        EntBalanceHours = forecast.CurrentAccrualHours - forecast.PostProHours,
+                        ProBalanceHours = forecast.PostProHours,
                         ReferenceNumber = res.ReferenceNumber
                     };
                     forecastList.Add(eub);
@@ -1215,7 +1210,7 @@ namespace DorriRex.Managers
                 .List<EmployeeView>();
             }
 
-            // Apply rounding up of days to empLeaves records 
+            // Round leave hours and days to 4 decimal places
             foreach (var empLeaves in result.Select(x => x.EmployeeLeaves))
             {
                 RoundingUpdate(empLeaves);

@@ -16,7 +16,7 @@ namespace DorriRex.Managers {
         private readonly string _importSourceCode;
         private readonly bool _checkReferenceNumber;
 
-        public LeaveApplicationManager(ISession session, int? importSource = 5, bool checkReferenceNumberOnSave = false) {
+        public LeaveApplicationManager(ISession session, int? importSource = Constants.WebApiSource, bool checkReferenceNumberOnSave = false) {
             _session = session;
             // A null importSource becomes 0 here, while the source code below still resolves to
             // the WebAPI code.
@@ -25,7 +25,7 @@ namespace DorriRex.Managers {
             // Import source 11 gets its own source code. Any other value, including null, gets the
             // WebAPI code. This code is stamped on every saved record and scopes
             // GetMaxApiLeaveApplicationId.
-            _importSourceCode = importSource == 11 ? "SagePPL" : "WebAPI";
+            _importSourceCode = importSource == Constants.ZalsaZoImport ? Constants.ZalsaZoSourceCode : Constants.WebApiSourceCode;
         }
 
         /// <summary>
@@ -154,20 +154,20 @@ namespace DorriRex.Managers {
             if (leaveApps.Count > 0) {
                 // Non-negative hours count as leave taken and negative hours as cancellations. For
                 // example, 8, 8 and -4 give LeaveHours 16 and CanceledHours 4.
-                double? adjustedTotal = 0;
-                double? adjustsTotal = 0;
+                double? takenTotal = 0;
+                double? cancelledTotal = 0;
 
                 for (var i = 0; i < leaveApps.Count; i++) {
                     if (leaveApps[i].LeaveHoursTaken >= 0) {
-                        adjustedTotal += leaveApps[i].LeaveHoursTaken;
+                        takenTotal += leaveApps[i].LeaveHoursTaken;
                     }
                     else {
-                        adjustsTotal += leaveApps[i].LeaveHoursTaken;
+                        cancelledTotal += leaveApps[i].LeaveHoursTaken;
                     }
                 }
 
-                leaveApp.LeaveHours = adjustedTotal;
-                leaveApp.CanceledHours = Math.Abs(adjustsTotal.Value);
+                leaveApp.LeaveHours = takenTotal;
+                leaveApp.CanceledHours = Math.Abs(cancelledTotal.Value);
 
                 return leaveApp;
             }

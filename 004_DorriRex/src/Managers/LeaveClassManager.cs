@@ -90,9 +90,9 @@ namespace DorriRex.Managers
                 
             // Uses AliasToBean, so every scalar alias has to match a property name of
             // LeaveClassView.
-            var employees = query.List<LeaveClassView>().ToList();
+            var leaveClasses = query.List<LeaveClassView>().ToList();
             
-            return PagedListMapper.NHibernateListToPagedObject(employees, page, pageSize, totalCount);
+            return PagedListMapper.NHibernateListToPagedObject(leaveClasses, page, pageSize, totalCount);
         }
     }
 }

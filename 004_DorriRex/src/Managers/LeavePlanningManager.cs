@@ -178,7 +178,7 @@ namespace DorriRex.Managers
         public int GetMaxApiLeavePlanningId()
         {
             var maxApiId =
-                _session.Query<LeavePlanning>().Where(x => x.Source == 5).Max(x => x.APILeavePlanningID);
+                _session.Query<LeavePlanning>().Where(x => x.Source == Constants.WebApiSource).Max(x => x.APILeavePlanningID);
 
             if (maxApiId.HasValue)
             {
@@ -208,7 +208,7 @@ namespace DorriRex.Managers
         public void RequestToLeavePlan(LeavePlanningView leavePlanningRequest, LeavePlanning leavePlanning, LeavePlanningStatusUpdateView status)
         {
             var empID = 0;
-            var publicId = 0;
+            var phPlannerId = 0;
 
             status.ErrorMessage = string.Empty;
 
@@ -226,8 +226,8 @@ namespace DorriRex.Managers
                 {
                     leavePlanning.EmployeeID = empID;
 
-                    publicId = Helper.GetEmployeePublicHolidayPlannerId(_session, leavePlanning.EmployeeID);
-                    leavePlanning.PublicHolidayPlannerID = publicId;
+                    phPlannerId = Helper.GetEmployeePublicHolidayPlannerId(_session, leavePlanning.EmployeeID);
+                    leavePlanning.PublicHolidayPlannerID = phPlannerId;
                 }
             }
             else
@@ -385,7 +385,7 @@ namespace DorriRex.Managers
                             var startDate = leavePlanning.StartDate.Value;
 
                             double hours, days;
-                            Helper.GetLeaveHoursDays(_session, empID, startDate, endDate, publicId, out hours, out days);
+                            Helper.GetLeaveHoursDays(_session, empID, startDate, endDate, phPlannerId, out hours, out days);
 
                             leavePlanning.LeaveDaysTaken = days;
                             leavePlanning.LeaveHoursTaken = hours;
@@ -396,7 +396,7 @@ namespace DorriRex.Managers
 
             // Source 5 marks bookings created through this path; GetMaxApiLeavePlanningId filters
             // on the same value.
-            leavePlanning.Source = 5;
+            leavePlanning.Source = Constants.WebApiSource;
             leavePlanning.NumberofPeriods = 1;
             leavePlanning.ProcessPeriodID = 0;
 

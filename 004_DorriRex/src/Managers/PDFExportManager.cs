@@ -94,8 +94,9 @@ namespace DorriRex.Managers
         {
             // Grouping takes the largest attachment id per advice, and the subquery then loads
             // only that row's contents, so one PDF per advice is returned even when it was stored
-            // more than once.
-            var temp = _commonSession.CreateSQLQuery(@"SELECT A.*,
+            // more than once. Null when no pay advice PDF exists for this period, employee and
+            // advice number.
+            return _commonSession.CreateSQLQuery(@"SELECT A.*,
 	                                    (SELECT nAttachmentContents 
 	                                    FROM [_etblAttachments] B
 	                                    WHERE B.idAttachment = A.[idPDFAttachment]) AS nAttachmentContents
@@ -116,16 +117,7 @@ namespace DorriRex.Managers
                .SetParameter("pEmployeeId", payAdvice.EmployeeId)
                .SetParameter("pAdviceNmber", payAdvice.AdviceNo)
                .SetParameter("pToken", payrollLinkToken)
-               .List<PDFAttachmentView>().ToList();
-            // Null when no pay advice PDF exists for this period, employee and advice number.
-            if (temp.FirstOrDefault() == null)
-            {
-                return null;
-            }
-            else
-            {
-                return temp.FirstOrDefault();
-            }                    
+               .List<PDFAttachmentView>().FirstOrDefault();
         }
 
         public List<PDFAttachmentView> getPDFFromId(int lastPdfId)
@@ -155,7 +147,7 @@ namespace DorriRex.Managers
 
         public List<PDFExportView> getAttachmentsForPayAdvicesSummaries(List<PayAdviceSummaryWithZalsaZoIdView> payAdvicesList)
         {
-            List<PDFExportView> SbrExportList = new List<PDFExportView>();
+            List<PDFExportView> exportList = new List<PDFExportView>();
             if (payAdvicesList.Any())
             {
                 // Advices without a matching PDF are dropped, so the result can be shorter than
@@ -167,11 +159,11 @@ namespace DorriRex.Managers
                     //Only return the summary record if the pdf data is available
                     if (pdfData != null)
                     {
-                        SbrExportList.Add(createExportView(payAdv, pdfData));
+                        exportList.Add(createExportView(payAdv, pdfData));
                     }
                 });
             }
-            return SbrExportList;
+            return exportList;
         }
 
         /// <summary>
@@ -180,7 +172,7 @@ namespace DorriRex.Managers
         /// </summary>
         public List<PDFExportView> getPayAdvicesSummaryForPDFs(List<PDFAttachmentView> attachmentList)
         {
-            List<PDFExportView> SbrExportList = new List<PDFExportView>();
+            List<PDFExportView> exportList = new List<PDFExportView>();
             for (int i = 0; i < attachmentList.Count; i++)
             {
                 PDFAttachmentView attach = attachmentList[i];
@@ -214,10 +206,10 @@ namespace DorriRex.Managers
                         }
                     }
 
-                    SbrExportList.Add(createExportView(advice, attach));
+                    exportList.Add(createExportView(advice, attach));
                 }
             }            
-            return SbrExportList;
+            return exportList;
         }
 
         public PDFExportView createExportView(PayAdviceSummaryWithZalsaZoIdView payAdviceSmmaryData, PDFAttachmentView PDFAttachmentData)

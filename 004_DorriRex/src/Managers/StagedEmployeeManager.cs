@@ -19,7 +19,7 @@ namespace DorriRex.Managers
         /// A null import source becomes 0 through Convert.ToInt32. Only the default of 5 enables
         /// the duplicate change-id guard in ProcessStagedUpdates.
         /// </summary>
-        public StagedEmployeeManager(ISession session, ISession commonSession, int? importSource = 5)
+        public StagedEmployeeManager(ISession session, ISession commonSession, int? importSource = Constants.WebApiSource)
         {
             _session = session;
             _commonSession = commonSession;
@@ -135,9 +135,9 @@ namespace DorriRex.Managers
         {
             // The check runs only when at least one detail row carries an annualised anniversary
             // date.
-            var hasInvalidDate = changed.ChangeEmployeeDetailView.Any(c => c.AnnualisedAnniversaryDate.HasValue);
+            var hasAnniversaryDate = changed.ChangeEmployeeDetailView.Any(c => c.AnnualisedAnniversaryDate.HasValue);
 
-            if (hasInvalidDate)
+            if (hasAnniversaryDate)
             {
                 DateTime? hiredDate = null;
 
@@ -160,12 +160,12 @@ namespace DorriRex.Managers
                     // For example, hired 2020-03-15 means the earliest allowed date is 2021-03-15.
                     // Only the first offending detail is reported, and details without the date
                     // compare as false and are skipped.
-                    var invalidDate = changed.ChangeEmployeeDetailView.FirstOrDefault(c =>
+                    var invalidDetail = changed.ChangeEmployeeDetailView.FirstOrDefault(c =>
                             c.AnnualisedAnniversaryDate < hiredDate.Value.AddYears(1));
 
-                    if (invalidDate != null)
+                    if (invalidDetail != null)
                     {
-                        status.AddError($"AnnualisedAnniversaryDate {invalidDate.AnnualisedAnniversaryDate} is invalid");
+                        status.AddError($"AnnualisedAnniversaryDate {invalidDetail.AnnualisedAnniversaryDate} is invalid");
                     }
                 }
             }
@@ -349,11 +349,11 @@ namespace DorriRex.Managers
                 if (!string.IsNullOrEmpty(changeEmployee.EmpCode))
                 {
                     // single processing
-                    var employee = _session.CreateSQLQuery("select 1 as Cnt from dbo._iptblEmployee where cEmpCode = :empCode")
+                    var existingCount = _session.CreateSQLQuery("select 1 as Cnt from dbo._iptblEmployee where cEmpCode = :empCode")
                                            .AddScalar("Cnt", NHibernate.NHibernateUtil.Int32)
                                            .SetParameter("empCode", changeEmployee.EmpCode).List().Count;
 
-                    if (employee > 0)
+                    if (existingCount > 0)
                     {
                         statusUpdate.ErrorMessage = "Employee already exists in Employee Table";
                         statusUpdate.ChangeStatus = EmployeeEnums.EChangeStatus.Errored.ToString();
@@ -399,7 +399,7 @@ namespace DorriRex.Managers
             // The duplicate-id guard applies only when the source is 5, the constructor default.
             // Other sources may submit the same change id again. A different employee code gives a
             // more specific message, but both cases are rejected.
-            if (matchirggStagedEmployee != null && _importSource == 5)
+            if (matchirggStagedEmployee != null && _importSource == Constants.WebApiSource)
             {
                 if(matchirggStagedEmployee.EmpCode != changeEmployee.EmpCode)
                 {

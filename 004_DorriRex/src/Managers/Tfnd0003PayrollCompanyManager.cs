@@ -15,7 +15,7 @@ namespace DorriRex.Managers
             _session = session;
         }
 
-        /// <summary>Get specified TFN Declaration</summary>
+        /// <summary>Get the payroll company of a TFN declaration</summary>
         /// <param name="idPayrollCompany">Unique Identifier</param>
         /// <returns>Tfnd0003PayrollCompanyView</returns>
         public Tfnd0003PayrollCompanyView GetTfnd003PayrollCompanyDetails(int idPayrollCompany)

@@ -78,12 +78,12 @@ namespace DorriRex.Managers
 
             transImport.Description = transImportRequest.Description;
             transImport.CreateDate = DateTime.Now;
-            transImport.ImportSource = "WebApi Import";
+            transImport.ImportSource = ValbedorTransImportParam.ImportSource;
             transImport.PayrollLinkToken = Helper.GetPayrollLinkToken(_session);
             transImport.EffectiveDate = transImportRequest.EffectiveDate;
             transImport.EndDate = transImportRequest.EndDate;
             transImport.Data = transImportRequest.Data;
-            transImport.ImportFormat = 2;
+            transImport.ImportFormat = ValbedorTransImportParam.ImportFormat;
 
             if (string.IsNullOrEmpty(transImportRequest.Data))
             {

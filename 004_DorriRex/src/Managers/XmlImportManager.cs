@@ -63,10 +63,10 @@ namespace DorriRex.Managers
                 // This loop throws if the deserialized result is null.
                 foreach (ChangeEmployeeView employeeView in xDeserielized)
                 {
-                    var established = new ValidationContext(employeeView, serviceProvider: null, items: null);
+                    var validationContext = new ValidationContext(employeeView, serviceProvider: null, items: null);
                     var validationResults = new List<ValidationResult>();
 
-                    if (!Validator.TryValidateObject(employeeView, established, validationResults, validateAllProperties: true))
+                    if (!Validator.TryValidateObject(employeeView, validationContext, validationResults, validateAllProperties: true))
                     {
                         string validationMessage = "";
                         foreach (var validationResult in validationResults)

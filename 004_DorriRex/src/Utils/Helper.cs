@@ -72,7 +72,7 @@ namespace DorriRex.Utils
                         PayrollDbSessionFactoryDictionary = new Dictionary<string, ISessionFactory>();
                     }
 
-                    // If a previously sessionFactory is found is the same configuration, and not closed, use it.
+                    // A cached factory for the same database name that is not closed is reused.
                     ISessionFactory payrollDBSessionFactory;
                     // A dbContext with a null PayrollDatabaseName makes TryGetValue throw
                     // ArgumentNullException.
@@ -160,7 +160,7 @@ namespace DorriRex.Utils
                         CommonDbSessionFactoryDictionary = new Dictionary<string, ISessionFactory>();
                     }
 
-                    // If a previously sessionFactory is found is the same configuration, and not closed, use it.
+                    // A cached factory for the same database name that is not closed is reused.
                     ISessionFactory commonDBSessionFactory;
                     if (CommonDbSessionFactoryDictionary.TryGetValue(dbContext.CommonDatabaseName, out commonDBSessionFactory))
                     {
@@ -318,14 +318,11 @@ namespace DorriRex.Utils
             {
                 // Only the first row is returned if the view yields several rows for one id. Null
                 // is returned when none match.
-                Employee result = session.CreateSQLQuery(query)
+                return session.CreateSQLQuery(query)
                     .AddEntity(typeof(Employee))
                     .SetParameter("pEmpId", id)
                     .List<Employee>()
                     .FirstOrDefault();
-
-                // The conditional yields result unchanged in both branches.
-                return (result == null) ? null : result;
             }
             catch (Exception)
             {
@@ -344,15 +341,11 @@ namespace DorriRex.Utils
             {
                 // The code is bound as a parameter. No rows gives null, and duplicate codes give
                 // the first row.
-                Employee result = session.CreateSQLQuery(query)
+                return session.CreateSQLQuery(query)
                     .AddEntity(typeof(Employee))
                     .SetParameter("pEmpCode", code)
                     .List<Employee>()
                     .FirstOrDefault();
-
-                // Returns null when the code is not found.
-                if (result == null) return null;
-                return result;
             }
             catch (Exception)
             {
@@ -1514,10 +1507,10 @@ namespace DorriRex.Utils
                 // "New Zealand" becomes "NewZealand". Enum.TryParse here is case-sensitive.
                 countryName = ((string)((object[])listForComputed[0])[1]).Replace(" ", "");
 
-                Enums.CountryCode myObj;
-                if (Enum.TryParse(countryName, out myObj))
+                Enums.CountryCode countryCode;
+                if (Enum.TryParse(countryName, out countryCode))
                 {
-                    countryId = (int)myObj;
+                    countryId = (int)countryCode;
                 }
             }
             // Tax scales are read from the common database, filtered by the payroll database's tax

@@ -555,7 +555,7 @@ namespace DorriRex.Utils
                             // Hours up to the period end are always 0 here; periodend is not read.
                             lve.UnprocessedHoursToPeriodEndDate = 0;
 
-                            //CASA-4819 need to take into consideration the unitialized accrual hours,
+                            //Takes the uninitialised accrual hours into account,
                             //in conjunction with Post Ent Hours and Post Pro Hours, then subtract the unprocessed hours, then total taken hours
                             //to get the total accrual.
 
