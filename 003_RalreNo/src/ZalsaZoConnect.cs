@@ -27,9 +27,7 @@ namespace RalreNo
             if (!(string.IsNullOrEmpty(sftpContext.SSHFileLocation))) sessionOptions.SshPrivateKeyPath = sftpContext.SSHFileLocation;
             else sessionOptions.Password = sftpContext.Password;
         }
-        /*
-         * Code for SftpAccess activity
-         */
+        // Tests that a session opens with the context's settings.
         public string SftpAccessTest()
         {
             string errorMessage = string.Empty;
@@ -88,9 +86,7 @@ namespace RalreNo
             else return errorMessage;
         }
 
-        /*
-         * Code for UploadFileActivity activity
-         */
+        // Uploads one file.
 public TransferOperationResult uploadFile(string sourcePath, string targetPath)
         {
             using (Session session = new Session())
@@ -109,9 +105,7 @@ public TransferOperationResult uploadFile(string sourcePath, string targetPath)
 
         }
 
-        /*
-         * Code for SFTPScanService component - Step 1
-         */
+        // Lists a remote folder.
         public RemoteDirectoryInfo getAllFileList(string path)
         {
             using (Session session = new Session())
@@ -145,9 +139,7 @@ public TransferOperationResult uploadFile(string sourcePath, string targetPath)
                 return filePathsToReturn;
             }
         }        
-        /*
-         * Code for SFTPScanService component - Step 2
-         */
+        // Removes remote files.
         public RemovalOperationResult removeFiles(string path) 
         {
             using (Session session = new Session())
@@ -166,9 +158,7 @@ public TransferOperationResult uploadFile(string sourcePath, string targetPath)
                 session.MoveFile(sourcePath, targetPath);
             }
         }
-        /*
-         * Code for GetFileActivity activity 
-         */
+        // Creates a remote folder.
         public bool createDir(string path)
         {
             try
@@ -195,9 +185,7 @@ public TransferOperationResult uploadFile(string sourcePath, string targetPath)
             {
                 session.Open(sessionOptions);
                 
-                TransferOperationResult getFilesResult = session.GetFiles(remotePath, localPath, false); //get files using copy option set to false
-
-                return getFilesResult;
+                return session.GetFiles(remotePath, localPath, false); //get files using copy option set to false
 
             }
         }

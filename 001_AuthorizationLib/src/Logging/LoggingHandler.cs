@@ -60,8 +60,7 @@ namespace AuthorizationLib.Logging
                         {
                             var oc = response.Content as ObjectContent;
                             var eMsg = GetModelErrorMessage(oc.Value) ?? "Internal Server Error.";
-                            var oCont2 = new ObjectContent<string>(eMsg, oc.Formatter);
-                            response.Content = oCont2;
+                            response.Content = new ObjectContent<string>(eMsg, oc.Formatter);
                         }
 
                         return response;
@@ -78,7 +77,7 @@ namespace AuthorizationLib.Logging
             var creds = AuthenticationHelper.GetCredentials(request);
             if (creds != null)
             {
-                using (var ownerManager = new UserManager(new UserEntities("name=UserEntities")))
+                using (var userManager = new UserManager(new UserEntities("name=UserEntities")))
                 {
                     string controllerName;
                     if (request.GetRouteData() != null && request.GetRouteData().Values.ContainsKey("controller") && request.GetRouteData().Values["controller"] != null)
@@ -105,7 +104,7 @@ namespace AuthorizationLib.Logging
                         }
                     }
                     var headerStr = String.Join("\r\n", headerStrings);
-                    ownerManager.LogRequestInfo(creds.Username,
+                    userManager.LogRequestInfo(creds.Username,
                     DateTime.UtcNow,
                     request.Method.Method,
                     request.GetClientIpAddress(),
@@ -129,7 +128,7 @@ namespace AuthorizationLib.Logging
 
                 if(creds != null)
                 {
-                    using (var ownerManager = new UserManager(new UserEntities("name=UserEntities")))
+                    using (var userManager = new UserManager(new UserEntities("name=UserEntities")))
                     {
                         string controllerName;
                         var routeInfo = request.GetRouteData();
@@ -189,7 +188,7 @@ namespace AuthorizationLib.Logging
                             }
                         }
                         var headerStr = String.Join("\r\n", headerStrings);
-                        ownerManager.LogRequestInfo(creds.Username,
+                        userManager.LogRequestInfo(creds.Username,
                             DateTime.UtcNow,
                             request.Method.Method,
                             request.GetClientIpAddress(),

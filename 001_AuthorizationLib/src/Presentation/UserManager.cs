@@ -402,10 +402,8 @@ namespace AuthorizationLib.Presentation
                 return false;
 
             // The check is done entirely by the database function efnIsAuthorized.
-            var isAuthorized = _context.Database.SqlQuery<bool>("select dbo.efnIsAuthorized(@p0,@p1,@p2,@p3)",
+            return _context.Database.SqlQuery<bool>("select dbo.efnIsAuthorized(@p0,@p1,@p2,@p3)",
                 new SqlParameter("p0", user.UserId), new SqlParameter("p1", resource), new SqlParameter("p2", action), new SqlParameter("p3", payrollToken)).Single();
-
-            return isAuthorized;
         }
 
         public void ResetUserPermissions(User user)
@@ -587,7 +585,7 @@ namespace AuthorizationLib.Presentation
                         || payrollDatabase.DatabaseTypeId == (int)EnumHelper.DatabaseType.LegacyDatabase) return false;
 
             int payrollDatabaseId = payrollDatabase.PayrollDatabaseId;
-            string DeleteConnectionHubSql = @"delete from UserPayrollDatabase where PayrollDatabaseId = @dbId;
+            string deleteReferencingRowsSql = @"delete from UserPayrollDatabase where PayrollDatabaseId = @dbId;
                              delete from AlertInstance where PayrollDatabaseId = @dbId;
                              delete from HubConnection where PayrollDatabaseId = @dbId;
                              delete from CustomerPayrollDatabase where PayrollDatabaseId = @dbId;
@@ -608,7 +606,7 @@ namespace AuthorizationLib.Presentation
                     // The raw SQL clears the rows that reference the database in the link, alert,
                     // hub and client-server tables. It runs before the PayrollDatabase row is
                     // removed, so that removal is not blocked by those references.
-                    _context.Database.ExecuteSqlCommand(DeleteConnectionHubSql, new SqlParameter("@dbId", payrollDatabaseId));
+                    _context.Database.ExecuteSqlCommand(deleteReferencingRowsSql, new SqlParameter("@dbId", payrollDatabaseId));
                     _context.PayrollDatabase.Remove(payrollDatabase);
                     _context.SaveChanges();
 
@@ -692,8 +690,8 @@ namespace AuthorizationLib.Presentation
         {
             using (var connection = _sqlConnectionFactory.CreateConnection())
             {
-                // RLS wPostgres point to the wrong database and the DB isn't in the connection, 
-                // moved login creation to put it in the right database. 
+                // The factory's connection may name another database; the login must be created in
+                // the payroll database.
                 if (connection.Database != dbView.DatabaseName)
                 {
                     // Swaps the factory's database name for the target database name, so the login

@@ -124,14 +124,14 @@ namespace AuthorizationLib.Providers
                     using (UserManager userManager = new UserManager(new UserEntities("name=UserEntities")))
                     {
                         // Checks if the user is already validated
-                        if (CurrentUser.Identity.IsAuthenticated && credentials.AuthType == "Bearer")
+                        if (CurrentUser.Identity.IsAuthenticated && credentials.AuthType == RequestHeaderString.BearerAuthResponseHeaderValue)
                         {
                             credentials.Username = CurrentUser.Identity.Name;
                         }
                         User user = userManager.GetUser(credentials.Username);
                         if (user != null)
                         {
-                            if (credentials.AuthType == "Basic")
+                            if (credentials.AuthType == RequestHeaderString.BasicAuthResponseHeaderValue)
                             {
                                 if (userManager.ValidateUser(user.LoginName, credentials.Password))
                                 {

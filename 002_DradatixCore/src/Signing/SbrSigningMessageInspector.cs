@@ -391,7 +391,7 @@ namespace Dradatix.Core.Signing
             Logger.Enter(Logger.TraceInfo);
             Logger.Write("SbrSigningMessageInspector", Logger.TraceVerbose);
 
-            var xmlRequest = (XmlDocument)null;
+            XmlDocument xmlRequest = null;
 
             try
             {
@@ -500,15 +500,15 @@ namespace Dradatix.Core.Signing
 
                 // This one exclusive canonicalization transform instance is added to every
                 // reference of both signatures.
-                var excEnvelopedSignatureTransform = new XmlDsigExcC14NTransform();
-                refDoc.AddTransform(excEnvelopedSignatureTransform);
+                var excC14NTransform = new XmlDsigExcC14NTransform();
+                refDoc.AddTransform(excC14NTransform);
                 signedXml.AddReference(refDoc);
 
                 // Add binary security token
                 refDoc = new Reference();
                 refDoc.Uri = "#" + bstId;
                 refDoc.DigestMethod = SignedXml.XmlDsigSHA1Url;
-                refDoc.AddTransform(excEnvelopedSignatureTransform);
+                refDoc.AddTransform(excC14NTransform);
                 signedXml.AddReference(refDoc);
 
                 signedXml.SignedInfo.CanonicalizationMethod = SignedXml.XmlDsigExcC14NTransformUrl;
@@ -523,11 +523,11 @@ namespace Dradatix.Core.Signing
                 // Digests are taken from the reloaded document, which is the tree that is sent.
                 signedXml.ComputeSignature();
 
-                var xmlSignedEnvelopedSignature = signedXml.GetXml();
+                var signatureXml = signedXml.GetXml();
                 // This is looked up again because the earlier header element belongs to the
                 // document before the reload.
                 securityHeader = xmlRequest.SelectSingleNode(SECURITY_HEADER_XPATH, NamespaceManager) as XmlElement;
-                securityHeader.AppendChild(xmlSignedEnvelopedSignature);
+                securityHeader.AppendChild(signatureXml);
 
                 // normalize again perform second signature
                 xmlRequest.Normalize();
@@ -539,13 +539,13 @@ namespace Dradatix.Core.Signing
                 var soapBodyReference = new Reference();
                 soapBodyReference.Uri = "#" + soapBodyId;
                 soapBodyReference.DigestMethod = SignedXml.XmlDsigSHA1Url;
-                soapBodyReference.AddTransform(excEnvelopedSignatureTransform);
+                soapBodyReference.AddTransform(excC14NTransform);
                 signedXml.AddReference(soapBodyReference);
 
                 var assertionReference = new Reference();
                 assertionReference.Uri = "#" + assertionId;
                 assertionReference.DigestMethod = SignedXml.XmlDsigSHA1Url;
-                assertionReference.AddTransform(excEnvelopedSignatureTransform);
+                assertionReference.AddTransform(excC14NTransform);
                 signedXml.AddReference(assertionReference);
 
                 // Signature.Id is a plain Id attribute, so base SignedXml resolves this reference
@@ -553,7 +553,7 @@ namespace Dradatix.Core.Signing
                 var sbrSignatureReference = new Reference();
                 sbrSignatureReference.Uri = "#" + signatureId;
                 sbrSignatureReference.DigestMethod = SignedXml.XmlDsigSHA1Url;
-                sbrSignatureReference.AddTransform(excEnvelopedSignatureTransform);
+                sbrSignatureReference.AddTransform(excC14NTransform);
                 signedXml.AddReference(sbrSignatureReference);
 
                 signedXml.SignedInfo.CanonicalizationMethod = SignedXml.XmlDsigExcC14NTransformUrl;

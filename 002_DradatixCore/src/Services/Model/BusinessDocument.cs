@@ -299,12 +299,10 @@ namespace Dradatix.Core.Services.Model
                 manager.AddNamespace("xbrli", "http://www.xbrl.org/2003/instance");
 
                 XPathNavigator nav = instanceDocument.CreateNavigator();
-                var xmlPath = nav.SelectSingleNode("//xbrli:xbrl/link:schemaRef", manager);
-                xmlPath.MoveToAttribute("href", "http://www.w3.org/1999/xlink");
+                var schemaRef = nav.SelectSingleNode("//xbrli:xbrl/link:schemaRef", manager);
+                schemaRef.MoveToAttribute("href", "http://www.w3.org/1999/xlink");
 
-                var validationUri = xmlPath.Value;
-
-                ValidationUri = validationUri;
+                ValidationUri = schemaRef.Value;
             }
             catch (Exception ex)
             {

@@ -69,8 +69,8 @@ namespace Dradatix.Core.Services.Requester
                 DRADATIXCode code = null;
                 if (hasMessageFault)
                 {
-                    FaultCode testCode = messageFault.Code;
-                    code = new DRADATIXCode(testCode.Name, testCode.Namespace);
+                    FaultCode messageFaultCode = messageFault.Code;
+                    code = new DRADATIXCode(messageFaultCode.Name, messageFaultCode.Namespace);
                 }
                 return code;
             }
@@ -168,11 +168,11 @@ namespace Dradatix.Core.Services.Requester
             var code = new Collection<DRADATIXCode>();
             if (this.faultCode != null)
             {
-                FaultCode test = this.faultCode.SubCode;
-                while (test != null)
+                FaultCode subCode = this.faultCode.SubCode;
+                while (subCode != null)
                 {
-                    code.Add(new DRADATIXCode(test.Name, test.Namespace));
-                    test = test.SubCode;
+                    code.Add(new DRADATIXCode(subCode.Name, subCode.Namespace));
+                    subCode = subCode.SubCode;
                 }
             }
             SubCodeHierarchy = code;

@@ -106,7 +106,7 @@ namespace Dradatix.Core.Services.Requester
         {
         }
 
-        //  Used for unit test setup.
+        //  Each query passes its default endpoint (from the properties file, else its built-in address).
         public ServiceQuery(string defaultServiceEndpoint)
         {
             Logger.Write("Setting default endpoint = " + defaultServiceEndpoint, Logger.TraceVerbose);
@@ -323,8 +323,7 @@ namespace Dradatix.Core.Services.Requester
 
         protected static IResponse onSuccess(StandardBusinessDocumentMessageType sbdm)
         {
-            IResponse response = new Response(sbdm);
-            return response;
+            return new Response(sbdm);
         }
         #endregion
 
@@ -349,14 +348,11 @@ namespace Dradatix.Core.Services.Requester
         private string serviceEndpointFromEndpointConfiguration()
         {
             // Throws NullReferenceException if no configuration name was ever set.
-            string result = this.endpointConfigurationElement.Address.ToString();
-            return result;
+            return this.endpointConfigurationElement.Address.ToString();
         }
 
         private ChannelEndpointElement getEndpointElementFromConfiguration(string endpointConfigurationName)
         {
-            ChannelEndpointElement matchingConfigurationElement = null;
-
             var section = (ClientSection)ConfigurationManager.GetSection("system.serviceModel/client");
             var endpointConfiguration = section.Endpoints;
 
@@ -368,9 +364,7 @@ namespace Dradatix.Core.Services.Requester
                                     where endpointElement.Name == endpointConfigurationName
                                     select endpointElement;
 
-            matchingConfigurationElement = matchingEndpoints.Single();
-                
-            return matchingConfigurationElement;
+            return matchingEndpoints.Single();
         }
 
         /// <summary>
