@@ -7,15 +7,15 @@ using System.ServiceModel;
     using System.Xml.Serialization;
 
     [GeneratedCode("System.ServiceModel", "4.0.0.0")]
-    [ServiceContract(Namespace="http://dradatix.gov.au/comn/list.02.service", ConfigurationName="Dradatix.Core.List.IList02")]
+    [ServiceContract(Namespace="http://sbr.gov.au/comn/list.02.service", ConfigurationName="Dradatix.Core.List.IList02")]
     public interface IList02
     {
         [ServiceKnownType(typeof(global::Dradatix.Core.Services.base64Binary))]
-        [OperationContract(Action="http://dradatix.gov.au/services/list.02.service/List", ReplyAction="*")]
+        [OperationContract(Action="http://sbr.gov.au/services/list.02.service/List", ReplyAction="*")]
         [XmlSerializerFormatAttribute(SupportFaults=true)]
         ResponseList List(RequestList request);
 
-        [OperationContract(AsyncPattern=true, Action="http://dradatix.gov.au/services/list.02.service/List", ReplyAction="*")]
+        [OperationContract(AsyncPattern=true, Action="http://sbr.gov.au/services/list.02.service/List", ReplyAction="*")]
         System.IAsyncResult BeginList(RequestList request, System.AsyncCallback callback, object asyncState);
 
 		 ResponseList EndList(System.IAsyncResult result);
@@ -31,15 +31,15 @@ using System.ServiceModel;
     using System.Xml.Serialization;
 
     [GeneratedCode("System.ServiceModel", "4.0.0.0")]
-    [ServiceContract(Namespace="http://dradatix.gov.au/comn/lodge.02.service", ConfigurationName="Dradatix.Core.Lodge.ILodge02")]
+    [ServiceContract(Namespace="http://sbr.gov.au/comn/lodge.02.service", ConfigurationName="Dradatix.Core.Lodge.ILodge02")]
     public interface ILodge02
     {
         [ServiceKnownType(typeof(global::Dradatix.Core.Services.base64Binary))]
-        [OperationContract(Action="http://dradatix.gov.au/services/lodge.02.service/LodgeReport", ReplyAction="*")]
+        [OperationContract(Action="http://sbr.gov.au/services/lodge.02.service/LodgeReport", ReplyAction="*")]
         [XmlSerializerFormatAttribute(SupportFaults=true)]
         ResponseLodgeReport LodgeReport(RequestLodgeReport request);
 
-        [OperationContract(AsyncPattern=true, Action="http://dradatix.gov.au/services/lodge.02.service/LodgeReport", ReplyAction="*")]
+        [OperationContract(AsyncPattern=true, Action="http://sbr.gov.au/services/lodge.02.service/LodgeReport", ReplyAction="*")]
         System.IAsyncResult BeginLodgeReport(RequestLodgeReport request, System.AsyncCallback callback, object asyncState);
 
 		 ResponseLodgeReport EndLodgeReport(System.IAsyncResult result);
@@ -55,15 +55,15 @@ using System.ServiceModel;
     using System.Xml.Serialization;
 
     [GeneratedCode("System.ServiceModel", "4.0.0.0")]
-    [ServiceContract(Namespace="http://dradatix.gov.au/comn/prefill.02.service", ConfigurationName="Dradatix.Core.PreFill.IPreFill02")]
+    [ServiceContract(Namespace="http://sbr.gov.au/comn/prefill.02.service", ConfigurationName="Dradatix.Core.PreFill.IPreFill02")]
     public interface IPreFill02
     {
         [ServiceKnownType(typeof(global::Dradatix.Core.Services.base64Binary))]
-        [OperationContract(Action="http://dradatix.gov.au/services/prefill.02.service/PreFillReport", ReplyAction="*")]
+        [OperationContract(Action="http://sbr.gov.au/services/prefill.02.service/PreFillReport", ReplyAction="*")]
         [XmlSerializerFormatAttribute(SupportFaults=true)]
         ResponsePreFillReport PreFillReport(RequestPreFillReport request);
 
-        [OperationContract(AsyncPattern=true, Action="http://dradatix.gov.au/services/prefill.02.service/PreFillReport", ReplyAction="*")]
+        [OperationContract(AsyncPattern=true, Action="http://sbr.gov.au/services/prefill.02.service/PreFillReport", ReplyAction="*")]
         System.IAsyncResult BeginPreFillReport(RequestPreFillReport request, System.AsyncCallback callback, object asyncState);
 
 		 ResponsePreFillReport EndPreFillReport(System.IAsyncResult result);
@@ -79,15 +79,15 @@ using System.ServiceModel;
     using System.Xml.Serialization;
 
     [GeneratedCode("System.ServiceModel", "4.0.0.0")]
-    [ServiceContract(Namespace="http://dradatix.gov.au/comn/prelodge.02.service", ConfigurationName="Dradatix.Core.PreLodge.IPreLodge02")]
+    [ServiceContract(Namespace="http://sbr.gov.au/comn/prelodge.02.service", ConfigurationName="Dradatix.Core.PreLodge.IPreLodge02")]
     public interface IPreLodge02
     {
         [ServiceKnownType(typeof(global::Dradatix.Core.Services.base64Binary))]
-        [OperationContract(Action="http://dradatix.gov.au/services/prelodge.02.service/PreLodgeReport", ReplyAction="*")]
+        [OperationContract(Action="http://sbr.gov.au/services/prelodge.02.service/PreLodgeReport", ReplyAction="*")]
         [XmlSerializerFormatAttribute(SupportFaults=true)]
         ResponsePreLodgeReport PreLodgeReport(RequestPreLodgeReport request);
 
-        [OperationContract(AsyncPattern=true, Action="http://dradatix.gov.au/services/prelodge.02.service/PreLodgeReport", ReplyAction="*")]
+        [OperationContract(AsyncPattern=true, Action="http://sbr.gov.au/services/prelodge.02.service/PreLodgeReport", ReplyAction="*")]
         System.IAsyncResult BeginPreLodgeReport(RequestPreLodgeReport request, System.AsyncCallback callback, object asyncState);
 
 		 ResponsePreLodgeReport EndPreLodgeReport(System.IAsyncResult result);
@@ -105,7 +105,7 @@ using System.Xml.Serialization;
     
     [GeneratedCodeAttribute("System.Xml", "4.0.30319.233")]
     [SerializableAttribute()]
-    [XmlTypeAttribute(TypeName="IdentificationDetails.IdentifierName.TextType", Namespace="http://dradatix.gov.au/comn/sbdm.02.data")]
+    [XmlTypeAttribute(TypeName="IdentificationDetails.IdentifierName.TextType", Namespace="http://sbr.gov.au/comn/sbdm.02.data")]
     public enum IdentificationDetailsIdentifierNameTextType {
         
         AgencyInternetDomainName,
@@ -113,7 +113,7 @@ using System.Xml.Serialization;
         
     [GeneratedCodeAttribute("System.Xml", "4.0.30319.233")]
     [SerializableAttribute()]
-    [XmlTypeAttribute(TypeName="Message.Event.Item.Severity.CodeType", Namespace="http://dradatix.gov.au/comn/sbdm.02.data")]
+    [XmlTypeAttribute(TypeName="Message.Event.Item.Severity.CodeType", Namespace="http://sbr.gov.au/comn/sbdm.02.data")]
     public enum MessageEventItemSeverityCodeType {
         
         Error,
@@ -125,12 +125,12 @@ using System.Xml.Serialization;
         
     [GeneratedCodeAttribute("System.Xml", "4.0.30319.233")]
     [SerializableAttribute()]
-    [XmlTypeAttribute(TypeName="Message.Timestamp.GenerationSource.CodeType", Namespace="http://dradatix.gov.au/comn/sbdm.02.data")]
+    [XmlTypeAttribute(TypeName="Message.Timestamp.GenerationSource.CodeType", Namespace="http://sbr.gov.au/comn/sbdm.02.data")]
     public enum MessageTimestampGenerationSourceCodeType {
         
         BusinessEntity,
 
-        DRADATIXCore,
+        SBRCore,
 
         GovernmentAgency,
 

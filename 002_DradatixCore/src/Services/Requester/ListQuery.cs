@@ -10,9 +10,9 @@ namespace Dradatix.Core.Services.Requester
         /// <summary>
         /// Used when the properties file has no ListEndpoint entry.
         /// </summary>
-        private const string ServiceEndpointDefault = "https://dradatix.gov.au/services/list.02.service"; //default endpoint address
+        private const string ServiceEndpointDefault = "https://sbr.gov.au/services/list.02.service"; //default endpoint address
         public ListQuery() : 
-            base(PropertiesFile.GetProperty("au.gov.dradatix.sdk.csr.ListEndpoint",ServiceEndpointDefault)) 
+            base(PropertiesFile.GetProperty("au.gov.sbr.sdk.csr.ListEndpoint",ServiceEndpointDefault)) 
         { 
         }
 

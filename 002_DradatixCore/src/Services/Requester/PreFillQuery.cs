@@ -9,9 +9,9 @@ namespace Dradatix.Core.Services.Requester
         /// <summary>
         /// Used when the properties file has no PrefillEndpoint entry.
         /// </summary>
-        private const string ServiceEndpointDefault ="https://dradatix.gov.au/services/prefill.02.service"; //default endpoint address
+        private const string ServiceEndpointDefault ="https://sbr.gov.au/services/prefill.02.service"; //default endpoint address
 
-        public PreFillQuery() : base(PropertiesFile.GetProperty("au.gov.dradatix.sdk.csr.PrefillEndpoint",ServiceEndpointDefault)) { }
+        public PreFillQuery() : base(PropertiesFile.GetProperty("au.gov.sbr.sdk.csr.PrefillEndpoint",ServiceEndpointDefault)) { }
 
         private PreFill02Client coreServiceClient { get; set; }
 

@@ -9,9 +9,9 @@ namespace Dradatix.Core.Services.Requester
         /// <summary>
         /// Used when the properties file has no PrelodgeEndpoint entry.
         /// </summary>
-        private const string ServiceEndpointDefault = "https://dradatix.gov.au/services/prelodge.02.service"; //default endpoint address
+        private const string ServiceEndpointDefault = "https://sbr.gov.au/services/prelodge.02.service"; //default endpoint address
 
-        public PreLodgeQuery() : base(PropertiesFile.GetProperty("au.gov.dradatix.sdk.csr.PrelodgeEndpoint", ServiceEndpointDefault)) { }
+        public PreLodgeQuery() : base(PropertiesFile.GetProperty("au.gov.sbr.sdk.csr.PrelodgeEndpoint", ServiceEndpointDefault)) { }
 
         private PreLodge02Client coreServiceClient { get; set; }
 
