@@ -30,7 +30,7 @@ namespace Tests
         private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
         private static readonly string Exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-            "..", "..", "..", "006_EllaLor", "bin", "Debug", "EllaLor.exe"));
+            "..", "..", "..", "EllaLor", "bin", "Debug", "EllaLor.exe"));
 
         /// <summary>
         /// Runs EllaLor.exe under Mono with an event log of its own; gives the exit code and the

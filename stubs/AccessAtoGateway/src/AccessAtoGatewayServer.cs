@@ -1,5 +1,5 @@
 // Stand-in for the Access ATO Gateway (AAG), which cannot be reached from here: a loopback HTTP
-// server for the calls 012 AagConnect makes. user-auth/onboard issues an HS256 JWT with an "exp"
+// server for the calls SbrConnectLib's AagConnect makes. user-auth/onboard issues an HS256 JWT with an "exp"
 // for the tertiary data it receives (packet type 6) and, with ?req=conskey and a live token in
 // Authorization, a fresh one (packet type 7). batch-lodge takes a JSON batch under a live
 // "authorizationtoken" and keeps its documentId and functionId under a new request id (the same

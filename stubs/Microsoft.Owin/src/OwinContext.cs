@@ -1,5 +1,5 @@
 // Stand-in for the Microsoft.Owin package (not served here): the OWIN view of one request, only
-// as far as 007 SignalRClientLib reads it (a request header by name).
+// as far as SignalRClientLib reads it (a request header by name).
 using System.Collections.Specialized;
 
 namespace Microsoft.Owin

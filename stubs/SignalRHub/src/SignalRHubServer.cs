@@ -1,5 +1,5 @@
 // Stand-in for the remote Web API's SignalR hub, a server that commands other machines and cannot
-// be reached from here: a loopback HTTP server for the calls 006 ClientServicesService and 007
+// be reached from here: a loopback HTTP server for the calls EllaLor's ClientServicesService and SignalRClientLib
 // SignalRConnect make. GET huburl answers the hub's own address as a JSON string; under signalr/ it
 // speaks the ASP.NET SignalR 2 protocol (negotiate, connect, start, send, abort) over long polling
 // (poll) for the one hub SignalRMessageHub. RegisterForHubConnection records the database token

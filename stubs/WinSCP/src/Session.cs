@@ -1,5 +1,5 @@
 // Stand-in for the WinSCP .NET library (not served by any registry): one SFTP connection, with the
-// calls 003 RalreNo makes, carried out by SSH.NET's SftpClient. A remote target or local target
+// calls RalreNo makes, carried out by SSH.NET's SftpClient. A remote target or local target
 // that ends in a slash is a folder, and the file keeps its own name there.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the WinSCP .NET library (not served by any registry): how to reach the SFTP
-// server. Written from what 003 RalreNo sets; Session hands it to SSH.NET.
+// server. Written from what RalreNo sets; Session hands it to SSH.NET.
 namespace WinSCP
 {
     public enum Protocol

@@ -1,5 +1,5 @@
 // Stand-in for the WinSCP .NET library (not served by any registry): how a file is sent.
-// Written from what 003 RalreNo sets.
+// Written from what RalreNo sets.
 namespace WinSCP
 {
     public enum TransferMode
