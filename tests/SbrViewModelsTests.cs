@@ -28,14 +28,14 @@ namespace Tests
         public void EmployeePayEventIsWrittenUnderTheTnsRootAndLeavesOutUnspecifiedAmounts()
         {
             // As WePayEvnt0002Controller builds and writes an employee of the Access file.
-            var payEvntEmp = PayEvnt0002Controller.GeneratePayEvntEmpPayloadDb(new PayEvnt0002EmpView { PayeePayrollID = "E001" },
+            var payEvntEmp = PayEvnt0002Controller.GeneratePayEvntEmpPayloadDb(new PayEvnt0002EmpView { PayeePayrollID = "E001", SuperGuaranteeAmount = 95.5 },
                 new List<PayEvnt0002EmpEtpView>(), new List<PayEvnt0002EmpAllowanceItemView>(), new List<PayEvnt0002EmpDeductionItemView>());
             var xml = SbrUtils.SerializeToString(typeof(PAYEVNTEMP0002), payEvntEmp, PAYEVNTEMP0002NameSpaces.GetNameSpaces());
 
             Assert.Contains("<tns:PAYEVNTEMP xmlns:", xml);
             Assert.Contains("xmlns:tns=\"http://www.sbr.gov.au/ato/payevntemp\"", xml);
             Assert.Contains("<tns:EmploymentPayrollNumberId>E001</tns:EmploymentPayrollNumberId>", xml);
-            Assert.Contains("<tns:EmployerContributionsSuperannuationGuaranteeA>100</tns:EmployerContributionsSuperannuationGuaranteeA>", xml);
+            Assert.Contains("<tns:EmployerContributionsSuperannuationGuaranteeA>95.5</tns:EmployerContributionsSuperannuationGuaranteeA>", xml);
             Assert.DoesNotContain("OrdinaryTimeEarningsA", xml);
         }
     }

@@ -495,14 +495,14 @@ namespace DorriRex.Controllers
                 ++i;
             }
             // This block is always emitted. OTE and RESC are written as 0 with Specified false
-            // when null, so their elements are left out.
+            // when null, so their elements are left out; a null SG amount is written as 0.
             PayEvnt.Payee.RemunerationIncomeTaxPayAsYouGoWithholding.SuperannuationContribution = new SuperannuationContribution
             {
                 OrdinaryTimeEarningsA = (payEvntEmpView.OteAmount == null) ? 0 : (decimal)payEvntEmpView.OteAmount,
                 OrdinaryTimeEarningsASpecified = (payEvntEmpView.OteAmount == null) ? false : true,
                 EmployerReportableA = (payEvntEmpView.ReportableEmployerSuperContribution == null) ? 0 : (decimal)payEvntEmpView.ReportableEmployerSuperContribution,
                 EmployerReportableASpecified = (payEvntEmpView.ReportableEmployerSuperContribution == null) ? false : true,
-                EmployerContributionsSuperannuationGuaranteeA = 100m,
+                EmployerContributionsSuperannuationGuaranteeA = (payEvntEmpView.SuperGuaranteeAmount == null) ? 0 : (decimal)payEvntEmpView.SuperGuaranteeAmount,
                 EmployerContributionsSuperannuationGuaranteeASpecified = true
             };
             PayEvnt.Payee.RemunerationIncomeTaxPayAsYouGoWithholding.IncomeFringeBenefitsReportable = (payEvntEmpView.PayeeRfbTaxableAmount == null && payEvntEmpView.PayeeRfbExemptAmount == null) ? null : new IncomeFringeBenefitsReportable
