@@ -227,5 +227,28 @@ namespace Tests
             var signed = SbrSigningMessageInspector.MessageToXmlDocument(request);
             Assert.Equal(2, signed.GetElementsByTagName("Signature", XmlDsig).Count);
         }
+
+        [Fact]
+        public void AnMtomRequestKeepsItsBinaryObjectsNamespace()
+        {
+            var request = Message.CreateMessage(MessageVersion.Soap12, null, new XmlNodeReader(Element("<StandardBusinessDocumentMessage xmlns='" + Sbdm + "'>" +
+                "<data:BinaryObject xmlns:data='urn:attachment'>AAECAw==</data:BinaryObject></StandardBusinessDocumentMessage>")));
+
+            new SbrSigningMessageInspector(Assertion(), "cHJvb2Y=", Certificate(), true).BeforeSendRequest(ref request, null);
+
+            var signed = SbrSigningMessageInspector.MessageToXmlDocument(request);
+            Assert.Equal("AAECAw==", Assert.Single(signed.GetElementsByTagName("BinaryObject", "urn:attachment").Cast<XmlElement>()).InnerText);
+        }
+
+        [Fact]
+        public void AReplyKeepsOneCopyOfEachHeader()
+        {
+            var reply = Message.CreateMessage(MessageVersion.Soap12WSAddressing10, "urn:reply", new XmlNodeReader(Element("<StandardBusinessDocumentMessage xmlns='" + Sbdm + "'/>")));
+
+            new SbrSigningMessageInspector().AfterReceiveReply(ref reply, Guid.NewGuid());
+
+            Assert.Equal(1, reply.Headers.Count);
+            Assert.Equal("urn:reply", reply.Headers.Action);
+        }
     }
 }

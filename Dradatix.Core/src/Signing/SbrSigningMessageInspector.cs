@@ -368,10 +368,9 @@ namespace Dradatix.Core.Signing
                     sbdmNode.RemoveAttribute(WSU_ID_ATTRIBUTE_NAME, WSU_NS);
                 }
 
-                // The whole envelope is read back from the edited document. Headers and properties
-                // are then copied from the consumed reply.
+                // The whole envelope, headers included, is read back from the edited document.
+                // Properties are then copied from the consumed reply.
                 var message = Message.CreateMessage(new XmlNodeReader(doc), int.MaxValue, reply.Version);
-                message.Headers.CopyHeadersFrom(reply.Headers);
                 message.Properties.CopyProperties(reply.Properties);
 
                 reply = message;
@@ -844,7 +843,7 @@ namespace Dradatix.Core.Signing
             // Elements whose name contains "BinaryObject" are copied as base64 content in chunks.
             if (reader.Name.Contains("BinaryObject"))
             {
-                writer.WriteStartElement(reader.LocalName);
+                writer.WriteStartElement(reader.Prefix, reader.LocalName, reader.NamespaceURI);
                 writer.WriteAttributes(reader, false);
                 int bytesRead = 0;
                 // Each pass decodes at most 78000 bytes, so memory per chunk stays bounded
