@@ -179,6 +179,22 @@ namespace Tests
         }
 
         [Fact]
+        public void PayAdvicesWhoseIndexFailsToUploadAreNotTakenAsSent()
+        {
+            DbListTable database;
+            var service = ServiceWith("ZalsaZo", DbTypeEnum.FenteVik, "", out database);
+            using (var server = new SftpServer())
+            {
+                var sftp = new RalreNo.ZalsaZoSftpContext("127.0.0.1:" + server.Port, server.UserName, "", server.KeyPath, "missing", "", "", "", "", "");
+
+                // No payslips, so only the index CSV is sent, to a folder the server lacks.
+                var failure = Assert.Throws<TargetInvocationException>(() => typeof(ClientServicesService).GetMethod("UploadPDFToSftp")
+                    .Invoke(service, new object[] { database, new List<PDFExportView>(), sftp, "missing", 1, 1 }));
+                Assert.Contains("CSV Mapping", failure.InnerException.Message);
+            }
+        }
+
+        [Fact]
         public void AuditRowsAreGroupedByTheirEmployeeAndAllRaiseTheWatermark()
         {
             var warnings = new List<string>();

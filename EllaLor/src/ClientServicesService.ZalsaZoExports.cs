@@ -280,9 +280,10 @@ namespace EllaLor
 
                 if (!pdfMappingCsvResult.IsSuccess)
                 {
-                    // A failed index upload is only logged, not thrown, so the caller still
-                    // advances the last PDF id.
+                    // A failed index upload is logged and thrown like a failed PDF upload, so the
+                    // caller keeps the last PDF id and the next run sends the group again.
                     LogMessageToDBAndConfig(dblt, MessageEnum.Error, "Attempted/Failed to upload PDF CSV Mapping file to remote path: " + remoteFile, true);
+                    throw new Exception("Upload PDF CSV Mapping file to SFTP failed, filename is: " + remoteFile);
                 }
             }
             finally
