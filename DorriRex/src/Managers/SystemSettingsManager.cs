@@ -13,25 +13,25 @@ namespace DorriRex.Managers
         }
 
         /// <summary>
-        /// Returns the value of the setting. If reading fails for any reason, including no row or
-        /// more than one row, a row with value '0' is inserted and an empty string is returned, not
-        /// '0'.
+        /// Returns the value of the setting. With no row, a row with value '0' is inserted and '0'
+        /// is returned; more than one row, or a database error, throws.
         /// </summary>
         public string GetPayrollSystemSettingValue(string settingIdentiy)
 
         {
-            string identityText = string.Empty;
-            try
-            {
-                identityText = _payrollSession.CreateSQLQuery(
+            string identityText = "0";
+            var identityValues = _payrollSession.CreateSQLQuery(
                                     "select  cValue   " +
                                     "from _rtblSystem   " +
                                     "where  cIdentity = :pSettingIdentity")
                         .SetParameter("pSettingIdentity", settingIdentiy)
-                        .List<string>().Single();
+                        .List<string>();
+            if (identityValues.Any())
+            {
+                identityText = identityValues.Single();
 
             }
-            catch
+            else
             {                    
                 _payrollSession.CreateSQLQuery(
                 "Insert into _rtblSystem   " +
