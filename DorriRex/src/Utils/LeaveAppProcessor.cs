@@ -534,6 +534,7 @@ namespace DorriRex.Utils
                             lve.PostEntDays = Math.Round(postEntDays, 4);
                             lve.PostProHours = Math.Round(postProHours, 4);
                             lve.PostProDays = Math.Round(postProDays, 4);
+                            lve.CurrentAccrualHours = Math.Round(cuAccrualHrs, 4);
                             lve.PreEntDays = Math.Round(preEntDays, 4);
                             lve.Pre78EntDays = Math.Round(pre78EntDays, 4);
                             lve.HoursPerDay = hrsPerDay;
