@@ -27,15 +27,16 @@ namespace EvlaVo.Managers
         {
             try
             {
-                // Leave type id 2 is left out of the list.
-                var weLeaveTypes = _session.CreateSQLQuery(@"select * from leaveType where id<>2").AddEntity(typeof(WeLeaveTypeView)).List<WeLeaveTypeView>();
+                // Leave type id 2 is left out of the list, but stays a parent that a hierarchy
+                // can lead up to.
+                var weLeaveTypes = _session.CreateSQLQuery(@"select * from leaveType").AddEntity(typeof(WeLeaveTypeView)).List<WeLeaveTypeView>();
 
                 var todaysAwards = _session.CreateSQLQuery(@"SELECT a.id as Id, a.LeaveTypeId, a.ParentId
             FROM todays_awards AS ta INNER JOIN awardleave AS a ON ta.id = a.awardId 
             order by a.parentId desc ").AddEntity(typeof(AwardLeave)).List<AwardLeave>();
 
                 var leaveReasonViews = new List<LeaveReasonView>();
-                foreach (var leave in weLeaveTypes)
+                foreach (var leave in weLeaveTypes.Where(t => t.Id != 2))
                 {
                     // Leave types with no award leave row in today's awards are skipped.
                     var parent = GetParent(todaysAwards, weLeaveTypes, leave.Id);
