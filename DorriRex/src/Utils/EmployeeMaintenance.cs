@@ -10,7 +10,7 @@ namespace DorriRex.Utils
     public class EmployeeMaintenance
     {
         /// <summary>
-        /// Gets employee payroll records that appear in the audit table
+        /// Gets employee payroll records that appear in the audit table between the two dates
         /// </summary>
         /// <param name="session">The payroll connection NHibernate session </param>
         /// <param name="fromDate">Start date</param>
@@ -78,7 +78,10 @@ namespace DorriRex.Utils
                                 "                        from _etblAudit A" +
                                 "                        join _iptblEmployee E" +
                                 "                          on E.idEmployee = A.cTableID" +
-                                "                         and A.cTableName = '_iptblEmployee');")
+                                "                         and A.cTableName = '_iptblEmployee'" +
+                                "                         and A.dUpdateDate between :pFromDate and :pToDate);")
+            .SetParameter("pFromDate", fromDate)
+            .SetParameter("pToDate", toDate)
             .SetResultTransformer(new AliasToBeanResultTransformer(typeof(ChangeEmployeeView)))
             .List();
             result = emps.Cast<ChangeEmployeeView>().FirstOrDefault();
