@@ -121,7 +121,7 @@ namespace DorriRex.Managers {
                     return null;
                 empId = emp.idEmployee;
                 if (filterBy == Enums.GetLeaveApplicationFilters.ById) {
-                    return _session.Query<LeaveApplication>().Where(x => x.idFinaliseLeaveApplication == empId).Where(x => x.EmployeeID == empId).ToList();
+                    return _session.Query<LeaveApplication>().Where(x => x.EmployeeID == empId).ToList();
                 }
                 if (filterBy == Enums.GetLeaveApplicationFilters.All) {
                     return _session.Query<LeaveApplication>().Where(x => x.EmployeeID == empId).ToList();

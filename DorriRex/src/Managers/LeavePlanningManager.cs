@@ -148,13 +148,13 @@ namespace DorriRex.Managers
                 if (employee == null)
                     return null;
 
-                // From here id holds the employee id and is used for both the booking id and the
-                // employee id in the ById filter.
+                // From here id holds the employee id, which the ById filter compares with the
+                // booking's employee id.
                 id = employee.idEmployee;
                 
                 if (filterBy == Enums.GetLeavePlanningFilters.ById)
                 {
-                    return _session.Query<LeavePlanning>().Where(x => x.idLeavePlanning == id).Where(x => x.EmployeeID == id).ToList();
+                    return _session.Query<LeavePlanning>().Where(x => x.EmployeeID == id).ToList();
                 }
 
                 if (filterBy == Enums.GetLeavePlanningFilters.All)
