@@ -293,8 +293,10 @@ namespace DorriRex.Managers
                 .SetParameter("payAdviceNumber", 0)
                 .SetParameter("pageSize", pageSize).List<PayAdvicePDFView>();
 
-            // The paged object is built with a row count of 0, not a real total.
-            int actuallRowCount = 0;
+            // The total counts the pay advices of the whole period range, as the paging does.
+            int actuallRowCount = _commonSession.CreateSQLQuery("select count(*) from _etblAttachments where cDocumentType = 'Pay Advice' and dPeriodEnd between :periodEndDateFrom and :periodEndDateTo")
+                .SetParameter("periodEndDateFrom", periodEndDateFrom)
+                .SetParameter("periodEndDateTo", periodEndDateTo).List<int>()[0];
 
             return PagedListMapper.NHibernateListToPagedObject(results, page, pageSize, actuallRowCount);
         }
