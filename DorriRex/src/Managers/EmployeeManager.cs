@@ -1274,9 +1274,9 @@ namespace DorriRex.Managers
         public PagedObject<EmployeeTransactionSummaryView> GetEmployeeTransSummaryList(DateTime periodEndDateFrom, DateTime periodEndDateTo,
             bool? includeTerminated, string empCode, int page, int pageSize)
         {
-            // The total counts only non-terminated employees, whatever includeTerminated is set
-            // to. An empty code counts all employees.
-            int total = GetTotalRecEmpTransSummary(periodEndDateFrom, periodEndDateTo, empCode);
+            // The total counts terminated employees only when includeTerminated is true, as the
+            // list does. An empty code counts all employees.
+            int total = GetTotalRecEmpTransSummary(periodEndDateFrom, periodEndDateTo, empCode, includeTerminated);
             string top = string.Empty;
             // A pageSize of zero or less leaves @Top empty, so the query is not limited by TOP.
             if (pageSize > 0)
@@ -1304,8 +1304,9 @@ namespace DorriRex.Managers
         /// <param name="periodEndDateFrom"></param>
         /// <param name="periodEndDateTo"></param>
         /// <param name="empCode"></param>
+        /// <param name="includeTerminated"></param>
         /// <returns></returns>
-        public int GetTotalRecEmpTransSummary(DateTime periodEndDateFrom, DateTime periodEndDateTo, string empCode)
+        public int GetTotalRecEmpTransSummary(DateTime periodEndDateFrom, DateTime periodEndDateTo, string empCode, bool? includeTerminated = false)
         {
             try
             {
@@ -1320,12 +1321,13 @@ namespace DorriRex.Managers
 
                                     SELECT count(*) AS [count] 
                                     FROM _ipvRBEmpTransactions  
-                                    WHERE [Employee Terminated] = 0 AND
+                                    WHERE ([Employee Terminated] = 0 OR :pIncludeTerminated = 1) AND
 		                                    ([Employee Code] = @emp OR  @emp  = '') AND
 		                                    (( [Period End Date] >=  CONVERT(VARCHAR, @from, 111)) AND ( [Period End Date] <=  CONVERT(VARCHAR, @to, 111))) ")
                             .SetParameter(ParamEmpCode, empCode)
                             .SetParameter("pFromDate", periodEndDateFrom)
                             .SetParameter("pToDate", periodEndDateTo)
+                            .SetParameter("pIncludeTerminated", includeTerminated)
                             .List<int>();
 
                 return result.Count > 0 ? result[0] : 0;
