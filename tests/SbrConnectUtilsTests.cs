@@ -106,7 +106,8 @@ namespace Tests
             var update = SbrUtils.SerializeToString(typeof(PAYEVNT0003), SbrUtils.GeneratePayEvntPayloadDb(view, true), PAYEVNT0003NameSpaces.GetNameSpaces());
             Assert.DoesNotContain("IncomeTaxAndRemuneration", update);
 
-            var employee = new PayEvnt0003EmpView { PayeeTFN = "123456782", InbPayeeGrossPayments = 2000, InbPayeeTotalInbPaygwAmount = 400, OteAmount = 1800 };
+            var employee = new PayEvnt0003EmpView { PayeeTFN = "123456782", InbPayeeGrossPayments = 2000, InbPayeeTotalInbPaygwAmount = 400, OteAmount = 1800,
+                PayeeCessationDate = new DateTime(2026, 3, 31) };
             XNamespace payEvntEmp = "http://www.sbr.gov.au/ato/payevntemp";
             var employeeXml = SbrUtils.SerializeToString(typeof(PAYEVNTEMP0003),
                 SbrUtils.GeneratePayEvntEmpPayloadDb(employee, new List<PayEvnt0003EmpEtpView>(), new List<PayEvnt0003EmpAllowanceItemView>(),
@@ -119,6 +120,9 @@ namespace Tests
             Assert.Equal("25", (string)remuneration.Element(payEvntEmp + "DeductionCollection").Element(payEvntEmp + "Deduction").Element(payEvntEmp + "A"));
             Assert.Equal("1800", (string)remuneration.Element(payEvntEmp + "SuperannuationContribution").Element(payEvntEmp + "OrdinaryTimeEarningsA"));
             Assert.Null(payee.Element(payEvntEmp + "Onboarding"));
+            var conditions = payee.Element(payEvntEmp + "EmployerConditions");
+            Assert.Equal("2026-03-31", (string)conditions.Element(payEvntEmp + "EmploymentEndD"));
+            Assert.Null(conditions.Element(payEvntEmp + "EmploymentStartD"));
         }
     }
 }

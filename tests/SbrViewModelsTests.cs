@@ -37,6 +37,13 @@ namespace Tests
             Assert.Contains("<tns:EmploymentPayrollNumberId>E001</tns:EmploymentPayrollNumberId>", xml);
             Assert.Contains("<tns:EmployerContributionsSuperannuationGuaranteeA>95.5</tns:EmployerContributionsSuperannuationGuaranteeA>", xml);
             Assert.DoesNotContain("OrdinaryTimeEarningsA", xml);
+
+            // A ceased employee whose commencement date is not reported.
+            payEvntEmp = PayEvnt0002Controller.GeneratePayEvntEmpPayloadDb(new PayEvnt0002EmpView { PayeePayrollID = "E002", PayeeCessationDate = new DateTime(2026, 3, 31) },
+                new List<PayEvnt0002EmpEtpView>(), new List<PayEvnt0002EmpAllowanceItemView>(), new List<PayEvnt0002EmpDeductionItemView>());
+            xml = SbrUtils.SerializeToString(typeof(PAYEVNTEMP0002), payEvntEmp, PAYEVNTEMP0002NameSpaces.GetNameSpaces());
+            Assert.Contains("<tns:EmploymentEndD>2026-03-31</tns:EmploymentEndD>", xml);
+            Assert.DoesNotContain("EmploymentStartD", xml);
         }
     }
 }

@@ -142,11 +142,11 @@ namespace SbrConnectUtilsLib
                     ElectronicMailAddressT = view.PayeeEmailAddress,
                     TelephoneMinimalN = view.PayeePhoneNumber
                 },
-                // The start date is cast, so a cessation date without a commencement date throws.
+                // A null commencement date is left out by its Specified flag.
                 EmployerConditions = view.PayeeCommencementDate == null && view.PayeeCessationDate == null ? null : new EmployerConditions
                 {
-                    EmploymentStartD = (DateTime)view.PayeeCommencementDate,
-                    EmploymentStartDSpecified = true
+                    EmploymentStartD = view.PayeeCommencementDate.GetValueOrDefault(),
+                    EmploymentStartDSpecified = view.PayeeCommencementDate != null
                 }
             };
             if (view.PayeeCessationDate != null)

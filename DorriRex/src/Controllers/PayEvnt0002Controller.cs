@@ -355,11 +355,11 @@ namespace DorriRex.Controllers
                 ElectronicMailAddressT = payEvntEmpView.PayeeEmailAddress,
                 TelephoneMinimalN = payEvntEmpView.PayeePhoneNumber
             };
-            // The employer conditions block is omitted only when both dates are null. If it is
-            // created, the commencement date is cast directly, so it must have a value.
+            // The employer conditions block is omitted only when both dates are null. A null
+            // commencement date is left out by its Specified flag.
             PayEvnt.Payee.EmployerConditions = (payEvntEmpView.PayeeCommencementDate == null && payEvntEmpView.PayeeCessationDate == null) ? null : new EmployerConditions
             {
-                EmploymentStartD = (DateTime)payEvntEmpView.PayeeCommencementDate,
+                EmploymentStartD = payEvntEmpView.PayeeCommencementDate.GetValueOrDefault(),
                 EmploymentStartDSpecified = (payEvntEmpView.PayeeCommencementDate == null) ? false : true
             };
             // The cessation date is added to the block created above. That block is never null
